@@ -1,6 +1,3 @@
-using Assets.Code.Logic;
-using Lopital.Financial;
-using Rewired;
 using System;
 using UnityEngine;
 

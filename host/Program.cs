@@ -1,0 +1,350 @@
+// The host does the Unity engine's part and no more: it builds the scene (one stand-in object for
+// each scene behaviour), runs the lifecycle messages frame by frame, and turns the commands of a
+// file (or standard input) into the clicks, typing and calls a player and the scene would make.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    /// <summary>The behaviours the game's scene holds, in the order the scene creates them.</summary>
+    static readonly string[] SceneBehaviours =
+    {
+        "StreamingAssetManager", "LoadingTipController",
+    };
+
+    static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
+
+    static bool sm_failed;
+
+    public static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+        BuildScene();
+        string line;
+        while ((line = input.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                continue;
+            }
+            try
+            {
+                Run(line);
+            }
+            catch (Exception e)
+            {
+                sm_failed = true;
+                Exception inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+                Console.WriteLine("error: " + line + ": " + inner.GetType().Name + ": " + inner.Message);
+                Console.Error.WriteLine(inner.StackTrace);
+            }
+        }
+        // The engine writes the preferences when the application quits.
+        PlayerPrefs.Save();
+        return sm_failed ? 1 : 0;
+    }
+
+    public static void BuildScene()
+    {
+        foreach (string name in SceneBehaviours)
+        {
+            GameObject gameObject = new GameObject(name);
+            gameObject.m_sceneStandIn = true;
+            gameObject.AddComponent(FindType(name));
+        }
+    }
+
+    public static void Run(string line)
+    {
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string rest = words.Length > 2 ? string.Join(" ", words.Skip(2)) : null;
+        switch (words[0])
+        {
+            case "frames":
+                for (int i = int.Parse(words[1]); i > 0; i--)
+                {
+                    Frame();
+                }
+                break;
+            case "click":
+                Click(Resolve(words[1]));
+                break;
+            case "call":
+                Call(words[1], words.Skip(2).ToArray());
+                break;
+            case "set":
+                Set(words[1], rest ?? "");
+                break;
+            case "show":
+                Show(FindBehaviour(words[1]).gameObject);
+                break;
+            case "get":
+                Console.WriteLine(Format(Resolve(words[1])));
+                break;
+            default:
+                throw new ArgumentException("unknown command");
+        }
+    }
+
+    /// <summary>
+    /// One frame: Awake and Start for behaviours that became active, then Update on every active
+    /// behaviour.
+    /// </summary>
+    static void Frame()
+    {
+        List<MonoBehaviour> live = MonoBehaviour.sm_live.ToList();
+        foreach (MonoBehaviour behaviour in live)
+        {
+            if (behaviour != null && behaviour.gameObject.activeInHierarchy && behaviour.enabled && !behaviour.m_started)
+            {
+                if (!behaviour.m_awoken)
+                {
+                    behaviour.m_awoken = true;
+                    behaviour.SendLifecycle("Awake");
+                    behaviour.SendLifecycle("OnEnable");
+                }
+                behaviour.m_started = true;
+                behaviour.SendLifecycle("Start");
+            }
+        }
+        foreach (MonoBehaviour behaviour in live)
+        {
+            if (behaviour != null && behaviour.gameObject.activeInHierarchy && behaviour.enabled && behaviour.m_started)
+            {
+                behaviour.SendLifecycle("Update");
+            }
+        }
+    }
+
+    static void Click(object target)
+    {
+        GameObject gameObject = target as GameObject ?? (target as UnityEngine.Component)?.gameObject;
+        Button button = target as Button ?? gameObject.GetComponent<Button>();
+        button.onClick.Invoke();
+    }
+
+    static void Call(string path, string[] args)
+    {
+        int dot = path.LastIndexOf('.');
+        object owner = Resolve(path.Substring(0, dot), out Type ownerType);
+        string name = path.Substring(dot + 1);
+        MethodInfo method = ownerType.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+            .Where(m => m.Name == name && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+            .OrderBy(m => m.GetParameters().Count(p => p.ParameterType != typeof(string)))
+            .FirstOrDefault() ?? throw new MissingMethodException(ownerType.Name, name);
+        ParameterInfo[] parameters = method.GetParameters();
+        object[] values = new object[parameters.Length];
+        for (int i = 0; i < parameters.Length; i++)
+        {
+            values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
+        }
+        object result = method.Invoke(method.IsStatic ? null : owner, values);
+        if (method.ReturnType != typeof(void))
+        {
+            Console.WriteLine(Format(result));
+        }
+    }
+
+    static void Set(string path, string value)
+    {
+        int dot = path.LastIndexOf('.');
+        object owner = Resolve(path.Substring(0, dot), out Type ownerType);
+        string name = path.Substring(dot + 1);
+        object current = Member(owner, ownerType, name, out Type type);
+        GameObject gameObject = current as GameObject ?? (current as UnityEngine.Component)?.gameObject;
+        InputField field = gameObject != null ? gameObject.GetComponent<InputField>() : null;
+        if (field != null)
+        {
+            field.text = value;
+            return;
+        }
+        MemberInfo member = ownerType.GetMember(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)[0];
+        if (member is FieldInfo f)
+        {
+            f.SetValue(owner, Convert(value, f.FieldType));
+        }
+        else
+        {
+            ((PropertyInfo)member).SetValue(owner, Convert(value, ((PropertyInfo)member).PropertyType));
+        }
+    }
+
+    /// <summary>Prints each active Text under the object, with its path.</summary>
+    static void Show(GameObject gameObject, string path = null)
+    {
+        if (!gameObject.activeSelf)
+        {
+            return;
+        }
+        path = path == null ? gameObject.name : path + "/" + gameObject.name;
+        foreach (Text text in gameObject.Components.OfType<Text>())
+        {
+            Console.WriteLine(path + ": " + text.text);
+        }
+        foreach (Transform child in gameObject.transform)
+        {
+            Show(child.gameObject, path);
+        }
+    }
+
+    static object Resolve(string path)
+    {
+        return Resolve(path, out Type type);
+    }
+
+    /// <summary>
+    /// Walks Type[i].member[j].member... from a scene behaviour or a class's static members.
+    /// </summary>
+    static object Resolve(string path, out Type type)
+    {
+        string[] parts = path.Split('.');
+        int first = 1;
+        string head = parts[0];
+        int index = ParseIndex(ref head);
+        Type headType = FindType(head);
+        while (headType == null && first < parts.Length)
+        {
+            head = head + "." + parts[first++];
+            headType = FindType(head);
+        }
+        object current = null;
+        type = headType ?? throw new ArgumentException("no type " + parts[0]);
+        if (typeof(MonoBehaviour).IsAssignableFrom(headType))
+        {
+            current = FindBehaviour(parts[0]);
+        }
+        for (int i = first; i < parts.Length; i++)
+        {
+            string name = parts[i];
+            int itemIndex = ParseIndex(ref name);
+            current = Member(current, type, name, out type);
+            if (itemIndex >= 0)
+            {
+                current = Index(current, itemIndex);
+                type = current?.GetType() ?? typeof(object);
+            }
+            else if (current != null)
+            {
+                type = current.GetType();
+            }
+        }
+        return current;
+    }
+
+    static object Member(object owner, Type ownerType, string name, out Type type)
+    {
+        const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+        for (Type t = ownerType; t != null; t = t.BaseType)
+        {
+            FieldInfo field = t.GetField(name, flags);
+            if (field != null)
+            {
+                type = field.FieldType;
+                return field.GetValue(field.IsStatic ? null : owner);
+            }
+            PropertyInfo property = t.GetProperty(name, flags);
+            if (property != null && property.GetIndexParameters().Length == 0)
+            {
+                type = property.PropertyType;
+                return property.GetValue(property.GetMethod.IsStatic ? null : owner);
+            }
+            MethodInfo method = t.GetMethods(flags).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
+            if (method != null)
+            {
+                type = method.ReturnType;
+                return method.Invoke(method.IsStatic ? null : owner, null);
+            }
+        }
+        throw new MissingMemberException(ownerType.Name, name);
+    }
+
+    static object Index(object collection, int index)
+    {
+        if (collection is IList list)
+        {
+            return list[index];
+        }
+        return ((IEnumerable)collection).Cast<object>().ElementAt(index);
+    }
+
+    static int ParseIndex(ref string name)
+    {
+        int open = name.IndexOf('[');
+        if (open < 0)
+        {
+            return -1;
+        }
+        int index = int.Parse(name.Substring(open + 1, name.IndexOf(']') - open - 1));
+        name = name.Substring(0, open);
+        return index;
+    }
+
+    static MonoBehaviour FindBehaviour(string name)
+    {
+        int index = ParseIndex(ref name);
+        Type type = FindType(name);
+        List<MonoBehaviour> found = MonoBehaviour.sm_live.Where(b => type.IsInstanceOfType(b)).ToList();
+        if (found.Count == 0)
+        {
+            throw new ArgumentException("no live " + name);
+        }
+        return found[Math.Max(index, 0)];
+    }
+
+    static Type FindType(string name)
+    {
+        foreach (Assembly assembly in Assemblies)
+        {
+            Type type = assembly.GetType(name) ?? assembly.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsNested);
+            if (type != null)
+            {
+                return type;
+            }
+        }
+        return null;
+    }
+
+    static object Convert(string text, Type type)
+    {
+        if (type == typeof(string) || type == typeof(object))
+        {
+            return text;
+        }
+        if (type.IsEnum)
+        {
+            return Enum.Parse(type, text);
+        }
+        if (text == "null")
+        {
+            return null;
+        }
+        if (!type.IsPrimitive && type != typeof(decimal))
+        {
+            return Resolve(text);
+        }
+        return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+    }
+
+    static string Format(object value)
+    {
+        if (value == null || (value is UnityEngine.Object o && o == null))
+        {
+            return "null";
+        }
+        if (value is IEnumerable items && !(value is string))
+        {
+            return "[" + string.Join(", ", items.Cast<object>().Select(Format)) + "]";
+        }
+        return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+    }
+}

@@ -1,0 +1,56 @@
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Loads the game's data from the StreamingAssets folder at start-up (the database and its string
+/// tables) and keeps the loading screen up while the game is being prepared.
+/// </summary>
+public class StreamingAssetManager : MonoBehaviour
+{
+    private static StreamingAssetManager sm_instance;
+
+    public bool m_loadRequested;
+
+    private bool m_ready;
+
+    public static StreamingAssetManager GetInstance()
+    {
+        return sm_instance;
+    }
+
+    void Awake()
+    {
+        sm_instance = this;
+    }
+
+    void Start()
+    {
+        SettingsManager settings = SettingsManager.Instance;
+        if (LoadingTipController.Instance != null)
+        {
+            LoadingTipController.Instance.DirectLoadingScreen();
+        }
+        Database.Instance.Load(Path.Combine(Application.streamingAssetsPath, "Database"));
+        StringTable.GetInstance().LoadLanguages();
+        StringTable.GetInstance().SwitchLanguage("en");
+        m_ready = true;
+        if (LoadingTipController.Instance != null)
+        {
+            LoadingTipController.Instance.ChooseLoadingTip();
+        }
+    }
+
+    void Update()
+    {
+        LoadingTipController loadingScreen = LoadingTipController.Instance;
+        if (loadingScreen != null && loadingScreen.m_loadingTip.activeSelf)
+        {
+            loadingScreen.UpdateLoadingText();
+        }
+    }
+
+    public bool IsReady()
+    {
+        return m_ready;
+    }
+}

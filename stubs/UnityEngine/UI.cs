@@ -1,0 +1,81 @@
+// Stand-in for Unity's UI widgets (UnityEngine.UI) and UI events (UnityEngine.Events): they keep
+// the text, sprites, colours and click listeners the game gives them; nothing is drawn.
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public class UnityEvent
+    {
+        private List<UnityAction> m_listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call)
+        {
+            m_listeners.Add(call);
+        }
+
+        public void RemoveAllListeners()
+        {
+            m_listeners.Clear();
+        }
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in m_listeners.ToArray())
+            {
+                call();
+            }
+        }
+
+        internal UnityEvent Copy()
+        {
+            UnityEvent copy = (UnityEvent)MemberwiseClone();
+            copy.m_listeners = new List<UnityAction>(m_listeners);
+            return copy;
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+
+        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+    }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture;
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Selectable : Behaviour
+    {
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    public class InputField : Selectable
+    {
+        public string text = "";
+        public bool readOnly;
+    }
+}
