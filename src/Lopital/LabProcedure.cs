@@ -1,4 +1,3 @@
-using Ara;
 
 namespace Lopital
 {
