@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Program
@@ -16,12 +17,14 @@ public static class Program
     /// <summary>The behaviours the game's scene holds, in the order the scene creates them.</summary>
     static readonly string[] SceneBehaviours =
     {
-        "StreamingAssetManager", "LoadingTipController",
+        "StreamingAssetManager", "LoadingTipController", "TooltipManager",
     };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
 
     static bool sm_failed;
+
+    static GameObject sm_hovered;
 
     public static int Main(string[] args)
     {
@@ -82,6 +85,9 @@ public static class Program
             case "call":
                 Call(words[1], words.Skip(2).ToArray());
                 break;
+            case "hover":
+                Hover(words.Length > 1 ? Resolve(words[1]) : null);
+                break;
             case "set":
                 Set(words[1], rest ?? "");
                 break;
@@ -126,11 +132,34 @@ public static class Program
         }
     }
 
+    static GameObject ObjectOf(object target)
+    {
+        return target as GameObject ?? (target as UnityEngine.Component)?.gameObject;
+    }
+
+    /// <summary>Sends a click to the object's click handlers: its Button, IconButtonController...</summary>
     static void Click(object target)
     {
-        GameObject gameObject = target as GameObject ?? (target as UnityEngine.Component)?.gameObject;
-        Button button = target as Button ?? gameObject.GetComponent<Button>();
-        button.onClick.Invoke();
+        List<IPointerClickHandler> handlers = ObjectOf(target).Components.OfType<IPointerClickHandler>().ToList();
+        if (handlers.Count == 0)
+        {
+            throw new ArgumentException("nothing to click");
+        }
+        handlers.ForEach(h => h.OnPointerClick(null));
+    }
+
+    /// <summary>Moves the pointer off the last hovered object and onto this one (none if null).</summary>
+    static void Hover(object target)
+    {
+        if (sm_hovered != null)
+        {
+            sm_hovered.Components.OfType<IPointerExitHandler>().ToList().ForEach(h => h.OnPointerExit(null));
+        }
+        sm_hovered = ObjectOf(target);
+        if (sm_hovered != null)
+        {
+            sm_hovered.Components.OfType<IPointerEnterHandler>().ToList().ForEach(h => h.OnPointerEnter(null));
+        }
     }
 
     static void Call(string path, string[] args)
@@ -161,7 +190,7 @@ public static class Program
         object owner = Resolve(path.Substring(0, dot), out Type ownerType);
         string name = path.Substring(dot + 1);
         object current = Member(owner, ownerType, name, out Type type);
-        GameObject gameObject = current as GameObject ?? (current as UnityEngine.Component)?.gameObject;
+        GameObject gameObject = ObjectOf(current);
         InputField field = gameObject != null ? gameObject.GetComponent<InputField>() : null;
         if (field != null)
         {

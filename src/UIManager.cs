@@ -15,4 +15,22 @@ public static class UIManager
         }
         return settings.m_UIScale.m_value * 2.0f;
     }
+
+    /// <summary>
+    /// Gives the texts of the object the current language's font. The stand-in Text has no font,
+    /// so there is nothing to set.
+    /// </summary>
+    public static void UpdateFont(GameObject gameObject)
+    {
+    }
+
+    /// <summary>
+    /// Highlights a segment item's background while the pointer is on it, if it can be used.
+    /// </summary>
+    public static void CheckHover(GameObject segment, int itemIndex, SegmentItemInteractivity mode)
+    {
+        SegmentController controller = segment.GetComponent<SegmentController>();
+        bool highlighted = mode == SegmentItemInteractivity.INTERACTIVE && controller.GetItemComponent<HoverTooltipDelay>(itemIndex).IsMouseOver();
+        controller.GetItemImageComponent(itemIndex, 0).color = highlighted ? UISettings.Instance.TUTORIAL_COLOR_INFO : Color.white;
+    }
 }

@@ -2,6 +2,7 @@
 // the text, sprites, colours and click listeners the game gives them; nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
@@ -64,13 +65,18 @@ namespace UnityEngine.UI
     {
     }
 
-    public class Button : Selectable
+    public class Button : Selectable, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent
         {
         }
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            onClick.Invoke();
+        }
     }
 
     public class InputField : Selectable

@@ -1,0 +1,22 @@
+// Stand-in for Unity's sprites, the UI Image that shows one, and the text anchors the tooltips take:
+// an Image keeps the sprite and colour it is given, a sprite is a handle with a name; nothing is drawn.
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+    }
+
+    public enum TextAnchor
+    {
+        UpperLeft,
+        UpperCenter
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+    }
+}
