@@ -24,7 +24,8 @@ public class DatabaseEntry
 /// The game database, read from the XML files of a folder. Each element under a file's root is an
 /// entry: its element name is the GameDB type, its ID attribute the DatabaseID, and its attributes
 /// and child elements fill the members of the same name. A member that is a list or array takes
-/// one child element per item; an entry member given as plain text is the ID of another entry.
+/// one child element per item; an entry member given as plain text is the ID of another entry, and
+/// a reference (a type built from a string) is given as the ID it holds.
 /// </summary>
 public class Database
 {
@@ -172,6 +173,11 @@ public class Database
                 return array;
             }
             return items;
+        }
+        ConstructorInfo byID = type.GetConstructor(new Type[] { typeof(string) });
+        if (byID != null)
+        {
+            return byID.Invoke(new object[] { text.Trim() });
         }
         if (typeof(DatabaseEntry).IsAssignableFrom(type) && (element == null || !element.HasElements))
         {
