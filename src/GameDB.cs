@@ -162,10 +162,15 @@ public class GameDBSchedule : DatabaseEntry
 
 public class GameDBNeed : DatabaseEntry
 {
+    public DatabaseEntryRef<GameDBProcedure> ProcedureRef;
 }
 
+/// <summary>
+/// A reason for a character's mood; Value is added to the satisfaction while it applies.
+/// </summary>
 public class GameDBSatisfactionModifier : DatabaseEntry
 {
+    public int Value;
 }
 
 public class GameDBAchievement : DatabaseEntry
@@ -183,8 +188,13 @@ public class GameDBAddon : DatabaseEntry
 {
 }
 
+/// <summary>
+/// The first and last names characters of this gender are given at random.
+/// </summary>
 public class GameDBGender : DatabaseEntry
 {
+    public string[] FirstNames;
+    public string[] LastNames;
 }
 
 public class GameDBPerk : DatabaseEntry

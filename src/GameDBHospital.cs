@@ -108,8 +108,8 @@ public class GameDBOccupation : DatabaseEntry
 
 /// <summary>
 /// What a treatment or examination needs: the rooms (the first one is where a hospitalization
-/// takes place), the room tags and skill of a lab test, and the department that performs it
-/// when it is not the patient's own.
+/// takes place), the room tags and skill of a lab test, the department that performs it
+/// when it is not the patient's own, and how many game hours it takes.
 /// </summary>
 public class GameDBProcedure : DatabaseEntry
 {
@@ -119,6 +119,7 @@ public class GameDBProcedure : DatabaseEntry
     public string[] RequiredRoomTags;
     public DatabaseEntryRef<GameDBSkill> RequiredStatLabQualificationRef;
     public DatabaseEntryRef<GameDBDepartment> FallbackLabDepartmentRef;
+    public float DurationHours;
 }
 
 public class GameDBTreatment : DatabaseEntry
@@ -126,6 +127,7 @@ public class GameDBTreatment : DatabaseEntry
     public TreatmentType TreatmentType;
     public GameDBProcedure Procedure;
     public float DurationHours;
+    public DatabaseEntryRef<GameDBTreatment> HospitalizationTreatmentRef;
     public int IconIndex;
     public GameDBAssetRef CustomIconBigAssetRef;
 }
@@ -168,6 +170,8 @@ public class GameDBSymptom : DatabaseEntry
     public DatabaseEntryRef<GameDBTreatment>[] Treatments;
     public SymptomHazard Hazard;
     public PatientMobility PatientMobility;
+    public DatabaseEntryRef<GameDBExamination>[] Examinations;
+    public DatabaseEntryRef<GameDBProcedure> CollapseProcedureRef;
     public int IconIndex;
     public GameDBAssetRef CustomIconSmallAssetRef;
 }

@@ -30,6 +30,14 @@ public enum WallVisibility
 }
 
 /// <summary>
+/// Gameplay options.
+/// </summary>
+public class GameSettings
+{
+    public GenericFlag<bool> m_showPaymentsInGame = new GenericFlag<bool>("OPTIONS_SHOW_PAYMENTS_IN_GAME", true);
+}
+
+/// <summary>
 /// Owns the settings; created at start-up, which restores the stored view and sound options.
 /// </summary>
 public class SettingsManager
@@ -50,6 +58,7 @@ public class SettingsManager
     public ViewSettings m_viewSettings = new ViewSettings();
     public SoundSettings m_soundSettings = new SoundSettings();
     public DebugSettings m_debugSettings = new DebugSettings();
+    public GameSettings m_gameSettings = new GameSettings();
 
     private SettingsManager()
     {

@@ -168,8 +168,8 @@ namespace Lopital
 			{
 				m_state.m_workDesk.GetEntity().m_state.m_workspaceOwnerNight = null;
 			}
-			m_state.m_workDesk = null;
 			ResetWorkChair();
+			m_state.m_workDesk = null;
 			m_state.m_workPlacePosition = Vector2i.ZERO_VECTOR; //important, otherwise they will fake-attach to non-existing workspace, avoid this
 
 			if( resetRoom )
@@ -816,7 +816,7 @@ namespace Lopital
                 }
             }
 
-            if (pc.m_perkSet.HasPerk("PERK_>EARLY_BIRD"))
+            if (pc.m_perkSet.HasPerk("PERK_EARLY_BIRD"))
             {
                 if (m_state.m_shift == Shift.DAY)
                 {

@@ -147,7 +147,8 @@ namespace Lopital
         DeliveredByAmbulance,
         GoingToCollapse, //30
         Collapsing,
-        Dead //32
+        Dead, //32
+        DEPRECATED_KEEP_FOR_COMPATIBILITY
     }
 
     /// <summary>
@@ -244,7 +245,7 @@ namespace Lopital
     public enum ProcedureSceneAvailability
     {
         /// <summary>
-        /// A new member must take the next free power of two, currently 4194304, to avoid
+        /// A new member must take the next free power of two, currently 33554432, to avoid
         /// overlapping an existing bit.
         /// </summary>
         UNKNOWN = 1,
@@ -268,7 +269,10 @@ namespace Lopital
         NOT_AVAILABLE_DEPARTMENT = 262144,
         ICU_ONLY_AFTER_DIAGNOSIS = 524288,
         TREATMENT_HOSPITALIZATION_UNAVAILABLE = 1048576,
-        NOT_PRESCRIBABLE_DEPARTMENT = 2097152
+        NOT_PRESCRIBABLE_DEPARTMENT = 2097152,
+        NOT_AVAILABLE_UNITS_BUSY = 4194304,
+        NOT_AVAILABLE_UNITS_UNCOOPERATIVE = 8388608,
+        NOT_AVAILABLE_UNITS_OFFLINE = 16777216
     }
 
     public enum ProcedureSceneType

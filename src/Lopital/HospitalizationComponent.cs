@@ -656,7 +656,7 @@ namespace Lopital
                 Department department = MapScriptInterface.Instance.GetDepartmentOfType(m_entity.GetComponent<BehaviorPatient>().BelongsToDepartment());
                 // A false result leaves the patient in bed. The caller then posts the no-clinic
                 // notice once, through m_cantReleaseFromObservationReported.
-                if (DayTime.Instance.GetShift() == Shift.MORNING && !department.HasWorkingClinic())
+                if (DayTime.Instance.GetShift() == Shift.DAY && !department.HasWorkingClinic())
                 {
                     return false;
                 }
@@ -1171,7 +1171,7 @@ namespace Lopital
                 Room room = MapScriptInterface.Instance.FindRoomForTreatment(procedureComponent.m_state.m_procedureQueue.m_plannedTreatmentStates[0].m_treatment.Entry, m_entity.GetComponent<BehaviorPatient>().m_state.m_department.GetEntity(), true);
                 TileObject bed = MapScriptInterface.Instance.FindClosestFreeObjectWithTags(m_entity, m_entity, m_entity.GetComponent<WalkComponent>().GetCurrentTile(), room, new string[] { "transport_point" }, AccessRights.STAFF);
 
-                StretcherUse stretcherUse = procedureComponent.m_state.m_procedureQueue.m_plannedTreatmentStates[0].m_treatment.Entry.TreatmentType == TreatmentType.HOSPITALIZATION ? StretcherUse.TAKE_STRETCHER : StretcherUse.RETURN_STRETCHER;
+                StretcherUse stretcherUse = procedureComponent.m_state.m_procedureQueue.m_plannedTreatmentStates[0].m_treatment.Entry.TreatmentType == TreatmentType.HOSPITALIZATION ? StretcherUse.LEAVE_STRETCHER : StretcherUse.RETURN_STRETCHER;
                 if (bed != null && m_entity.GetComponent<StretcherComponent>().SetDestination(bed, LyingState.UNCOVERED, stretcherUse, BedReservation.FREE_BED, null, MovementType.RUNNING))
                 {
                     m_state.m_bed = bed;
@@ -1940,7 +1940,7 @@ namespace Lopital
                                 else
                                 {
                                     // Assuming we're waiting for a free stretcher
-                                    m_state.m_procedureReservationStatus = treatment.TreatmentType == TreatmentType.SURGERY ? ProcedureReservationStatus.WAITING_FOR_TRANSPORT_TRT_SUR : ProcedureReservationStatus.WAITING_FOR_TRANSPORT_TRT;
+                                    m_state.m_procedureReservationStatus = treatment.TreatmentType == TreatmentType.SURGERY ? ProcedureReservationStatus.WAITING_FOR_TRANSPORT_SURG : ProcedureReservationStatus.WAITING_FOR_TRANSPORT_TRT;
                                     procedureComponent.m_state.m_procedureQueue.m_plannedTreatmentStates[procedureIndex].m_reservationStatus = m_state.m_procedureReservationStatus;
 
                                     // The long-wait notice repeats every two game hours because
@@ -2397,7 +2397,7 @@ namespace Lopital
                 // Mobile, non-event patients below High hazard get the lighter level: observation
                 // on the emergency department, normal ward elsewhere. Everyone else gets trauma on
                 // the emergency department or high priority elsewhere.
-                if (m_entity.GetComponent<BehaviorPatient>().m_state.m_eventState == PatientEventState.INACTIVE &&
+                if (m_entity.GetComponent<BehaviorPatient>().m_state.m_eventState == PatientEventState.NONE &&
                     m_entity.GetComponent<BehaviorPatient>().GetWorstKnownHazard() < SymptomHazard.High &&
                     !m_entity.GetComponent<BehaviorPatient>().m_state.m_medicalCondition.HasImmobileSymptom())
                 {
@@ -2769,7 +2769,7 @@ namespace Lopital
             if ((result & ProcedureSceneAvailability.NOT_AVAILABLE_UNITS_BUSY) > 0 ||
                 (result & ProcedureSceneAvailability.NOT_AVAILABLE_UNITS_UNCOOPERATIVE) > 0)
             {
-                ProcedureReservationStatus trtReservationState = treatment.TreatmentType == TreatmentType.SURGERY ? ProcedureReservationStatus.WAITING_FOR_ROOM_TRT_SUR : ProcedureReservationStatus.WAITING_FOR_ROOM_TRT;
+                ProcedureReservationStatus trtReservationState = treatment.TreatmentType == TreatmentType.SURGERY ? ProcedureReservationStatus.WAITING_FOR_ROOM_SURG : ProcedureReservationStatus.WAITING_FOR_ROOM_TRT;
                 if (fillReservationState)
                 {
                     m_state.m_procedureReservationStatus = trtReservationState;
@@ -2779,7 +2779,7 @@ namespace Lopital
             }
             else if ((result & ProcedureSceneAvailability.NOT_AVAILABLE_UNITS_OFFLINE) > 0) // Was not available and no waiting for it
             {
-                ProcedureReservationStatus trtReservationState = treatment.TreatmentType == TreatmentType.SURGERY ? ProcedureReservationStatus.WAITING_FOR_STAFF_TRT_SUR : ProcedureReservationStatus.WAITING_FOR_STAFF_TRT;
+                ProcedureReservationStatus trtReservationState = treatment.TreatmentType == TreatmentType.SURGERY ? ProcedureReservationStatus.WAITING_FOR_STAFF_SURG : ProcedureReservationStatus.WAITING_FOR_STAFF_TRT;
                 if (fillReservationState)
                 {
                     m_state.m_procedureReservationStatus = trtReservationState;

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+
+namespace Lopital
+{
+    public enum GlobalEventType
+    {
+        PATIENTS_TREATED,
+        FUNCTIONAL_CLINIC_AT_DEPARTMENT,
+        FUNCTIONAL_HOSPITALIZATION_AT_DEPARTMENT,
+        HOSPITALIZED_PATIENTS_TREATED,
+        GAME_MODE_PROFIT_MADE,
+        GAME_MODE_MONEY_RETURNED,
+        GAME_MODE_INSURANCE_OBJECTIVE_FINISHED,
+        CHARACTER_SELECTED_PATIENT,
+        CHARACTER_SELECTED_DOCTOR,
+        CHARACTER_SELECTED_NURSE,
+        CHARACTER_SELECTED_LAB_SPECIALIST,
+        GAME_MODE_HIRING_CARD_OPENED,
+        GAME_MODE_PREFAB_PLACED,
+        GAME_MODE_ROOM_SELECTED,
+        GAME_MODE_HARD_CORE_MODE_SELECTED
+    }
+
+    /// <summary>
+    /// Something that happened in the game, told to every running global script.
+    /// </summary>
+    public class GlobalEvent
+    {
+        public GlobalEventType m_eventType;
+        public string m_databaseID;
+        public GameDBDepartment m_department;
+    }
+
+    public class GlobalEventManager
+    {
+        private static GlobalEventManager sm_instance;
+        public static GlobalEventManager Instance
+        {
+            get
+            {
+                if (sm_instance == null)
+                {
+                    sm_instance = new GlobalEventManager();
+                }
+                return sm_instance;
+            }
+        }
+
+        /// <summary>
+        /// The global scripts running now; each is told every event.
+        /// </summary>
+        public List<GlobalScript> m_globalScripts = new List<GlobalScript>();
+
+        public void OnGlobalEvent(GlobalEvent globalEvent)
+        {
+            foreach (GlobalScript globalScript in m_globalScripts)
+            {
+                globalScript.OnGlobalEvent(globalEvent);
+            }
+        }
+    }
+}

@@ -1,0 +1,248 @@
+using GLib;
+using System.Collections.Generic;
+
+namespace Lopital
+{
+    public class Budget
+    {
+        public int m_currentBalance;
+        public int m_loan;
+    }
+
+    public class HospitalConfiguration
+    {
+        public bool m_deathEnabled = true;
+    }
+
+    public class HospitalPersistentData
+    {
+        public Budget m_budget = new Budget();
+        public HospitalConfiguration m_hospitalConfiguration = new HospitalConfiguration();
+        /// <summary>
+        /// Today's hospital-wide figures; the all-time figures do not include today.
+        /// </summary>
+        public DailyStatistics m_dailyStatistics = new DailyStatistics(1);
+        public DailyStatistics m_allTimeStatistics = new DailyStatistics();
+        public List<DailyStatistics> m_statisticsHistory = new List<DailyStatistics>();
+        /// <summary>
+        /// The day and shift whose start has been handled.
+        /// </summary>
+        public int m_day = 1;
+        /// <summary>
+        /// A new game starts at night (DayTime.NEW_GAME_HOUR), so the first shift start is the day shift.
+        /// </summary>
+        public Shift m_shift = Shift.NIGHT;
+    }
+
+    /// <summary>
+    /// The running hospital: its floors, departments and characters. Each frame it updates every
+    /// floor, starts shifts and days as the clock passes them, and keeps the departments' codes,
+    /// counts and validity current.
+    /// </summary>
+    public class Hospital
+    {
+        public const float DEPARTMENT_UPDATE_PERIOD_SECONDS = 1f;
+
+        private static Hospital sm_instance;
+
+        public HospitalPersistentData m_state;
+        public List<Floor> m_floors = new List<Floor>();
+        public List<Department> m_departments = new List<Department>();
+        public List<Entity> m_characters = new List<Entity>();
+        public EntityIDPointer<Department> m_activeDepartment;
+
+        private float m_departmentUpdateTimer;
+
+        public static Hospital Instance
+        {
+            get { return sm_instance; }
+        }
+
+        public Hospital(HospitalPersistentData state)
+        {
+            m_state = state;
+            sm_instance = this;
+        }
+
+        public Department GetActiveDepartment()
+        {
+            return m_activeDepartment.GetEntity();
+        }
+
+        public Floor GetGroundFloor()
+        {
+            return m_floors[0];
+        }
+
+        public void Update(float deltaTime)
+        {
+            if (DayTime.Instance.GetDay() != m_state.m_day)
+            {
+                m_state.m_day = DayTime.Instance.GetDay();
+                OnDayStart();
+            }
+            if (DayTime.Instance.GetShift() != m_state.m_shift)
+            {
+                m_state.m_shift = DayTime.Instance.GetShift();
+                OnShiftStart(m_state.m_shift);
+            }
+
+            m_departmentUpdateTimer -= deltaTime;
+            if (m_departmentUpdateTimer <= 0f)
+            {
+                m_departmentUpdateTimer = DEPARTMENT_UPDATE_PERIOD_SECONDS;
+                UpdateDepartments();
+            }
+
+            foreach (Floor floor in m_floors)
+            {
+                floor.Update(deltaTime);
+            }
+            foreach (Ambulance ambulance in AmbulanceManager.Instance.m_ambulances)
+            {
+                ambulance.Update(deltaTime);
+            }
+        }
+
+        private void UpdateDepartments()
+        {
+            foreach (Floor floor in m_floors)
+            {
+                floor.ValidateRooms();
+            }
+            foreach (Department department in m_departments)
+            {
+                department.Validate();
+                department.UpdateCodes();
+                department.UpdateWaitingPatientsCount();
+                department.UpdateWorkspaceStatistics();
+                department.UpdateAverageWaitingTimes(department.m_departmentPersistentData.m_todaysStatistics);
+            }
+        }
+
+        private void OnShiftStart(Shift shift)
+        {
+            foreach (Department department in m_departments)
+            {
+                department.PayWages(shift);
+            }
+            foreach (GlobalScript globalScript in GlobalEventManager.Instance.m_globalScripts)
+            {
+                globalScript.OnShiftStart(shift);
+            }
+        }
+
+        /// <summary>
+        /// Runs after the clock has moved to the new day: the finished day goes into the history
+        /// and the all-time figures, then the departments, staff and archive start the day.
+        /// </summary>
+        private void OnDayStart()
+        {
+            UpdateCurrentStatistics();
+            m_state.m_dailyStatistics.Calculate(null, null);
+            m_state.m_allTimeStatistics.Add(m_state.m_dailyStatistics);
+            m_state.m_statisticsHistory.Add(m_state.m_dailyStatistics);
+            m_state.m_dailyStatistics = new DailyStatistics(DayTime.Instance.GetDay());
+
+            foreach (Department department in m_departments)
+            {
+                department.OnDayStart();
+            }
+            foreach (Entity character in m_characters)
+            {
+                EmployeeComponent employee = character.GetComponent<EmployeeComponent>();
+                if (employee != null)
+                {
+                    employee.OnDayStart();
+                }
+            }
+            ArchivedPatientManager.Instance.OnDayStart();
+        }
+
+        /// <summary>
+        /// The hospital's patient figures for today are the sums of the departments' figures.
+        /// </summary>
+        public void UpdateCurrentStatistics()
+        {
+            DailyStatistics sum = new DailyStatistics();
+            foreach (Department department in m_departments)
+            {
+                sum.Add(department.m_departmentPersistentData.m_todaysStatistics);
+            }
+            DailyStatistics today = m_state.m_dailyStatistics;
+            today.m_treatedPatients = sum.m_treatedPatients;
+            today.m_treatedAmbulancePatients = sum.m_treatedAmbulancePatients;
+            today.m_untreatedPatients = sum.m_untreatedPatients;
+            today.m_deadPatients = sum.m_deadPatients;
+            today.CalculateTreatedPercentage();
+        }
+
+        public void Pay(int amount, PaymentCategory category)
+        {
+            m_state.m_budget.m_currentBalance += amount;
+        }
+
+        /// <summary>
+        /// The balance may go below zero.
+        /// </summary>
+        public void Spend(int amount, ExpenseCategory category)
+        {
+            m_state.m_budget.m_currentBalance -= amount;
+        }
+
+        /// <summary>
+        /// Takes the character out of the game: out of the hospital, its floor, its department,
+        /// the bookmarks and the portraits, and destroys it.
+        /// </summary>
+        public void DismissCharacter(Entity character, bool isTestCharacter)
+        {
+            Department department = character.GetComponent<Behavior>().GetDepartment();
+            if (department != null)
+            {
+                department.RemoveCharacter(character);
+            }
+            m_characters.Remove(character);
+            foreach (Floor floor in m_floors)
+            {
+                floor.RemoveCharacter(character);
+            }
+            BookmarkedCharacterManager.Instance.RemoveCharacter(character);
+            PortraitManager.Instance.DestroyPortraitGeometry(character);
+            character.Destroy();
+        }
+
+        public void ValidateDepartments()
+        {
+            foreach (Department department in m_departments)
+            {
+                department.Validate();
+            }
+        }
+
+        public void DirtyAllPatientExamintionLists()
+        {
+            foreach (Entity character in m_characters)
+            {
+                ProcedureComponent procedureComponent = character.GetComponent<ProcedureComponent>();
+                if (procedureComponent != null)
+                {
+                    procedureComponent.m_examinationAvailabilityDirty = true;
+                }
+            }
+        }
+
+        public bool HasEmergencyNightClinic()
+        {
+            Department emergency = MapScriptInterface.Instance.GetDepartmentOfType(Database.Instance.GetEntry<GameDBDepartment>("DPT_EMERGENCY"));
+            return emergency != null && emergency.HasWorkingNightClinic();
+        }
+
+        /// <summary>
+        /// On Halloween the dead walk.
+        /// </summary>
+        public bool IsZombieTime()
+        {
+            return System.DateTime.Now.Month == 10 && System.DateTime.Now.Day == 31;
+        }
+    }
+}

@@ -1,0 +1,235 @@
+using System.Collections.Generic;
+using GLib;
+
+namespace Lopital
+{
+    /// <summary>
+    /// A reserved script waits for its start; a started one waits for the walking patient, then
+    /// runs for the procedure's duration.
+    /// </summary>
+    public enum ProcedureScriptState
+    {
+        Reserved,
+        GoingToPlace,
+        Running,
+        Finished
+    }
+
+    /// <summary>
+    /// Where and with whom a procedure takes place.
+    /// </summary>
+    public class ProcedureScene
+    {
+        public EntityIDPointer<Room> m_room;
+        public EntityIDPointer<Entity> m_patient;
+        public EntityIDPointer<Entity> m_doctor;
+        public EntityIDPointer<Entity> m_nurse;
+        public EntityIDPointer<Entity> m_labSpecialist;
+        public List<EntityIDPointer<TileObject>> m_equipment = new List<EntityIDPointer<TileObject>>();
+        /// <summary>
+        /// The tile the patient walks to; ZERO_VECTOR means the patient stays where they are.
+        /// </summary>
+        public Vector2i m_patientTile;
+
+        public static bool IsProcedureAvailable(ProcedureSceneAvailability availability)
+        {
+            return availability == ProcedureSceneAvailability.AVAILABLE;
+        }
+    }
+
+    public class ProcedureScriptStateData
+    {
+        public ProcedureScriptState m_scriptState;
+        public float m_timeInState;
+        /// <summary>
+        /// Staff of a reserved script are marked busy with the patient until the script ends.
+        /// </summary>
+        public bool m_reservedStaff;
+        public GameDBPointer<GameDBProcedure> m_procedure;
+        public GameDBPointer<GameDBTreatment> m_treatment;
+        public GameDBPointer<GameDBExamination> m_examination;
+        public GameDBPointer<GameDBNeed> m_need;
+        public ProcedureScene m_procedureScene;
+    }
+
+    /// <summary>
+    /// The running scene of one procedure: it brings the patient to the place, takes the
+    /// procedure's duration, applies its result to the patient and releases what it held.
+    /// </summary>
+    public class ProcedureScript : Entity
+    {
+        public ProcedureScriptStateData m_stateData;
+
+        public ProcedureScript(ProcedureScriptStateData stateData) : base("ProcedureScript", (uint)LopitalTypes.ProcedureScript)
+        {
+            m_stateData = stateData;
+        }
+
+        public override object GetPersistentData()
+        {
+            return m_stateData;
+        }
+
+        public bool IsReady()
+        {
+            return m_stateData.m_scriptState == ProcedureScriptState.Running || m_stateData.m_scriptState == ProcedureScriptState.Finished;
+        }
+
+        public bool IsFinished()
+        {
+            return m_stateData.m_scriptState == ProcedureScriptState.Finished;
+        }
+
+        public bool HasAnyFiredEmployees()
+        {
+            foreach (EntityIDPointer<Entity> staff in new EntityIDPointer<Entity>[] { m_stateData.m_procedureScene.m_doctor, m_stateData.m_procedureScene.m_nurse, m_stateData.m_procedureScene.m_labSpecialist })
+            {
+                if (!staff.CheckEntity() || (staff.GetEntity() != null && staff.GetEntity().GetComponent<EmployeeComponent>().IsFired()))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public TileObject GetEquipment(int index)
+        {
+            return index < m_stateData.m_procedureScene.m_equipment.Count ? m_stateData.m_procedureScene.m_equipment[index].GetEntity() : null;
+        }
+
+        public void Start()
+        {
+            Entity patient = m_stateData.m_procedureScene.m_patient.GetEntity();
+            Room room = m_stateData.m_procedureScene.m_room.GetEntity();
+            WalkComponent walkComponent = patient.GetComponent<WalkComponent>();
+
+            // A reserved script is reached by stretcher; otherwise the patient walks over unless
+            // already in the room.
+            if (!m_stateData.m_reservedStaff && room != null && m_stateData.m_procedureScene.m_patientTile != Vector2i.ZERO_VECTOR && MapScriptInterface.Instance.GetRoomAt(walkComponent) != room)
+            {
+                walkComponent.SetDestination(m_stateData.m_procedureScene.m_patientTile, room.GetFloorIndex(), MovementType.WALKING);
+                SwitchState(ProcedureScriptState.GoingToPlace);
+            }
+            else
+            {
+                SwitchState(ProcedureScriptState.Running);
+            }
+        }
+
+        public override void Update(float deltaTime)
+        {
+            m_stateData.m_timeInState += deltaTime;
+
+            switch (m_stateData.m_scriptState)
+            {
+                case ProcedureScriptState.GoingToPlace:
+                    if (!m_stateData.m_procedureScene.m_patient.GetEntity().GetComponent<WalkComponent>().IsBusy())
+                    {
+                        SwitchState(ProcedureScriptState.Running);
+                    }
+                    break;
+                case ProcedureScriptState.Running:
+                    if (m_stateData.m_timeInState >= DayTime.Instance.IngameTimeHoursToRealTimeSeconds(m_stateData.m_procedure.Entry.DurationHours))
+                    {
+                        ApplyResult();
+                        Release();
+                        SwitchState(ProcedureScriptState.Finished);
+                    }
+                    break;
+            }
+        }
+
+        private void SwitchState(ProcedureScriptState state)
+        {
+            m_stateData.m_scriptState = state;
+            m_stateData.m_timeInState = 0f;
+        }
+
+        /// <summary>
+        /// Frees the equipment and, for a reserved script, the staff held for the patient.
+        /// </summary>
+        public void Release()
+        {
+            Entity patient = m_stateData.m_procedureScene.m_patient.GetEntity();
+            foreach (EntityIDPointer<TileObject> equipment in m_stateData.m_procedureScene.m_equipment)
+            {
+                if (equipment.GetEntity() != null && equipment.GetEntity().User == patient)
+                {
+                    equipment.GetEntity().User = null;
+                }
+            }
+
+            if (m_stateData.m_reservedStaff)
+            {
+                Entity doctor = m_stateData.m_procedureScene.m_doctor.GetEntity();
+                if (doctor != null && doctor.GetComponent<BehaviorDoctor>().CurrentPatient == patient)
+                {
+                    doctor.GetComponent<BehaviorDoctor>().CurrentPatient = null;
+                }
+
+                Entity labSpecialist = m_stateData.m_procedureScene.m_labSpecialist.GetEntity();
+                if (labSpecialist != null && labSpecialist.GetComponent<BehaviorLabSpecialist>().CurrentPatient == patient)
+                {
+                    labSpecialist.GetComponent<BehaviorLabSpecialist>().CurrentPatient = null;
+                }
+            }
+        }
+
+        private void ApplyResult()
+        {
+            Entity patient = m_stateData.m_procedureScene.m_patient.GetEntity();
+            BehaviorPatient behaviorPatient = patient.GetComponent<BehaviorPatient>();
+            ProcedureQueue queue = patient.GetComponent<ProcedureComponent>().m_state.m_procedureQueue;
+            MedicalCondition medicalCondition = behaviorPatient.m_state.m_medicalCondition;
+            Department department = behaviorPatient.GetDepartment();
+
+            if (m_stateData.m_examination != null)
+            {
+                // A sampling examination leaves a sample to be tested in a stat lab; what it finds
+                // is known with the results.
+                GameDBExamination examination = m_stateData.m_examination.Entry;
+                bool sampling = examination.LabTestingExaminationRef != null;
+                queue.m_finishedExaminations.Add(new ExaminationState() { m_examination = examination, m_discoveredSymptoms = sampling ? 0 : medicalCondition.RevealSymptoms(examination) });
+                queue.m_activeExamination = null;
+                medicalCondition.UpdatePossibleDiagnoses(patient, false);
+                behaviorPatient.m_examinationsDirty = true;
+
+                if (sampling)
+                {
+                    LabProcedure labProcedure = new LabProcedure(new LabProcedureStateData() { m_examination = examination, m_patient = patient });
+                    queue.m_labProcedures.Add(labProcedure);
+                }
+
+                if (department != null)
+                {
+                    department.m_departmentPersistentData.m_todaysStatistics.m_examinations++;
+                }
+            }
+
+            if (m_stateData.m_treatment != null)
+            {
+                GameDBTreatment treatment = m_stateData.m_treatment.Entry;
+                medicalCondition.TreatSymptoms(treatment);
+                queue.m_activeTreatmentStates.RemoveAll(t => t.m_treatment == treatment);
+                queue.m_finishedTreatmentStates.Add(new TreatmentState() { m_treatment = treatment });
+
+                if (department != null)
+                {
+                    if (treatment.TreatmentType == TreatmentType.SURGERY)
+                    {
+                        department.m_departmentPersistentData.m_todaysStatistics.m_surgeries++;
+                    }
+                    else
+                    {
+                        department.m_departmentPersistentData.m_todaysStatistics.m_treatments++;
+                    }
+                }
+            }
+
+            if (m_stateData.m_need != null)
+            {
+                patient.GetComponent<MoodComponent>().GetNeed(m_stateData.m_need.Entry.DatabaseID.ToString()).m_currentValue = 0f;
+            }
+        }
+    }
+}
