@@ -17,7 +17,11 @@ public static class Program
     /// <summary>The behaviours the game's scene holds, in the order the scene creates them.</summary>
     static readonly string[] SceneBehaviours =
     {
-        "StreamingAssetManager", "LoadingTipController", "TooltipManager", "MapEditorController", "PortraitManager",
+        "StreamingAssetManager",
+        "LoadingTipController",
+        "TooltipManager",
+        "MapEditorController",
+        "PortraitManager",
     };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
