@@ -363,9 +363,21 @@ public static class Program
         }
         if (!type.IsPrimitive && type != typeof(decimal))
         {
-            return Resolve(text);
+            return Assignable(Resolve(text), type);
         }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>The value itself, or its implicit conversion to the type, as C# would apply it.</summary>
+    static object Assignable(object value, Type type)
+    {
+        if (value == null || type.IsInstanceOfType(value))
+        {
+            return value;
+        }
+        MethodInfo implicitOperator = type.GetMethods(BindingFlags.Public | BindingFlags.Static)
+            .FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == type && m.GetParameters()[0].ParameterType.IsInstanceOfType(value));
+        return implicitOperator != null ? implicitOperator.Invoke(null, new[] { value }) : value;
     }
 
     static string Format(object value)
