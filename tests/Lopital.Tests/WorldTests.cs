@@ -36,6 +36,8 @@ public class WorldTests
         Assert.Equal(-300, emergency.m_departmentPersistentData.m_statistics[0].m_profit);
         Assert.Single(Hospital.Instance.m_state.m_statisticsHistory);
         Assert.Equal(2, emergency.m_departmentPersistentData.m_todaysStatistics.m_day);
+        Assert.Same(emergency.m_departmentPersistentData.m_statistics[0], emergency.GetStatistics(1));
+        Assert.Null(emergency.GetStatistics(2));
     }
 
     [Fact]
