@@ -14,7 +14,10 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    /// <summary>The behaviours the game's scene holds, in the order the scene creates them.</summary>
+    /// <summary>
+    /// The behaviours the game's scene holds, in the order the scene creates them; "closed " marks
+    /// a panel the scene holds inactive until the player opens it.
+    /// </summary>
     static readonly string[] SceneBehaviours =
     {
         "StreamingAssetManager",
@@ -22,6 +25,10 @@ public static class Program
         "TooltipManager",
         "MapEditorController",
         "PortraitManager",
+        "closed DepartmentTable",
+        "closed HospitalManagementDepartmentStatisticsController",
+        "closed DressCodePanelController",
+        "PrestigeNameGaugeController",
     };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
@@ -63,10 +70,12 @@ public static class Program
 
     public static void BuildScene()
     {
-        foreach (string name in SceneBehaviours)
+        foreach (string entry in SceneBehaviours)
         {
+            string name = entry.Replace("closed ", "");
             GameObject gameObject = new GameObject(name);
             gameObject.m_sceneStandIn = true;
+            gameObject.SetActive(name == entry);
             gameObject.AddComponent(FindType(name));
         }
     }

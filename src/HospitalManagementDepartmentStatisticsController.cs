@@ -1,6 +1,5 @@
 using System.Text;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class HospitalManagementDepartmentStatisticsController : MonoBehaviour

@@ -295,6 +295,7 @@ namespace Lopital
                 department.Pay(GetInsurancePayment(true), PaymentCategory.INSURANCE_CLINIC, m_entity);
             }
             department.m_departmentPersistentData.m_todaysStatistics.m_treatedPatients++;
+            department.m_departmentPersistentData.m_todaysStatistics.m_clinicTreated++;
 
             if (m_state.m_doctor.GetEntity() != null)
             {
@@ -340,6 +341,10 @@ namespace Lopital
                     if (GetDepartment() != null)
                     {
                         GetDepartment().m_departmentPersistentData.m_todaysStatistics.m_untreatedPatients++;
+                        if (m_state.m_patientState != PatientState.OverriddenByHospitalization)
+                        {
+                            GetDepartment().m_departmentPersistentData.m_todaysStatistics.m_clinicUntreated++;
+                        }
                     }
                 }
 
@@ -437,6 +442,10 @@ namespace Lopital
             if (m_state.m_department.GetEntity() != null)
             {
                 m_state.m_department.GetEntity().RemovePatient(m_entity);
+                if (department != m_state.m_department.GetEntity())
+                {
+                    m_state.m_department.GetEntity().m_departmentPersistentData.m_todaysStatistics.m_sentToOtherDepartment++;
+                }
             }
 
             m_state.m_department = department;
@@ -523,6 +532,14 @@ namespace Lopital
         {
             return m_state.m_patientState == PatientState.WaitingGoingToChair || m_state.m_patientState == PatientState.WaitingSitting ||
                    m_state.m_patientState == PatientState.WaitingStandingIdle || m_state.m_patientState == PatientState.Wandering;
+        }
+
+        /// <summary>
+        /// Waiting for the clinic: in the waiting room or being called from it.
+        /// </summary>
+        public bool IsWaiting()
+        {
+            return IsInWaitingRoom() || m_state.m_patientState == PatientState.WaitingBeingCalled;
         }
 
         public string GetStateDescription()
@@ -641,6 +658,7 @@ namespace Lopital
                 m_state.m_requestedHospitalizationTreatment = procedureComponent.GetSurgeryHospitalizationTreatment();
             }
 
+            GetDepartment().m_departmentPersistentData.m_todaysStatistics.m_clinicHospitalized++;
             ReleaseDoctor();
             SwitchState(PatientState.OverriddenByHospitalization);
             hospitalizationComponent.CheckHospitalizationPlace(false);

@@ -84,5 +84,14 @@ namespace Lopital
         {
             return seconds / REAL_SECONDS_PER_INGAME_HOUR;
         }
+
+        /// <summary>
+        /// A time of day or a duration in game hours, as hours and minutes.
+        /// </summary>
+        public static DayTimeHMS GetDayTimeHMS(float hours)
+        {
+            int minutes = (int)(hours * 60f);
+            return new DayTimeHMS() { m_hours = minutes / 60, m_minutes = minutes % 60 };
+        }
     }
 }

@@ -69,6 +69,11 @@ namespace Lopital
             return m_activeDepartment.GetEntity();
         }
 
+        public void SelectDepartment(int index)
+        {
+            m_activeDepartment = m_departments[index];
+        }
+
         public Floor GetGroundFloor()
         {
             return m_floors[0];
@@ -117,6 +122,7 @@ namespace Lopital
                 department.UpdateWaitingPatientsCount();
                 department.UpdateWorkspaceStatistics();
                 department.UpdateAverageWaitingTimes(department.m_departmentPersistentData.m_todaysStatistics);
+                department.m_departmentPersistentData.m_todaysStatistics.UpdateRunningFigures(department);
             }
         }
 

@@ -25,6 +25,11 @@ namespace Lopital
         public int m_hospitalizationReleased;
         public int m_hospitalizationUntreated;
         public int m_hospitalizationCollapsed;
+        public int m_clinicTreated;
+        public int m_clinicHospitalized;
+        public int m_clinicCollapsed;
+        public int m_clinicUntreated;
+        public int m_sentToOtherDepartment;
         public int m_examinations;
         public int m_treatments;
         public int m_surgeries;
@@ -32,6 +37,9 @@ namespace Lopital
         public int m_treatedPercentage;
         public float m_averageTimeToSeeDoctor;
         public float m_averageTimeToSeeSpecialist;
+        public float m_averageSatisfactionStaff;
+        public float m_averageSatisfactionPatients;
+        public float m_reputation;
 
         public DailyStatistics()
         {
@@ -51,6 +59,22 @@ namespace Lopital
             m_profit = m_incomeClinic + m_incomeHospitalization + m_incomeFood - m_wagesClinic - m_wagesHospitalization;
             m_runningProfit = m_profit;
             CalculateTreatedPercentage();
+        }
+
+        /// <summary>
+        /// Today's figures of a department as the day goes on: the profit so far, the average
+        /// satisfaction of its staff and of its visible patients (0 with nobody), and the
+        /// reputation, the mean of the share of patients treated and their satisfaction. All three
+        /// are fractions from 0 to 1.
+        /// </summary>
+        public void UpdateRunningFigures(Department department)
+        {
+            Calculate(department.GetDepartmentType(), null);
+            float staff = department.GetAverageSatisfactionStaff();
+            float patients = department.GetAverageSatisfactionPatients();
+            m_averageSatisfactionStaff = float.IsNaN(staff) ? 0f : staff;
+            m_averageSatisfactionPatients = float.IsNaN(patients) ? 0f : patients;
+            m_reputation = (m_treatedPercentage / 100f + m_averageSatisfactionPatients) / 2f;
         }
 
         /// <summary>
