@@ -357,6 +357,10 @@ public static class Program
         {
             return Enum.Parse(type, text);
         }
+        if (type == typeof(Type))
+        {
+            return FindType(text);
+        }
         if (text == "null")
         {
             return null;

@@ -1,4 +1,5 @@
 using System.IO;
+using GLib.XML;
 using UnityEngine;
 
 /// <summary>
@@ -47,6 +48,20 @@ public class StreamingAssetManager : MonoBehaviour
         {
             loadingScreen.UpdateLoadingText();
         }
+    }
+
+    /// <summary>
+    /// The animated models and their textures belong to the renderer stand-in: a model draws
+    /// nothing and a texture is blank.
+    /// </summary>
+    public AnimModel GetAnimModel(string fileName)
+    {
+        return new AnimModel();
+    }
+
+    public Texture GetAnimatedModelTexture(string path)
+    {
+        return new Texture { name = path };
     }
 
     public bool IsReady()

@@ -10,12 +10,27 @@ namespace Lopital
         public Vector3 m_colorClothesPants;
     }
 
+    /// <summary>
+    /// The facial features a portrait is drawn with; an empty one draws nothing.
+    /// </summary>
+    public class AnimModelFace
+    {
+        public GameDBPointer<GameDBFacialFeature> m_hair;
+        public GameDBPointer<GameDBFacialFeature> m_beard;
+        public GameDBPointer<GameDBFacialFeature> m_wrinkles;
+        public GameDBPointer<GameDBFacialFeature> m_nose;
+        public GameDBPointer<GameDBFacialFeature> m_mouth;
+        public GameDBPointer<GameDBFacialFeature> m_eyes;
+        public GameDBPointer<GameDBFacialFeature> m_glasses;
+    }
+
     public class AnimModelComponentStateData
     {
         public Vector3 m_colorSkin;
         public Vector3 m_colorHair;
         public AnimModelClothes m_clothes = new AnimModelClothes();
         public AnimModelClothes m_defaultClothes = new AnimModelClothes();
+        public AnimModelFace m_face = new AnimModelFace();
     }
 
     /// <summary>

@@ -36,6 +36,19 @@ namespace Lopital
             }
         }
 
+        public int GetHiddenPerkCount()
+        {
+            int count = 0;
+            foreach( PerkEntry perk in m_perks )
+            {
+                if( perk.m_hidden )
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
+
         private PerkEntry GetPerk( string perkID )
         {
             foreach( PerkEntry perk in m_perks )

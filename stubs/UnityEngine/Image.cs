@@ -1,4 +1,5 @@
-// Stand-in for Unity's sprites, the UI Image that shows one, and the text anchors the tooltips take:
+// Stand-in for Unity's sprites, the UI Image that shows one, the text anchors the tooltips take and
+// the text alignment a panel names:
 // an Image keeps the sprite and colour it is given, a sprite is a handle with a name; nothing is drawn.
 namespace UnityEngine
 {
@@ -10,6 +11,11 @@ namespace UnityEngine
     {
         UpperLeft,
         UpperCenter
+    }
+
+    public enum TextAlignment
+    {
+        Left
     }
 }
 
