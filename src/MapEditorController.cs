@@ -54,6 +54,11 @@ public class MapEditorController : MonoBehaviour
         Floor floor = new Floor(0, (int)map.Attribute("Width"), (int)map.Attribute("Height"));
         hospital.m_floors.Add(floor);
         ArchivedPatientManager.Instance.Reset();
+        HiringManager.Instance.Reset();
+        InsuranceManager.Instance.Reset();
+        GlobalEventManager.Instance.m_globalScripts.Clear();
+        TutorialController.Instance.m_state = new TutorialControllerPersistentData();
+        NotificationManager.GetInstance().m_notifications.Clear();
 
         foreach (XElement departmentElement in map.Elements("Department"))
         {

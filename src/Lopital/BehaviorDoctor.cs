@@ -99,5 +99,11 @@ namespace Lopital
             m_state.m_patientScoreSum += score;
             m_state.m_patientScoreCount++;
         }
+
+        // 0 until a patient has been scored
+        public float GetAveragePatientScore()
+        {
+            return m_state.m_patientScoreCount > 0 ? m_state.m_patientScoreSum / m_state.m_patientScoreCount : 0.0f;
+        }
     }
 }

@@ -135,6 +135,7 @@ namespace Lopital
             {
                 m_state.m_medicalCondition.ResolveComplainedAboutSymptoms();
                 m_state.m_medicalCondition.UpdatePossibleDiagnoses(m_entity, false);
+                InsuranceManager.Instance.OnPatientSpawned(m_entity);
                 SwitchState(PatientState.FindQueueMachine);
             }
         }
@@ -494,6 +495,24 @@ namespace Lopital
         public bool HasBeenTreated()
         {
             return m_state.m_medicalCondition.HasBeenTreated(GetComponent<ProcedureComponent>().m_state.m_procedureQueue);
+        }
+
+        /// <summary>
+        /// Treated, and for the condition the patient actually has.
+        /// </summary>
+        public bool HasBeenCorrectlyTreated()
+        {
+            return HasBeenTreated() && !HasBeenIncorrectlyDiagnosed();
+        }
+
+        public bool HasBeenIncorrectlyDiagnosed()
+        {
+            return m_state.m_medicalCondition.m_diagnosedMedicalCondition != null && m_state.m_medicalCondition.m_diagnosedMedicalCondition != m_state.m_medicalCondition.m_gameDBMedicalCondition;
+        }
+
+        public void ResolveComplainedAboutSymptoms()
+        {
+            m_state.m_medicalCondition.ResolveComplainedAboutSymptoms();
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ namespace Lopital
         public string m_lastName;
         public GameDBPointer<GameDBGender> m_gender;
         public GameDBPointer<GameDBOccupation> m_occupation;
+        public GameDBPointer<GameDBInsuranceCompany> m_insuranceCompany;
 
         public string GetFullName()
         {

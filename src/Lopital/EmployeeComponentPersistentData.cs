@@ -37,5 +37,6 @@ namespace Lopital
         public bool m_fired;
         public EntityIDPointer<Entity> m_reservedByPatient;
         public string m_reservedForProcedureLocID;
+        public bool m_playerCreatedCharacter;
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Lopital
@@ -56,6 +57,40 @@ namespace Lopital
             foreach (GlobalScript globalScript in m_globalScripts)
             {
                 globalScript.OnGlobalEvent(globalEvent);
+            }
+        }
+
+        /// <summary>
+        /// Starts the event with the script of that class (GlobalScript.m_stateData.m_scriptName)
+        /// in a random variation, when a department can take an event in; returns the script, or
+        /// null when none can.
+        /// </summary>
+        public GlobalScript StartEvent(string scriptName, string eventID)
+        {
+            foreach (Department department in Hospital.Instance.m_departments)
+            {
+                if (department.EventFunctionalDepartment() != null)
+                {
+                    GlobalScript globalScript = (GlobalScript)Activator.CreateInstance(typeof(GlobalScript).Assembly.GetType(typeof(GlobalScript).Namespace + "." + scriptName));
+                    GameDBEvent gameDBEvent = Database.Instance.GetEntry<GameDBEvent>(eventID);
+                    globalScript.m_stateData.m_event = gameDBEvent;
+                    globalScript.m_stateData.m_variationIndex = UnityEngine.Random.Range(0, gameDBEvent.Variations.Length);
+                    m_globalScripts.Add(globalScript);
+                    globalScript.Activate();
+                    return globalScript;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Every frame of a running game.
+        /// </summary>
+        public void Update(float deltaTime)
+        {
+            foreach (GlobalScript globalScript in m_globalScripts)
+            {
+                globalScript.ScriptUpdate(deltaTime);
             }
         }
     }

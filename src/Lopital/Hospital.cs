@@ -32,6 +32,8 @@ namespace Lopital
         /// A new game starts at night (DayTime.NEW_GAME_HOUR), so the first shift start is the day shift.
         /// </summary>
         public Shift m_shift = Shift.NIGHT;
+        public int m_successfulEventsInARow;
+        public List<EntityIDPointer<Entity>> m_controlledDoctors = new List<EntityIDPointer<Entity>>();
     }
 
     /// <summary>
@@ -102,6 +104,7 @@ namespace Lopital
             {
                 ambulance.Update(deltaTime);
             }
+            GlobalEventManager.Instance.Update(deltaTime);
         }
 
         private void UpdateDepartments()
@@ -133,13 +136,15 @@ namespace Lopital
         }
 
         /// <summary>
-        /// Runs after the clock has moved to the new day: the finished day goes into the history
-        /// and the all-time figures, then the departments, staff and archive start the day.
+        /// Runs after the clock has moved to the new day: the insurance companies check the
+        /// finished day, it goes into the history and the all-time figures, then the departments,
+        /// staff and archive start the day, and the companies send the new day's patients.
         /// </summary>
         private void OnDayStart()
         {
             UpdateCurrentStatistics();
             m_state.m_dailyStatistics.Calculate(null, null);
+            InsuranceManager.Instance.UpdateInsuranceCompanyRequirementsAndObjectives(InsuranceCheckMode.DAY_START);
             m_state.m_allTimeStatistics.Add(m_state.m_dailyStatistics);
             m_state.m_statisticsHistory.Add(m_state.m_dailyStatistics);
             m_state.m_dailyStatistics = new DailyStatistics(DayTime.Instance.GetDay());
@@ -157,6 +162,7 @@ namespace Lopital
                 }
             }
             ArchivedPatientManager.Instance.OnDayStart();
+            InsuranceManager.Instance.OnDayStart();
         }
 
         /// <summary>
@@ -229,6 +235,77 @@ namespace Lopital
                     procedureComponent.m_examinationAvailabilityDirty = true;
                 }
             }
+        }
+
+        public bool HasAnyInpatientDepartment()
+        {
+            foreach (Department department in m_departments)
+            {
+                if (department.AcceptsInpatients())
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// A department that diagnoses and takes in patients of that mobility: immobile ones into
+        /// hospital, the others in its clinic; null when there is none.
+        /// </summary>
+        public Department GetRandomDepartmentWithDiagnoses(PatientMobility mobility)
+        {
+            List<Department> departments = new List<Department>();
+            foreach (Department department in m_departments)
+            {
+                if (!department.GetDepartmentType().NoDiagnoses && (mobility == PatientMobility.IMOBILE ? department.AcceptsInpatients() : department.AcceptsOutpatients()))
+                {
+                    departments.Add(department);
+                }
+            }
+            return departments.Count > 0 ? departments[UnityEngine.Random.Range(0, departments.Count)] : null;
+        }
+
+        /// <summary>
+        /// How many days in a row, back from today, made a profit; at the day start today is the
+        /// day just finished.
+        /// </summary>
+        public int GetProfitDaysInARow()
+        {
+            if (m_state.m_dailyStatistics.m_profit <= 0)
+            {
+                return 0;
+            }
+            int days = 1;
+            for (int i = m_state.m_statisticsHistory.Count - 1; i >= 0 && m_state.m_statisticsHistory[i].m_profit > 0; --i)
+            {
+                ++days;
+            }
+            return days;
+        }
+
+        /// <summary>
+        /// The percentage of their patients the insurance companies send: 100 with no reputation,
+        /// up to 200 with full reputation, plus the prestige bonuses the companies granted.
+        /// </summary>
+        public float GetPrestigePatientsModifier()
+        {
+            return GetPrestigePatientsModifier(m_state.m_dailyStatistics);
+        }
+
+        public float GetPrestigePatientsModifierLastDay()
+        {
+            return GetPrestigePatientsModifier(m_state.m_statisticsHistory.Count > 0 ? m_state.m_statisticsHistory[m_state.m_statisticsHistory.Count - 1] : m_state.m_dailyStatistics);
+        }
+
+        private static float GetPrestigePatientsModifier(DailyStatistics statistics)
+        {
+            float modifier = 100f * (1f + statistics.m_reputation);
+            foreach (InsuranceCompany insuranceCompany in InsuranceManager.Instance.m_state.m_insuranceCompanies)
+            {
+                modifier += insuranceCompany.m_prestigeBonusPercent;
+            }
+            return modifier;
         }
 
         public bool HasEmergencyNightClinic()

@@ -100,6 +100,69 @@ namespace Lopital
             return CreateEntity(new EntitySave(patient));
         }
 
+        /// <summary>
+        /// A patient with a random condition of that mobility among the available ones
+        /// (TutorialController.SortAvailableMedicalConditions), with no insurance company yet.
+        /// </summary>
+        public static Entity CreateCharacterPatient(Floor floor, Vector2i spawn, PatientMobility mobility)
+        {
+            List<GameDBMedicalCondition> conditions = new List<GameDBMedicalCondition>();
+            foreach (GameDBMedicalCondition condition in Database.Instance.GetEntries<GameDBMedicalCondition>())
+            {
+                if (new MedicalCondition(condition).HasImmobileSymptom() == (mobility == PatientMobility.IMOBILE))
+                {
+                    conditions.Add(condition);
+                }
+            }
+            conditions = TutorialController.Instance.SortAvailableMedicalConditions(conditions);
+            return CreateCharacterPatient(floor, spawn, conditions[UnityEngine.Random.Range(0, conditions.Count)], mobility, null);
+        }
+
+        /// <summary>
+        /// A patient of the emergency standing at the spawn tile, who comes in now (m_fVisitTime);
+        /// the caller puts him on the floor. The insurance company may be null.
+        /// </summary>
+        public static Entity CreateCharacterPatient(Floor floor, Vector2i spawn, GameDBMedicalCondition condition, PatientMobility mobility, GameDBInsuranceCompany insuranceCompany)
+        {
+            Entity patient = new Entity("Patient", (uint)LopitalTypes.CharacterPatient);
+
+            CharacterPersonalInfoComponent personalInfo = new CharacterPersonalInfoComponent(patient);
+            List<GameDBGender> genders = new List<GameDBGender>(Database.Instance.GetEntries<GameDBGender>());
+            GameDBGender gender = genders[UnityEngine.Random.Range(0, genders.Count)];
+            personalInfo.m_personalInfo.m_gender = gender;
+            personalInfo.m_personalInfo.m_firstName = gender.FirstNames[UnityEngine.Random.Range(0, gender.FirstNames.Length)];
+            personalInfo.m_personalInfo.m_lastName = gender.LastNames[UnityEngine.Random.Range(0, gender.LastNames.Length)];
+            personalInfo.m_personalInfo.m_insuranceCompany = insuranceCompany;
+            patient.AddComponent(personalInfo);
+
+            BehaviorPatient behavior = new BehaviorPatient(patient);
+            behavior.m_state.m_medicalCondition = new MedicalCondition(condition);
+            behavior.m_state.m_department = MapScriptInterface.Instance.GetDepartmentOfType(Database.Instance.GetEntry<GameDBDepartment>("DPT_EMERGENCY"));
+            behavior.m_state.m_fVisitTime = DayTime.Instance.GetDayTimeHours();
+            patient.AddComponent(behavior);
+
+            WalkComponent walkComponent = new WalkComponent(patient);
+            walkComponent.m_state.m_currentPosition = spawn;
+            walkComponent.m_state.m_floorIndex = floor.m_floorIndex;
+            patient.AddComponent(walkComponent);
+            GridComponent gridComponent = new GridComponent(patient);
+            gridComponent.SetGridPosition(spawn);
+            patient.AddComponent(gridComponent);
+
+            patient.AddComponent(new HospitalizationComponent(patient));
+            patient.AddComponent(new ProcedureComponent(patient));
+            patient.AddComponent(new MoodComponent(patient));
+            patient.AddComponent(new UseComponent(patient));
+            patient.AddComponent(new StretcherComponent(patient));
+            patient.AddComponent(new SpeechComponent(patient));
+            patient.AddComponent(new AnimModelComponent(patient));
+            patient.AddComponent(new PerkComponent(patient));
+            patient.AddComponent(new SoundSourceComponent(patient));
+
+            behavior.GetDepartment().AddPatient(patient);
+            return patient;
+        }
+
         public static Entity CreateVisitorForPatient(Entity patient, Floor floor, Vector2i spawn)
         {
             Entity visitor = new Entity("Visitor", (uint)LopitalTypes.CharacterVisitor);

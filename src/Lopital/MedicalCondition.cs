@@ -197,6 +197,19 @@ namespace Lopital
         }
 
         /// <summary>
+        /// The wrong diagnosis is remembered and dropped, so the patient is diagnosed again.
+        /// </summary>
+        public void UpdateWrongDiagnosis()
+        {
+            if (m_wrongDiagnoses == null)
+            {
+                m_wrongDiagnoses = new List<GameDBPointer<GameDBMedicalCondition>>();
+            }
+            m_wrongDiagnoses.Add(m_diagnosedMedicalCondition);
+            m_diagnosedMedicalCondition = null;
+        }
+
+        /// <summary>
         /// Symptoms nothing can discover are the ones the patient complains about.
         /// </summary>
         public void ResolveComplainedAboutSymptoms()

@@ -127,6 +127,17 @@ namespace Lopital
             }
         }
 
+        // a patient's
+        public void ResetDiscomfort()
+        {
+            GetNeed( "NEED_DISCOMFORT" ).m_currentValue = 0.0f;
+        }
+
+        // symptoms bring no satisfaction modifiers of their own in the data, so there is none to add
+        public void UpdateSymptomDiscomfortModifiers()
+        {
+        }
+
         // drops every modifier and returns to the base satisfaction
         public void ResetSatisfaction()
         {

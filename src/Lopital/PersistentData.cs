@@ -30,6 +30,21 @@ namespace Lopital
         public int m_surgeries;
         public int m_stabilizations;
         public int m_treatedPercentage;
+        /// <summary>
+        /// 0 to 1.
+        /// </summary>
+        public float m_reputation;
+        public int m_successfullEvents;
+        public int m_failedEvents;
+        /// <summary>
+        /// Figures of player-controlled doctors; -1 in m_deadControlledPatients marks a day from
+        /// before the objective that counts them started.
+        /// </summary>
+        public int m_controlledDoctorPatients;
+        public int m_deadControlledPatients;
+        public int m_treatedInternModePatients;
+        public int m_treatedResidentModePatients;
+        public int m_treatedHardCoreModePatients;
         public float m_averageTimeToSeeDoctor;
         public float m_averageTimeToSeeSpecialist;
 
@@ -205,6 +220,7 @@ namespace Lopital
         /// </summary>
         public int m_thresholdOfCertainty = 50;
         public DressCodes m_dressCodes = new DressCodes();
+        public int m_createdDepartmentDoctors;
     }
 
     public class GlobalScriptPersistentData
@@ -214,9 +230,14 @@ namespace Lopital
         public float m_timeInState;
         public List<float> m_params = new List<float>();
         public List<GlobalScriptObjective> m_objectives = new List<GlobalScriptObjective>();
+        public List<EntityIDPointer<Entity>> m_characters = new List<EntityIDPointer<Entity>>();
+        public GameDBPointer<GameDBEvent> m_event;
+        public int m_variationIndex;
     }
 
     [XmlInclude(typeof(ObjectivePlaceRoom))]
+    [XmlInclude(typeof(ObjectiveCurePatient))]
+    [XmlInclude(typeof(ObjectiveCurePatients))]
     public abstract class GlobalScriptObjective
     {
         public abstract bool IsCompleted();
@@ -233,6 +254,66 @@ namespace Lopital
         public override bool IsCompleted()
         {
             return m_finished;
+        }
+    }
+
+    /// <summary>
+    /// Done once the patient has been treated for the condition he actually has.
+    /// </summary>
+    public class ObjectiveCurePatient : GlobalScriptObjective
+    {
+        public EntityIDPointer<Entity> m_patient;
+
+        public ObjectiveCurePatient()
+        {
+        }
+
+        public ObjectiveCurePatient(Entity patient)
+        {
+            m_patient = patient;
+        }
+
+        public override bool IsCompleted()
+        {
+            return IsCured(m_patient);
+        }
+
+        /// <summary>
+        /// A patient who no longer exists is not cured.
+        /// </summary>
+        public static bool IsCured(EntityIDPointer<Entity> patient)
+        {
+            Entity entity = patient.GetEntity();
+            return entity != null && entity.GetComponent<BehaviorPatient>().HasBeenCorrectlyTreated();
+        }
+    }
+
+    /// <summary>
+    /// Done once every patient of the list has been treated for the condition he actually has.
+    /// </summary>
+    public class ObjectiveCurePatients : GlobalScriptObjective
+    {
+        public List<EntityIDPointer<Entity>> m_patients;
+
+        public ObjectiveCurePatients()
+        {
+        }
+
+        public ObjectiveCurePatients(List<EntityIDPointer<Entity>> patients)
+        {
+            m_patients = new List<EntityIDPointer<Entity>>(patients);
+        }
+
+        public override bool IsCompleted()
+        {
+            foreach (EntityIDPointer<Entity> patient in m_patients)
+            {
+                if (!ObjectiveCurePatient.IsCured(patient))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
     }
 }

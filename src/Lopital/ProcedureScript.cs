@@ -218,6 +218,7 @@ namespace Lopital
                     if (treatment.TreatmentType == TreatmentType.SURGERY)
                     {
                         department.m_departmentPersistentData.m_todaysStatistics.m_surgeries++;
+                        InsuranceManager.Instance.m_state.m_surgeries++;
                     }
                     else
                     {

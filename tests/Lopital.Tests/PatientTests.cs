@@ -61,7 +61,7 @@ public class PatientTests
         behavior.m_state.m_department = Emergency();
         behavior.m_state.m_fVisitTime = 8f;
         foreach (GLib.Component component in new GLib.Component[] { behavior, new HospitalizationComponent(patient), new ProcedureComponent(patient), new UseComponent(patient),
-            new StretcherComponent(patient), new AnimModelComponent(patient), new SoundSourceComponent(patient) })
+            new StretcherComponent(patient), new AnimModelComponent(patient), new SoundSourceComponent(patient), new CharacterPersonalInfoComponent(patient) })
         {
             patient.AddComponent(component);
         }
