@@ -54,7 +54,6 @@ namespace Lopital
         public float m_averageTimeToSeeSpecialist;
         public float m_averageSatisfactionStaff;
         public float m_averageSatisfactionPatients;
-        public float m_reputation;
 
         public DailyStatistics()
         {
