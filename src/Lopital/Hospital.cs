@@ -220,6 +220,10 @@ namespace Lopital
             }
             BookmarkedCharacterManager.Instance.RemoveCharacter(character);
             PortraitManager.Instance.DestroyPortraitGeometry(character);
+            if (!isTestCharacter && character.GetComponent<BehaviorPatient>() != null)
+            {
+                ArchivedPatientManager.Instance.ArchivePatient(character);
+            }
             character.Destroy();
         }
 
