@@ -22,6 +22,11 @@ public static class Program
         "TooltipManager",
         "MapEditorController",
         "PortraitManager",
+        "PrefabManager",
+        "ViewModeController",
+        "CameraController",
+        "MapEditorUIController",
+        "InspectorDebugController",
     };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
@@ -101,6 +106,9 @@ public static class Program
             case "get":
                 Console.WriteLine(Format(Resolve(words[1])));
                 break;
+            case "mouse":
+                Input.SetMouse(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), words.Length > 3 ? words[3] == "down" : (bool?)null);
+                break;
             default:
                 throw new ArgumentException("unknown command");
         }
@@ -134,6 +142,7 @@ public static class Program
                 behaviour.SendLifecycle("Update");
             }
         }
+        Input.EndFrame();
     }
 
     static GameObject ObjectOf(object target)

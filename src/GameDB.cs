@@ -248,6 +248,7 @@ public class GameDBObject : DatabaseEntry
 {
     public bool TexturesBackwards;
     public string[] Tags;
+    public int Cost;
 }
 
 /// <summary>
@@ -261,6 +262,7 @@ public class GameDBCompositeObject : DatabaseEntry
 
 public class GameDBCompositeObjectPart
 {
+    public GameDBObject Object;
     public GLib.Vector2i TileOffset;
 }
 
@@ -271,6 +273,7 @@ public class GameDBPrefabObject : DatabaseEntry
 {
     public bool AllFloors;
     public int Cost;
+    public string[] Tags;
     public string PrefabNE;
     public string PrefabSW;
     public string PrefabSE;

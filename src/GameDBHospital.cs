@@ -63,6 +63,7 @@ public class GameDBRoomType : DatabaseEntry
     public string[] Tags;
     public string[] BuildingModeFilterTags;
     public int IconIndex;
+    public bool LockedByDefault;
 
     public bool HasTag(string tag)
     {

@@ -32,6 +32,10 @@ namespace Lopital
         /// A new game starts at night (DayTime.NEW_GAME_HOUR), so the first shift start is the day shift.
         /// </summary>
         public Shift m_shift = Shift.NIGHT;
+        /// <summary>
+        /// The side the player looks at the map from; NE shows the map as it is stored.
+        /// </summary>
+        public Direction m_rotation = Direction.NE;
     }
 
     /// <summary>
@@ -50,6 +54,10 @@ namespace Lopital
         public List<Department> m_departments = new List<Department>();
         public List<Entity> m_characters = new List<Entity>();
         public EntityIDPointer<Department> m_activeDepartment;
+        /// <summary>
+        /// The floor shown and edited.
+        /// </summary>
+        public int m_currentFloorIndex;
 
         private float m_departmentUpdateTimer;
 
@@ -72,6 +80,11 @@ namespace Lopital
         public Floor GetGroundFloor()
         {
             return m_floors[0];
+        }
+
+        public Floor GetCurrentFloor()
+        {
+            return m_floors[m_currentFloorIndex];
         }
 
         public void Update(float deltaTime)

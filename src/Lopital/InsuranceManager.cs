@@ -54,6 +54,14 @@ namespace Lopital
             }
         }
 
+        /// <summary>
+        /// A room type locked by default stays locked until a reward unlocks it.
+        /// </summary>
+        public bool IsRoomLocked(GameDBRoomType roomType)
+        {
+            return roomType.LockedByDefault && !m_state.m_unlockedRooms.Contains(roomType);
+        }
+
         public void UnlockEvent(GameDBEvent gameDBEvent)
         {
             if (!m_state.m_unlockedEvents.Contains(gameDBEvent))

@@ -53,5 +53,12 @@ namespace Lopital
         public void AddFloatingIngameNotification(Entity entity, string text, Color color)
         {
         }
+
+        /// <summary>
+        /// A short text floating above the tile on the map; nothing is kept.
+        /// </summary>
+        public void AddFloatingIngameNotification(Vector2i tile, string text, Color color)
+        {
+        }
     }
 }

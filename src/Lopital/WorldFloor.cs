@@ -11,6 +11,21 @@ namespace Lopital
     {
         public TileObject m_centerObject;
         public TileObject m_attachmentObject;
+
+        /// <summary>
+        /// The object the pointer picks on this tile: the attached one if allowed and present.
+        /// </summary>
+        public TileObject GetTopObject(bool allowAttachments)
+        {
+            return allowAttachments && m_attachmentObject != null ? m_attachmentObject : m_centerObject;
+        }
+
+        /// <summary>
+        /// The tile is drawn by the renderer, which is not part of the game logic.
+        /// </summary>
+        public void SetDirty(bool dirty)
+        {
+        }
     }
 
     /// <summary>
@@ -26,10 +41,12 @@ namespace Lopital
         public List<Room> m_rooms = new List<Room>();
         public List<TileObject> m_objects = new List<TileObject>();
         public List<Entity> m_characters = new List<Entity>();
+        public MapPersistentData m_mapPersistentData = new MapPersistentData();
 
         public Floor(int floorIndex, int width, int height)
         {
             m_floorIndex = floorIndex;
+            m_mapPersistentData.m_foundationsLayer.m_foundations = new FoundationTile[width, height];
             m_roomTiles = new Room[width, height];
             m_tileObjects = new Tile[width, height];
             m_reservedTiles = new Entity[width, height];
@@ -75,11 +92,35 @@ namespace Lopital
             if (tile.m_centerObject != null)
             {
                 tile.m_attachmentObject = tileObject;
+                tile.m_centerObject.m_state.m_attachment = tileObject;
             }
             else
             {
                 tile.m_centerObject = tileObject;
             }
+        }
+
+        public void RemoveObject(TileObject tileObject)
+        {
+            m_objects.Remove(tileObject);
+            Tile tile = m_tileObjects[tileObject.m_state.m_position.m_x, tileObject.m_state.m_position.m_y];
+            if (tile.m_attachmentObject == tileObject)
+            {
+                tile.m_attachmentObject = null;
+                tile.m_centerObject.m_state.m_attachment = null;
+            }
+            else if (tile.m_centerObject == tileObject)
+            {
+                tile.m_centerObject = null;
+            }
+        }
+
+        /// <summary>
+        /// Every floor of the map is a storey; none is a roof.
+        /// </summary>
+        public bool IsRoof()
+        {
+            return false;
         }
 
         /// <summary>
@@ -108,6 +149,26 @@ namespace Lopital
         /// Room overlays are drawn by the renderer, which is not part of the game logic.
         /// </summary>
         public void DirtyAllRooms()
+        {
+        }
+
+        public void DirtyAllObjects()
+        {
+        }
+
+        /// <summary>
+        /// The map has no walls or doors, so every tile stays reachable for staff, patients and
+        /// the elevators after a change: there is nothing to recompute.
+        /// </summary>
+        public void ValidateAccessibility()
+        {
+        }
+
+        public void ValidateAccessibilityPatients()
+        {
+        }
+
+        public void UpdateElevatorAccessibility()
         {
         }
 

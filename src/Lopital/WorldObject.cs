@@ -15,6 +15,12 @@ namespace Lopital
         public EntityIDPointer<Entity> m_workspaceOwnerDay;
         public EntityIDPointer<Entity> m_workspaceOwnerNight;
         public EntityIDPointer<CompositeObject> m_compositeParent;
+        public EntityIDPointer<PrefabInstance> m_prefabParent;
+        /// <summary>
+        /// The object standing on this one (a computer on a desk).
+        /// </summary>
+        public EntityIDPointer<TileObject> m_attachment;
+        public UnityEngine.Color m_materialColor;
         /// <summary>
         /// Objects that serve this one, by slot (slot 0 of a bed is its food tray).
         /// </summary>
@@ -50,9 +56,43 @@ namespace Lopital
             set { m_state.m_owner = value; }
         }
 
+        public Direction Orientation
+        {
+            get { return m_state.m_orientation; }
+        }
+
         public int GetFloorIndex()
         {
             return m_state.m_floorIndex;
+        }
+
+        /// <summary>
+        /// Someone uses the object (unless only owners count), owns it, or has it as a workspace on
+        /// that shift (ANY: on either shift).
+        /// </summary>
+        public bool HasAnyUserOwner(Shift shift, bool ownersOnly)
+        {
+            return (!ownersOnly && User != null) || Owner != null
+                || (shift != Shift.NIGHT && GetWorkspaceOwner(Shift.DAY) != null)
+                || (shift != Shift.DAY && GetWorkspaceOwner(Shift.NIGHT) != null);
+        }
+
+        /// <summary>
+        /// Turns an offset given for an object facing NE so that it follows the object facing dir.
+        /// </summary>
+        public static Vector2i TransformUsePositionForDirection(Vector2i offset, Direction dir)
+        {
+            switch (dir)
+            {
+                case Direction.SE:
+                    return new Vector2i(offset.m_y, -offset.m_x);
+                case Direction.SW:
+                    return new Vector2i(-offset.m_x, -offset.m_y);
+                case Direction.NW:
+                    return new Vector2i(-offset.m_y, offset.m_x);
+                default:
+                    return offset;
+            }
         }
 
         public bool HasTag(string tag)
@@ -151,6 +191,28 @@ namespace Lopital
         public override object GetPersistentData()
         {
             return m_compositeObjectPersistentData;
+        }
+
+        /// <summary>
+        /// A composite in use or owned by someone (a bed with its patient) stays where it is.
+        /// </summary>
+        public bool CanBeDeleted()
+        {
+            foreach (EntityIDPointer<TileObject> part in m_compositeObjectPersistentData.m_parts)
+            {
+                if (part.GetEntity().HasAnyUserOwner(Shift.ANY, false))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The parts are drawn by the renderer, which is not part of the game logic.
+        /// </summary>
+        public void DirtyAllParts(Floor floor)
+        {
         }
 
         public void SetOwnerToAllParts(Entity owner)

@@ -108,6 +108,22 @@ namespace Lopital
             }
         }
 
+        /// <summary>
+        /// The room's problems, each on a line ending in "\n"; empty when the room is OK.
+        /// </summary>
+        public string GetValidationText()
+        {
+            string text = "";
+            foreach (RoomValidity validity in System.Enum.GetValues(typeof(RoomValidity)))
+            {
+                if (validity != RoomValidity.OK && (m_roomPersistentData.m_valid & validity) != 0)
+                {
+                    text += StringTable.GetInstance().GetLocalizedText("ROOM_VALIDITY_" + validity) + "\n";
+                }
+            }
+            return text;
+        }
+
         public void EnqueueCharacter(Entity character)
         {
             if (!m_roomPersistentData.m_queue.Contains(character))

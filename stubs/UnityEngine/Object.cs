@@ -411,7 +411,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Gives the public GameObject and component fields that the inspector would have wired a
-        /// stand-in child object of their own.
+        /// stand-in child object of their own; a public list starts empty, as the inspector leaves
+        /// it.
         /// </summary>
         private void FillSceneFields(Component component)
         {
@@ -429,6 +430,10 @@ namespace UnityEngine
                         child.m_sceneStandIn = true;
                         child.transform.SetParent(transform);
                         field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)child : child.FindOrAdd(field.FieldType));
+                    }
+                    else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        field.SetValue(component, Activator.CreateInstance(field.FieldType));
                     }
                 }
             }

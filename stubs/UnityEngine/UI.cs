@@ -84,4 +84,9 @@ namespace UnityEngine.UI
         public string text = "";
         public bool readOnly;
     }
+
+    public class ScrollRect : Behaviour
+    {
+        public Vector2 normalizedPosition;
+    }
 }
