@@ -29,6 +29,11 @@ public static class Program
         "closed HospitalManagementDepartmentStatisticsController",
         "closed DressCodePanelController",
         "PrestigeNameGaugeController",
+        "PrefabManager",
+        "ViewModeController",
+        "CameraController",
+        "MapEditorUIController",
+        "InspectorDebugController",
     };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
@@ -110,6 +115,9 @@ public static class Program
             case "get":
                 Console.WriteLine(Format(Resolve(words[1])));
                 break;
+            case "mouse":
+                Input.SetMouse(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), words.Length > 3 ? words[3] == "down" : (bool?)null);
+                break;
             default:
                 throw new ArgumentException("unknown command");
         }
@@ -143,6 +151,7 @@ public static class Program
                 behaviour.SendLifecycle("Update");
             }
         }
+        Input.EndFrame();
     }
 
     static GameObject ObjectOf(object target)

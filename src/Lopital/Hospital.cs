@@ -34,6 +34,10 @@ namespace Lopital
         public Shift m_shift = Shift.NIGHT;
         public int m_successfulEventsInARow;
         public List<EntityIDPointer<Entity>> m_controlledDoctors = new List<EntityIDPointer<Entity>>();
+        /// <summary>
+        /// The side the player looks at the map from; NE shows the map as it is stored.
+        /// </summary>
+        public Direction m_rotation = Direction.NE;
     }
 
     /// <summary>
@@ -52,6 +56,10 @@ namespace Lopital
         public List<Department> m_departments = new List<Department>();
         public List<Entity> m_characters = new List<Entity>();
         public EntityIDPointer<Department> m_activeDepartment;
+        /// <summary>
+        /// The floor shown and edited.
+        /// </summary>
+        public int m_currentFloorIndex;
 
         private float m_departmentUpdateTimer;
 
@@ -79,6 +87,11 @@ namespace Lopital
         public Floor GetGroundFloor()
         {
             return m_floors[0];
+        }
+
+        public Floor GetCurrentFloor()
+        {
+            return m_floors[m_currentFloorIndex];
         }
 
         public void Update(float deltaTime)
