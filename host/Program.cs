@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static class Program
@@ -22,6 +23,7 @@ public static class Program
         "TooltipManager",
         "MapEditorController",
         "PortraitManager",
+        "InGameMenuController",
     };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
@@ -61,10 +63,17 @@ public static class Program
         return sm_failed ? 1 : 0;
     }
 
+    /// <summary>
+    /// Builds each scene behaviour, but for one kept from the scene before (DontDestroyOnLoad).
+    /// </summary>
     public static void BuildScene()
     {
         foreach (string name in SceneBehaviours)
         {
+            if (MonoBehaviour.sm_live.Any(b => b.GetType().Name == name && b.gameObject.m_dontDestroyOnLoad))
+            {
+                continue;
+            }
             GameObject gameObject = new GameObject(name);
             gameObject.m_sceneStandIn = true;
             gameObject.AddComponent(FindType(name));
@@ -112,6 +121,10 @@ public static class Program
     /// </summary>
     static void Frame()
     {
+        if (SceneManager.sm_sceneToLoad != null)
+        {
+            LoadScene();
+        }
         List<MonoBehaviour> live = MonoBehaviour.sm_live.ToList();
         foreach (MonoBehaviour behaviour in live)
         {
@@ -134,6 +147,28 @@ public static class Program
                 behaviour.SendLifecycle("Update");
             }
         }
+    }
+
+    /// <summary>
+    /// A scene load the game asked for: every object not kept across loads goes, and the scene is
+    /// built again.
+    /// </summary>
+    static void LoadScene()
+    {
+        SceneManager.sm_sceneToLoad = null;
+        foreach (MonoBehaviour behaviour in MonoBehaviour.sm_live.ToArray())
+        {
+            Transform root = behaviour.transform;
+            while (root.parent != null)
+            {
+                root = root.parent;
+            }
+            if (!root.gameObject.m_dontDestroyOnLoad)
+            {
+                UnityEngine.Object.DestroyImmediate(root.gameObject);
+            }
+        }
+        BuildScene();
     }
 
     static GameObject ObjectOf(object target)

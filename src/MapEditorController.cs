@@ -7,7 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// The running map. Once the game's data is loaded it starts a new game from the map shipped in
-/// StreamingAssets/Maps/NewGame.xml, then each frame advances the clock and updates the hospital.
+/// StreamingAssets/Maps/NewGame.xml, or loads PlayerProfile's save when a load was requested, then
+/// each frame advances the clock and updates the hospital.
 /// </summary>
 public class MapEditorController : MonoBehaviour
 {
@@ -19,7 +20,15 @@ public class MapEditorController : MonoBehaviour
         {
             if (StreamingAssetManager.GetInstance().IsReady())
             {
-                StartNewGame(Path.Combine(Application.streamingAssetsPath, "Maps", "NewGame.xml"));
+                if (StreamingAssetManager.GetInstance().m_loadRequested)
+                {
+                    StreamingAssetManager.GetInstance().m_loadRequested = false;
+                    InGameMenuController.LoadSavedGame(PlayerProfile.Instance.m_currentSave, DialogType.Load);
+                }
+                else
+                {
+                    StartNewGame(Path.Combine(Application.streamingAssetsPath, "Maps", "NewGame.xml"));
+                }
                 LoadingTipController.Instance.LoadingFinished();
                 m_started = true;
             }

@@ -35,6 +35,12 @@ public enum WallVisibility
 public class GameSettings
 {
     public GenericFlag<bool> m_showPaymentsInGame = new GenericFlag<bool>("OPTIONS_SHOW_PAYMENTS_IN_GAME", true);
+    /// <summary>
+    /// The saves folder under the player's data folder, and the scenarios folder under the game's
+    /// data.
+    /// </summary>
+    public string m_mapsPath = "Saves";
+    public string m_scenariosPath = "Scenarios";
 }
 
 /// <summary>

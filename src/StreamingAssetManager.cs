@@ -18,9 +18,13 @@ public class StreamingAssetManager : MonoBehaviour
         return sm_instance;
     }
 
+    /// <summary>
+    /// It stays when the game scene is loaded, which then reads m_loadRequested.
+    /// </summary>
     void Awake()
     {
         sm_instance = this;
+        DontDestroyOnLoad(gameObject);
     }
 
     void Start()

@@ -41,6 +41,15 @@ namespace GLib
             return entity;
         }
 
+        /// <summary>
+        /// Empties the registry when a loaded game replaces the running one, so no pointer resolves
+        /// to an entity of the game before. IDs are not given out again.
+        /// </summary>
+        public static void ForgetAll()
+        {
+            sm_entities.Clear();
+        }
+
         public uint GetEntityID()
         {
             return m_entityID;

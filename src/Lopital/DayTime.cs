@@ -75,6 +75,15 @@ namespace Lopital
             return m_state.m_hours >= RELEASING_PATIENTS_START_HOUR && m_state.m_hours < RELEASING_PATIENTS_END_HOUR;
         }
 
+        public static DayTimeHMS GetDayTimeHMS(float hours)
+        {
+            int minutes = (int)(hours * 60f);
+            DayTimeHMS time = new DayTimeHMS();
+            time.m_hours = minutes / 60;
+            time.m_minutes = minutes % 60;
+            return time;
+        }
+
         public float IngameTimeHoursToRealTimeSeconds(float hours)
         {
             return hours * REAL_SECONDS_PER_INGAME_HOUR;

@@ -12,6 +12,8 @@ namespace Lopital
     public class HospitalConfiguration
     {
         public bool m_deathEnabled = true;
+        public bool m_unlockAll;
+        public bool m_freeBuilding;
     }
 
     public class HospitalPersistentData

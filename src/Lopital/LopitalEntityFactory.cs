@@ -21,6 +21,13 @@ namespace Lopital
         public string m_name;
         public uint m_type;
         public uint m_entityID;
+        /// <summary>
+        /// The class of an entity that has persistent data of its own (a room, an object, a
+        /// department...) and that data; null for a plain entity.
+        /// </summary>
+        public string m_entityClass;
+        public string m_stateType;
+        public string m_stateXml;
         public List<ComponentSave> m_components = new List<ComponentSave>();
 
         public EntitySave()
@@ -32,6 +39,13 @@ namespace Lopital
             m_name = entity.Name;
             m_type = entity.Type;
             m_entityID = entity.GetEntityID();
+            object entityState = entity.GetPersistentData();
+            if (entityState != null)
+            {
+                m_entityClass = entity.GetType().FullName;
+                m_stateType = entityState.GetType().FullName;
+                m_stateXml = ToXml(entityState);
+            }
             foreach (Component component in entity.m_components)
             {
                 ComponentSave componentSave = new ComponentSave();
@@ -39,13 +53,18 @@ namespace Lopital
                 object state = component.GetPersistentData();
                 if (state != null)
                 {
-                    StringWriter writer = new StringWriter();
-                    new XmlSerializer(state.GetType()).Serialize(writer, state);
                     componentSave.m_stateType = state.GetType().FullName;
-                    componentSave.m_stateXml = writer.ToString();
+                    componentSave.m_stateXml = ToXml(state);
                 }
                 m_components.Add(componentSave);
             }
+        }
+
+        private static string ToXml(object state)
+        {
+            StringWriter writer = new StringWriter();
+            new XmlSerializer(state.GetType()).Serialize(writer, state);
+            return writer.ToString();
         }
     }
 
@@ -58,14 +77,17 @@ namespace Lopital
     {
         /// <summary>
         /// A new entity with the saved components, each built from its saved data by its
-        /// (Entity, data) constructor, or by its (Entity) constructor when it saved none.
+        /// (Entity, data) constructor, or by its (Entity) constructor when it saved none. An
+        /// entity with data of its own is built by its class's (data) constructor.
         /// </summary>
         private static Entity CreateEntity(EntitySave save)
         {
-            Entity entity = new Entity(save.m_name, save.m_type);
+            Entity entity = save.m_entityClass == null ? new Entity(save.m_name, save.m_type) : (Entity)Activator.CreateInstance(FindType(save.m_entityClass), FromXml(save.m_stateType, save.m_stateXml));
+            entity.Name = save.m_name;
+            entity.Type = save.m_type;
             foreach (ComponentSave componentSave in save.m_components)
             {
-                Type componentType = typeof(LopitalEntityFactory).Assembly.GetType(componentSave.m_componentType);
+                Type componentType = FindType(componentSave.m_componentType);
                 object component;
                 if (componentSave.m_stateType == null)
                 {
@@ -73,13 +95,24 @@ namespace Lopital
                 }
                 else
                 {
-                    Type stateType = typeof(LopitalEntityFactory).Assembly.GetType(componentSave.m_stateType);
-                    object state = new XmlSerializer(stateType).Deserialize(new StringReader(componentSave.m_stateXml));
-                    component = Activator.CreateInstance(componentType, entity, state);
+                    component = Activator.CreateInstance(componentType, entity, FromXml(componentSave.m_stateType, componentSave.m_stateXml));
                 }
                 entity.AddComponent((Component)component);
             }
             return entity;
+        }
+
+        /// <summary>
+        /// A class the save names; one the game lacks fails the load.
+        /// </summary>
+        private static Type FindType(string name)
+        {
+            return typeof(LopitalEntityFactory).Assembly.GetType(name, true);
+        }
+
+        private static object FromXml(string stateType, string stateXml)
+        {
+            return new XmlSerializer(FindType(stateType)).Deserialize(new StringReader(stateXml));
         }
 
         /// <summary>

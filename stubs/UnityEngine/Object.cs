@@ -66,6 +66,14 @@ namespace UnityEngine
             DestroyImmediate(obj);
         }
 
+        /// <summary>
+        /// Keeps the object's GameObject when another scene is loaded.
+        /// </summary>
+        public static void DontDestroyOnLoad(Object target)
+        {
+            (target as GameObject ?? ((Component)target).gameObject).m_dontDestroyOnLoad = true;
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)CloneObject(original, null);
@@ -243,6 +251,8 @@ namespace UnityEngine
         /// way.
         /// </summary>
         public bool m_sceneStandIn;
+
+        public bool m_dontDestroyOnLoad;
 
         public Transform transform { get; private set; }
 
