@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static class Program
@@ -34,6 +35,7 @@ public static class Program
         "CameraController",
         "MapEditorUIController",
         "InspectorDebugController",
+        "InGameMenuController",
     };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
@@ -73,11 +75,18 @@ public static class Program
         return sm_failed ? 1 : 0;
     }
 
+    /// <summary>
+    /// Builds each scene behaviour, but for one kept from the scene before (DontDestroyOnLoad).
+    /// </summary>
     public static void BuildScene()
     {
         foreach (string entry in SceneBehaviours)
         {
             string name = entry.Replace("closed ", "");
+            if (MonoBehaviour.sm_live.Any(b => b.GetType().Name == name && b.gameObject.m_dontDestroyOnLoad))
+            {
+                continue;
+            }
             GameObject gameObject = new GameObject(name);
             gameObject.m_sceneStandIn = true;
             gameObject.SetActive(name == entry);
@@ -129,6 +138,10 @@ public static class Program
     /// </summary>
     static void Frame()
     {
+        if (SceneManager.sm_sceneToLoad != null)
+        {
+            LoadScene();
+        }
         List<MonoBehaviour> live = MonoBehaviour.sm_live.ToList();
         foreach (MonoBehaviour behaviour in live)
         {
@@ -152,6 +165,28 @@ public static class Program
             }
         }
         Input.EndFrame();
+    }
+
+    /// <summary>
+    /// A scene load the game asked for: every object not kept across loads goes, and the scene is
+    /// built again.
+    /// </summary>
+    static void LoadScene()
+    {
+        SceneManager.sm_sceneToLoad = null;
+        foreach (MonoBehaviour behaviour in MonoBehaviour.sm_live.ToArray())
+        {
+            Transform root = behaviour.transform;
+            while (root.parent != null)
+            {
+                root = root.parent;
+            }
+            if (!root.gameObject.m_dontDestroyOnLoad)
+            {
+                UnityEngine.Object.DestroyImmediate(root.gameObject);
+            }
+        }
+        BuildScene();
     }
 
     static GameObject ObjectOf(object target)

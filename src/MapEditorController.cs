@@ -8,8 +8,9 @@ using UnityEngine;
 
 /// <summary>
 /// The running map. Once the game's data is loaded it starts a new game from the map shipped in
-/// StreamingAssets/Maps/NewGame.xml, then each frame advances the clock and updates the hospital.
-/// In building mode it holds what the player is placing or moving and puts it on the map.
+/// StreamingAssets/Maps/NewGame.xml, or loads PlayerProfile's save when a load was requested, then
+/// each frame advances the clock and updates the hospital. In building mode it holds what the
+/// player is placing or moving and puts it on the map.
 /// </summary>
 public class MapEditorController : MonoBehaviour
 {
@@ -42,7 +43,15 @@ public class MapEditorController : MonoBehaviour
         {
             if (StreamingAssetManager.GetInstance().IsReady())
             {
-                StartNewGame(Path.Combine(Application.streamingAssetsPath, "Maps", "NewGame.xml"));
+                if (StreamingAssetManager.GetInstance().m_loadRequested)
+                {
+                    StreamingAssetManager.GetInstance().m_loadRequested = false;
+                    InGameMenuController.LoadSavedGame(PlayerProfile.Instance.m_currentSave, DialogType.Load);
+                }
+                else
+                {
+                    StartNewGame(Path.Combine(Application.streamingAssetsPath, "Maps", "NewGame.xml"));
+                }
                 LoadingTipController.Instance.LoadingFinished();
                 m_started = true;
             }

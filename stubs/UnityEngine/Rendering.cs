@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's cameras, textures and render textures: they keep the values they
+// Stand-in for the Unity engine's cameras and render textures: they keep the values they
 // are given; nothing is rendered, so a texture's pixels stay blank.
 namespace UnityEngine
 {
@@ -6,11 +6,6 @@ namespace UnityEngine
     {
         Default,
         Orthographic
-    }
-
-    public enum TextureFormat
-    {
-        ARGB32
     }
 
     public enum RenderTextureFormat
@@ -29,21 +24,6 @@ namespace UnityEngine
         public static RenderTexture active;
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
-        {
-        }
-    }
-
-    public sealed class Texture2D : Texture
-    {
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
-        {
-        }
-
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-        }
-
-        public void Apply()
         {
         }
     }
