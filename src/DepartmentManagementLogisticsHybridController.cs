@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Lopital;
 using System.Collections.Generic;
 using System.Text;
-using UISound;
 
 /* This script is used to control the management panel of a department (which contains management around rooms, staff and the department in general)
  */ 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GLib;
-using GLib.Popcron;
 using Lopital;
 
 public class HiringPanelController : MonoBehaviour, SelectDepartmentListener
