@@ -42,3 +42,25 @@ public class DepartmentTests
         Assert.All(emergency.m_departmentPersistentData.m_rooms, room => Assert.False(room.GetEntity().m_roomPersistentData.m_closed));
     }
 }
+
+public class ArchiveTests
+{
+    [Fact]
+    public void ADismissedPatientIsArchivedAndLoadsBackFromTheSave()
+    {
+        Game.Start(3);
+        Entity patient = LopitalEntityFactory.CreateCharacterPatient(Hospital.Instance.GetGroundFloor(), MapScriptInterface.Instance.GetRandomSpawnPosition(),
+            Database.Instance.GetEntry<GameDBMedicalCondition>("DIAG_FLU"), PatientMobility.MOBILE, null);
+        Hospital.Instance.DismissCharacter(patient, false);
+        Assert.Single(ArchivedPatientManager.Instance.m_archivedPatients);
+
+        System.IO.StringWriter writer = new System.IO.StringWriter();
+        new System.Xml.Serialization.XmlSerializer(typeof(EntityListSave)).Serialize(writer, ArchivedPatientManager.Instance.CreateEntityListSave());
+        EntityListSave save = (EntityListSave)new System.Xml.Serialization.XmlSerializer(typeof(EntityListSave)).Deserialize(new System.IO.StringReader(writer.ToString()));
+        ArchivedPatientManager.Instance.Load(save, Hospital.Instance.GetGroundFloor());
+
+        Entity archived = Assert.Single(ArchivedPatientManager.Instance.m_archivedPatients);
+        Assert.Equal(patient.GetComponent<CharacterPersonalInfoComponent>().m_personalInfo.GetFullName(), archived.GetComponent<CharacterPersonalInfoComponent>().m_personalInfo.GetFullName());
+        Assert.Equal("DIAG_FLU", archived.GetComponent<BehaviorPatient>().m_state.m_medicalCondition.m_gameDBMedicalCondition.Entry.DatabaseID);
+    }
+}
