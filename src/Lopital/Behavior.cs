@@ -34,10 +34,22 @@ namespace Lopital
         {
         }
 
-        public abstract Department GetDepartment();
+        // an employee's department; a patient's behaviour tells its own
+        public virtual Department GetDepartment()
+        {
+            return GetComponent<EmployeeComponent>().m_state.m_department.GetEntity();
+        }
 
-        // off the map: at home or commuting
-        public abstract bool IsHidden();
+        // off the map: an employee is at home while his shift is off
+        public virtual bool IsHidden()
+        {
+            return GetComponent<EmployeeComponent>().m_state.m_shift != DayTime.Instance.GetShift();
+        }
+
+        public override void Update( float deltaTime )
+        {
+            UpdateEmployee( deltaTime );
+        }
 
         public abstract bool IsBookmarked();
 
@@ -100,18 +112,6 @@ namespace Lopital
             {
                 walk.SetDestination( employee.m_state.m_workPlacePosition, employee.m_state.m_workPlaceFloorIndex, MovementType.WALKING );
             }
-        }
-
-        // an employee's department
-        protected Department GetEmployeeDepartment()
-        {
-            return GetComponent<EmployeeComponent>().m_state.m_department.GetEntity();
-        }
-
-        // an employee is hidden while his shift is off
-        protected bool IsEmployeeOffShift()
-        {
-            return GetComponent<EmployeeComponent>().m_state.m_shift != DayTime.Instance.GetShift();
         }
     }
 }

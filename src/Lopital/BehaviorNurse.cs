@@ -28,21 +28,6 @@ namespace Lopital
             return m_state;
         }
 
-        public override void Update( float deltaTime )
-        {
-            UpdateEmployee( deltaTime );
-        }
-
-        public override Department GetDepartment()
-        {
-            return GetEmployeeDepartment();
-        }
-
-        public override bool IsHidden()
-        {
-            return IsEmployeeOffShift();
-        }
-
         public override bool IsBookmarked()
         {
             return m_state.m_bookmarked;
