@@ -14,7 +14,10 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    /// <summary>The behaviours the game's scene holds, in the order the scene creates them.</summary>
+    /// <summary>
+    /// The behaviours the game's scene holds, in the order the scene creates them; one marked "-"
+    /// is on a panel that the scene holds closed, opened as the game opens it (SetActive).
+    /// </summary>
     static readonly string[] SceneBehaviours =
     {
         "StreamingAssetManager",
@@ -22,6 +25,9 @@ public static class Program
         "TooltipManager",
         "MapEditorController",
         "PortraitManager",
+        "-ExaminationsPanelController",
+        "-DiagnosesTable",
+        "-HardCoreModePanelController",
     };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
@@ -29,6 +35,9 @@ public static class Program
     static bool sm_failed;
 
     static GameObject sm_hovered;
+
+    /// <summary>What the last call returned, named `_` in a path.</summary>
+    static object sm_result;
 
     public static int Main(string[] args)
     {
@@ -63,10 +72,12 @@ public static class Program
 
     public static void BuildScene()
     {
-        foreach (string name in SceneBehaviours)
+        foreach (string entry in SceneBehaviours)
         {
+            string name = entry.TrimStart('-');
             GameObject gameObject = new GameObject(name);
             gameObject.m_sceneStandIn = true;
+            gameObject.SetActive(name == entry);
             gameObject.AddComponent(FindType(name));
         }
     }
@@ -184,6 +195,7 @@ public static class Program
         object result = method.Invoke(method.IsStatic ? null : owner, values);
         if (method.ReturnType != typeof(void))
         {
+            sm_result = result;
             Console.WriteLine(Format(result));
         }
     }
@@ -244,15 +256,15 @@ public static class Program
         int first = 1;
         string head = parts[0];
         int index = ParseIndex(ref head);
-        Type headType = FindType(head);
+        Type headType = head == "_" ? sm_result?.GetType() : FindType(head);
         while (headType == null && first < parts.Length)
         {
             head = head + "." + parts[first++];
             headType = FindType(head);
         }
-        object current = null;
+        object current = head == "_" ? sm_result : null;
         type = headType ?? throw new ArgumentException("no type " + parts[0]);
-        if (typeof(MonoBehaviour).IsAssignableFrom(headType))
+        if (current == null && typeof(MonoBehaviour).IsAssignableFrom(headType))
         {
             current = FindBehaviour(parts[0]);
         }
@@ -349,6 +361,13 @@ public static class Program
 
     static object Convert(string text, Type type)
     {
+        if (typeof(Delegate).IsAssignableFrom(type) && text != "null")
+        {
+            // A method given by path, bound to its object as a scene's event is.
+            int dot = text.LastIndexOf('.');
+            object owner = Resolve(text.Substring(0, dot), out Type ownerType);
+            return owner == null ? Delegate.CreateDelegate(type, ownerType, text.Substring(dot + 1)) : Delegate.CreateDelegate(type, owner, text.Substring(dot + 1));
+        }
         if (type == typeof(string) || type == typeof(object))
         {
             return text;

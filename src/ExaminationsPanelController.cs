@@ -4,8 +4,6 @@ using System.Linq;
 using GLib;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
-using UnityEngine.Events;
 using Lopital;
 
 public class ExaminationsPanelController : MonoBehaviour

@@ -19,7 +19,10 @@ public class UISettings
     }
 
     public Color EXAMINATION_COLOR_SUCCESSFUL = new Color(0.30f, 0.70f, 0.35f);
+    public Color SYMPTOM_COLOR_HAZARD_NONE = new Color(0.55f, 0.75f, 0.55f);
     public Color SYMPTOM_COLOR_HAZARD_LOW = new Color(0.95f, 0.75f, 0.20f);
+    public Color SYMPTOM_COLOR_HAZARD_MEDIUM = new Color(0.95f, 0.50f, 0.15f);
+    public Color SYMPTOM_COLOR_HAZARD_HIGH = new Color(0.90f, 0.30f, 0.25f);
     public Color SYMPTOM_COLOR_HAZARD_COLLAPSE = new Color(0.85f, 0.20f, 0.20f);
     public Color SYMPTOM_COLOR_DARK_GRAY = new Color(0.30f, 0.30f, 0.30f);
     public Color COLOR_DISABLED = new Color(0.60f, 0.60f, 0.60f);

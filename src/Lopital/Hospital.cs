@@ -32,6 +32,17 @@ namespace Lopital
         /// A new game starts at night (DayTime.NEW_GAME_HOUR), so the first shift start is the day shift.
         /// </summary>
         public Shift m_shift = Shift.NIGHT;
+        /// <summary>
+        /// The hard-core options, each for all patients or only the player-controlled ones and
+        /// those of controlled doctors; the level counts the options on (0 to 3).
+        /// </summary>
+        public bool m_diagnosePercentageAll;
+        public bool m_diagnosePercentageControlled;
+        public bool m_hiddenSymptomNumberAll;
+        public bool m_hiddenSymptomNumberControlled;
+        public bool m_pulsingHiddenSymptomAll;
+        public bool m_pulsingHiddenSymptomControlled;
+        public int m_hardCoreModelevel;
     }
 
     /// <summary>

@@ -100,6 +100,39 @@ namespace Lopital
             return CreateEntity(new EntitySave(patient));
         }
 
+        /// <summary>
+        /// A patient, not yet on the floor, with a random condition that leaves the patient with
+        /// that mobility: none of its symptoms immobile for a mobile patient, one of them of that
+        /// mobility otherwise.
+        /// </summary>
+        public static Entity CreateCharacterPatient(Floor floor, Vector2i spawn, PatientMobility mobility)
+        {
+            List<GameDBMedicalCondition> conditions = new List<GameDBMedicalCondition>();
+            foreach (GameDBMedicalCondition condition in Database.Instance.GetEntries<GameDBMedicalCondition>())
+            {
+                bool immobile = new MedicalCondition(condition).HasImmobileSymptom();
+                if (mobility == PatientMobility.MOBILE ? !immobile : Array.Exists(condition.Symptoms, s => s.GameDBSymptomRef.Entry.PatientMobility == mobility))
+                {
+                    conditions.Add(condition);
+                }
+            }
+
+            Entity patient = new Entity("Patient", (uint)LopitalTypes.CharacterPatient);
+            BehaviorPatient behaviorPatient = new BehaviorPatient(patient);
+            behaviorPatient.m_state.m_medicalCondition = new MedicalCondition(conditions[UnityEngine.Random.Range(0, conditions.Count)]);
+            WalkComponent walkComponent = new WalkComponent(patient);
+            walkComponent.m_state.m_currentPosition = spawn;
+            walkComponent.m_state.m_floorIndex = floor.m_floorIndex;
+            GridComponent gridComponent = new GridComponent(patient);
+            gridComponent.SetGridPosition(spawn);
+            foreach (Component component in new Component[] { walkComponent, gridComponent, new MoodComponent(patient), new SpeechComponent(patient), new CharacterPersonalInfoComponent(patient), behaviorPatient,
+                new HospitalizationComponent(patient), new ProcedureComponent(patient), new UseComponent(patient), new StretcherComponent(patient), new AnimModelComponent(patient), new SoundSourceComponent(patient) })
+            {
+                patient.AddComponent(component);
+            }
+            return patient;
+        }
+
         public static Entity CreateVisitorForPatient(Entity patient, Floor floor, Vector2i spawn)
         {
             Entity visitor = new Entity("Visitor", (uint)LopitalTypes.CharacterVisitor);

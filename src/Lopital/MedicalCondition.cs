@@ -15,6 +15,29 @@ namespace Lopital
         public bool m_active = true;
         public bool m_suppressed;
         public bool m_killedPatient;
+
+        /// <summary>
+        /// The colour of the symptom's danger; a symptom that can make the patient collapse has
+        /// the collapse colour.
+        /// </summary>
+        public static UnityEngine.Color GetSymptomColor(GameDBSymptom symptom)
+        {
+            if (symptom.CollapseProcedureRef != null)
+            {
+                return UISettings.Instance.SYMPTOM_COLOR_HAZARD_COLLAPSE;
+            }
+            switch (symptom.Hazard)
+            {
+                case SymptomHazard.Low:
+                    return UISettings.Instance.SYMPTOM_COLOR_HAZARD_LOW;
+                case SymptomHazard.Medium:
+                    return UISettings.Instance.SYMPTOM_COLOR_HAZARD_MEDIUM;
+                case SymptomHazard.High:
+                    return UISettings.Instance.SYMPTOM_COLOR_HAZARD_HIGH;
+                default:
+                    return UISettings.Instance.SYMPTOM_COLOR_HAZARD_NONE;
+            }
+        }
     }
 
     /// <summary>
@@ -194,6 +217,16 @@ namespace Lopital
                 }
             }
             return false;
+        }
+
+        public bool HasVisibleSymptom(GameDBSymptom gameDBSymptom)
+        {
+            return IsKnown(gameDBSymptom);
+        }
+
+        public int GetNumberOfHiddenSymptoms()
+        {
+            return m_symptoms.Count(symptom => symptom.m_hidden);
         }
 
         /// <summary>

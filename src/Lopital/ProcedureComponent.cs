@@ -24,9 +24,18 @@ namespace Lopital
         public ProcedureComponentStateData m_state;
         public FakeMap<GameDBTreatment, ProcedureSceneAvailability> m_treatmentAvailability = new FakeMap<GameDBTreatment, ProcedureSceneAvailability>();
         /// <summary>
+        /// The examinations on offer, in the order the examinations panel lists them, with whether
+        /// each can be done now.
+        /// </summary>
+        public FakeMap<GameDBExamination, ProcedureSceneAvailability> m_examinationAvailability = new FakeMap<GameDBExamination, ProcedureSceneAvailability>();
+        /// <summary>
         /// Set when the examinations on offer must be listed again.
         /// </summary>
         public bool m_examinationAvailabilityDirty;
+        /// <summary>
+        /// Set when the examinations on offer were listed again, for the panel to show them.
+        /// </summary>
+        public bool m_examinationAvailabilityUIDirty;
 
         public ProcedureComponent(Entity entity) : base(entity)
         {
@@ -335,6 +344,94 @@ namespace Lopital
             {
                 script.m_stateData.m_need = need;
             }
+        }
+
+        #endregion
+
+        #region Examinations on offer
+
+        /// <summary>
+        /// The examinations that can discover a hidden symptom of the diagnosis (when diagnosed)
+        /// or of a possible diagnosis, and are not done, planned or running; each once.
+        /// </summary>
+        public List<GameDBExamination> GetAllExaminationsForMedicalCondition(MedicalCondition medicalCondition, bool diagnosed)
+        {
+            List<GameDBExamination> examinations = new List<GameDBExamination>();
+            IEnumerable<GameDBMedicalCondition> conditions = diagnosed ? new[] { medicalCondition.m_diagnosedMedicalCondition.Entry } : medicalCondition.m_possibleDiagnoses.Select(p => p.m_diagnosis.Entry);
+            foreach (GameDBMedicalCondition condition in conditions)
+            {
+                foreach (var item in condition.Symptoms)
+                {
+                    GameDBSymptom gameDBSymptom = item.GameDBSymptomRef.Entry;
+                    if (medicalCondition.IsKnown(gameDBSymptom) || gameDBSymptom.Examinations == null)
+                    {
+                        continue;
+                    }
+
+                    foreach (var examinationRef in gameDBSymptom.Examinations)
+                    {
+                        if (!examinations.Contains(examinationRef.Entry) && !m_state.m_procedureQueue.IsExaminationDoneOrPlanned(examinationRef.Entry))
+                        {
+                            examinations.Add(examinationRef.Entry);
+                        }
+                    }
+                }
+            }
+            return examinations;
+        }
+
+        /// <summary>
+        /// Lists the examinations on offer again in m_examinationAvailability, each with whether its
+        /// staff (the patient's doctor, or a lab specialist) and room can take it now. Every
+        /// examination is evaluated, whatever the limit.
+        /// </summary>
+        public void UpdateAllExaminationsForMedicalCondition(MedicalCondition medicalCondition, int limit)
+        {
+            m_examinationAvailability.Clear();
+            foreach (GameDBExamination examination in GetAllExaminationsForMedicalCondition(medicalCondition, medicalCondition.m_diagnosedMedicalCondition != null))
+            {
+                Entity doctor;
+                Entity labSpecialist;
+                ProcedureScene scene;
+                GetStaff(examination, null, out doctor, out labSpecialist);
+                m_examinationAvailability.Put(examination, FindScene(examination.Procedure, m_entity, null, null, doctor, null, labSpecialist, AccessRights.PATIENT_PROCEDURE, false, out scene));
+            }
+            m_examinationAvailabilityDirty = false;
+            m_examinationAvailabilityUIDirty = true;
+        }
+
+        /// <summary>
+        /// The player plans the examination at that place of m_examinationAvailability for a
+        /// player-controlled patient.
+        /// </summary>
+        public void PlanExamination(int index)
+        {
+            if (GetComponent<BehaviorPatient>().GetControlMode() == PatientControlMode.PlayerControl)
+            {
+                m_state.m_procedureQueue.m_plannedExaminationStates.Add(new PlannedExaminationState() { m_examination = m_examinationAvailability.m_keys[index] });
+                m_examinationAvailabilityDirty = true;
+            }
+        }
+
+        /// <summary>
+        /// The player takes back the planned examination at that place for a player-controlled
+        /// patient.
+        /// </summary>
+        public void CancelPlannedExamination(int index)
+        {
+            if (GetComponent<BehaviorPatient>().GetControlMode() == PatientControlMode.PlayerControl)
+            {
+                m_state.m_procedureQueue.m_plannedExaminationStates.RemoveAt(index);
+                m_examinationAvailabilityDirty = true;
+            }
+        }
+
+        /// <summary>
+        /// Drops the lab procedures that are over.
+        /// </summary>
+        public void CheckLabProcedures()
+        {
+            m_state.m_procedureQueue.m_labProcedures.RemoveAll(labProcedure => labProcedure.GetEntity() == null);
         }
 
         #endregion
