@@ -15,8 +15,8 @@ using UnityEngine.UI;
 public static class Program
 {
     /// <summary>
-    /// The behaviours the game's scene holds, in the order the scene creates them; one marked "-"
-    /// is on a panel that the scene holds closed, opened as the game opens it (SetActive).
+    /// The behaviours the game's scene holds, in the order the scene creates them; "closed " marks
+    /// a panel the scene holds inactive until the player opens it.
     /// </summary>
     static readonly string[] SceneBehaviours =
     {
@@ -25,9 +25,13 @@ public static class Program
         "TooltipManager",
         "MapEditorController",
         "PortraitManager",
-        "-ExaminationsPanelController",
-        "-DiagnosesTable",
-        "-HardCoreModePanelController",
+        "closed DepartmentTable",
+        "closed HospitalManagementDepartmentStatisticsController",
+        "closed DressCodePanelController",
+        "PrestigeNameGaugeController",
+        "closed ExaminationsPanelController",
+        "closed DiagnosesTable",
+        "closed HardCoreModePanelController",
     };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
@@ -74,7 +78,7 @@ public static class Program
     {
         foreach (string entry in SceneBehaviours)
         {
-            string name = entry.TrimStart('-');
+            string name = entry.Replace("closed ", "");
             GameObject gameObject = new GameObject(name);
             gameObject.m_sceneStandIn = true;
             gameObject.SetActive(name == entry);
@@ -376,15 +380,31 @@ public static class Program
         {
             return Enum.Parse(type, text);
         }
+        if (type == typeof(Type))
+        {
+            return FindType(text);
+        }
         if (text == "null")
         {
             return null;
         }
         if (!type.IsPrimitive && type != typeof(decimal))
         {
-            return Resolve(text);
+            return Assignable(Resolve(text), type);
         }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>The value itself, or its implicit conversion to the type, as C# would apply it.</summary>
+    static object Assignable(object value, Type type)
+    {
+        if (value == null || type.IsInstanceOfType(value))
+        {
+            return value;
+        }
+        MethodInfo implicitOperator = type.GetMethods(BindingFlags.Public | BindingFlags.Static)
+            .FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == type && m.GetParameters()[0].ParameterType.IsInstanceOfType(value));
+        return implicitOperator != null ? implicitOperator.Invoke(null, new[] { value }) : value;
     }
 
     static string Format(object value)
