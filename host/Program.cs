@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static class Program
@@ -29,6 +30,12 @@ public static class Program
         "closed HospitalManagementDepartmentStatisticsController",
         "closed DressCodePanelController",
         "PrestigeNameGaugeController",
+        "PrefabManager",
+        "ViewModeController",
+        "CameraController",
+        "MapEditorUIController",
+        "InspectorDebugController",
+        "InGameMenuController",
         "closed ExaminationsPanelController",
         "closed DiagnosesTable",
         "closed HardCoreModePanelController",
@@ -74,11 +81,18 @@ public static class Program
         return sm_failed ? 1 : 0;
     }
 
+    /// <summary>
+    /// Builds each scene behaviour, but for one kept from the scene before (DontDestroyOnLoad).
+    /// </summary>
     public static void BuildScene()
     {
         foreach (string entry in SceneBehaviours)
         {
             string name = entry.Replace("closed ", "");
+            if (MonoBehaviour.sm_live.Any(b => b.GetType().Name == name && b.gameObject.m_dontDestroyOnLoad))
+            {
+                continue;
+            }
             GameObject gameObject = new GameObject(name);
             gameObject.m_sceneStandIn = true;
             gameObject.SetActive(name == entry);
@@ -116,6 +130,9 @@ public static class Program
             case "get":
                 Console.WriteLine(Format(Resolve(words[1])));
                 break;
+            case "mouse":
+                Input.SetMouse(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), words.Length > 3 ? words[3] == "down" : (bool?)null);
+                break;
             default:
                 throw new ArgumentException("unknown command");
         }
@@ -127,6 +144,10 @@ public static class Program
     /// </summary>
     static void Frame()
     {
+        if (SceneManager.sm_sceneToLoad != null)
+        {
+            LoadScene();
+        }
         List<MonoBehaviour> live = MonoBehaviour.sm_live.ToList();
         foreach (MonoBehaviour behaviour in live)
         {
@@ -149,6 +170,29 @@ public static class Program
                 behaviour.SendLifecycle("Update");
             }
         }
+        Input.EndFrame();
+    }
+
+    /// <summary>
+    /// A scene load the game asked for: every object not kept across loads goes, and the scene is
+    /// built again.
+    /// </summary>
+    static void LoadScene()
+    {
+        SceneManager.sm_sceneToLoad = null;
+        foreach (MonoBehaviour behaviour in MonoBehaviour.sm_live.ToArray())
+        {
+            Transform root = behaviour.transform;
+            while (root.parent != null)
+            {
+                root = root.parent;
+            }
+            if (!root.gameObject.m_dontDestroyOnLoad)
+            {
+                UnityEngine.Object.DestroyImmediate(root.gameObject);
+            }
+        }
+        BuildScene();
     }
 
     static GameObject ObjectOf(object target)

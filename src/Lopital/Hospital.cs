@@ -12,6 +12,8 @@ namespace Lopital
     public class HospitalConfiguration
     {
         public bool m_deathEnabled = true;
+        public bool m_unlockAll;
+        public bool m_freeBuilding;
     }
 
     public class HospitalPersistentData
@@ -32,6 +34,12 @@ namespace Lopital
         /// A new game starts at night (DayTime.NEW_GAME_HOUR), so the first shift start is the day shift.
         /// </summary>
         public Shift m_shift = Shift.NIGHT;
+        public int m_successfulEventsInARow;
+        public List<EntityIDPointer<Entity>> m_controlledDoctors = new List<EntityIDPointer<Entity>>();
+        /// <summary>
+        /// The side the player looks at the map from; NE shows the map as it is stored.
+        /// </summary>
+        public Direction m_rotation = Direction.NE;
         /// <summary>
         /// The hard-core options, each for all patients or only the player-controlled ones and
         /// those of controlled doctors; the level counts the options on (0 to 3).
@@ -61,6 +69,10 @@ namespace Lopital
         public List<Department> m_departments = new List<Department>();
         public List<Entity> m_characters = new List<Entity>();
         public EntityIDPointer<Department> m_activeDepartment;
+        /// <summary>
+        /// The floor shown and edited.
+        /// </summary>
+        public int m_currentFloorIndex;
 
         private float m_departmentUpdateTimer;
 
@@ -88,6 +100,11 @@ namespace Lopital
         public Floor GetGroundFloor()
         {
             return m_floors[0];
+        }
+
+        public Floor GetCurrentFloor()
+        {
+            return m_floors[m_currentFloorIndex];
         }
 
         public void Update(float deltaTime)
@@ -118,6 +135,7 @@ namespace Lopital
             {
                 ambulance.Update(deltaTime);
             }
+            GlobalEventManager.Instance.Update(deltaTime);
         }
 
         private void UpdateDepartments()
@@ -150,13 +168,15 @@ namespace Lopital
         }
 
         /// <summary>
-        /// Runs after the clock has moved to the new day: the finished day goes into the history
-        /// and the all-time figures, then the departments, staff and archive start the day.
+        /// Runs after the clock has moved to the new day: the insurance companies check the
+        /// finished day, it goes into the history and the all-time figures, then the departments,
+        /// staff and archive start the day, and the companies send the new day's patients.
         /// </summary>
         private void OnDayStart()
         {
             UpdateCurrentStatistics();
             m_state.m_dailyStatistics.Calculate(null, null);
+            InsuranceManager.Instance.UpdateInsuranceCompanyRequirementsAndObjectives(InsuranceCheckMode.DAY_START);
             m_state.m_allTimeStatistics.Add(m_state.m_dailyStatistics);
             m_state.m_statisticsHistory.Add(m_state.m_dailyStatistics);
             m_state.m_dailyStatistics = new DailyStatistics(DayTime.Instance.GetDay());
@@ -174,6 +194,7 @@ namespace Lopital
                 }
             }
             ArchivedPatientManager.Instance.OnDayStart();
+            InsuranceManager.Instance.OnDayStart();
         }
 
         /// <summary>
@@ -225,6 +246,10 @@ namespace Lopital
             }
             BookmarkedCharacterManager.Instance.RemoveCharacter(character);
             PortraitManager.Instance.DestroyPortraitGeometry(character);
+            if (!isTestCharacter && character.GetComponent<BehaviorPatient>() != null)
+            {
+                ArchivedPatientManager.Instance.ArchivePatient(character);
+            }
             character.Destroy();
         }
 
@@ -246,6 +271,77 @@ namespace Lopital
                     procedureComponent.m_examinationAvailabilityDirty = true;
                 }
             }
+        }
+
+        public bool HasAnyInpatientDepartment()
+        {
+            foreach (Department department in m_departments)
+            {
+                if (department.AcceptsInpatients())
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// A department that diagnoses and takes in patients of that mobility: immobile ones into
+        /// hospital, the others in its clinic; null when there is none.
+        /// </summary>
+        public Department GetRandomDepartmentWithDiagnoses(PatientMobility mobility)
+        {
+            List<Department> departments = new List<Department>();
+            foreach (Department department in m_departments)
+            {
+                if (!department.GetDepartmentType().NoDiagnoses && (mobility == PatientMobility.IMOBILE ? department.AcceptsInpatients() : department.AcceptsOutpatients()))
+                {
+                    departments.Add(department);
+                }
+            }
+            return departments.Count > 0 ? departments[UnityEngine.Random.Range(0, departments.Count)] : null;
+        }
+
+        /// <summary>
+        /// How many days in a row, back from today, made a profit; at the day start today is the
+        /// day just finished.
+        /// </summary>
+        public int GetProfitDaysInARow()
+        {
+            if (m_state.m_dailyStatistics.m_profit <= 0)
+            {
+                return 0;
+            }
+            int days = 1;
+            for (int i = m_state.m_statisticsHistory.Count - 1; i >= 0 && m_state.m_statisticsHistory[i].m_profit > 0; --i)
+            {
+                ++days;
+            }
+            return days;
+        }
+
+        /// <summary>
+        /// The percentage of their patients the insurance companies send: 100 with no reputation,
+        /// up to 200 with full reputation, plus the prestige bonuses the companies granted.
+        /// </summary>
+        public float GetPrestigePatientsModifier()
+        {
+            return GetPrestigePatientsModifier(m_state.m_dailyStatistics);
+        }
+
+        public float GetPrestigePatientsModifierLastDay()
+        {
+            return GetPrestigePatientsModifier(m_state.m_statisticsHistory.Count > 0 ? m_state.m_statisticsHistory[m_state.m_statisticsHistory.Count - 1] : m_state.m_dailyStatistics);
+        }
+
+        private static float GetPrestigePatientsModifier(DailyStatistics statistics)
+        {
+            float modifier = 100f * (1f + statistics.m_reputation);
+            foreach (InsuranceCompany insuranceCompany in InsuranceManager.Instance.m_state.m_insuranceCompanies)
+            {
+                modifier += insuranceCompany.m_prestigeBonusPercent;
+            }
+            return modifier;
         }
 
         public bool HasEmergencyNightClinic()

@@ -66,6 +66,14 @@ namespace UnityEngine
             DestroyImmediate(obj);
         }
 
+        /// <summary>
+        /// Keeps the object's GameObject when another scene is loaded.
+        /// </summary>
+        public static void DontDestroyOnLoad(Object target)
+        {
+            (target as GameObject ?? ((Component)target).gameObject).m_dontDestroyOnLoad = true;
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)CloneObject(original, null);
@@ -244,6 +252,8 @@ namespace UnityEngine
         /// </summary>
         public bool m_sceneStandIn;
 
+        public bool m_dontDestroyOnLoad;
+
         public Transform transform { get; private set; }
 
         public GameObject gameObject { get { return this; } }
@@ -411,7 +421,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Gives the public GameObject and component fields that the inspector would have wired a
-        /// stand-in child object of their own.
+        /// stand-in child object of their own; a public list starts empty, as the inspector leaves
+        /// it.
         /// </summary>
         private void FillSceneFields(Component component)
         {
@@ -429,6 +440,10 @@ namespace UnityEngine
                         child.m_sceneStandIn = true;
                         child.transform.SetParent(transform);
                         field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)child : child.FindOrAdd(field.FieldType));
+                    }
+                    else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        field.SetValue(component, Activator.CreateInstance(field.FieldType));
                     }
                 }
             }
