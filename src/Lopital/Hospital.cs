@@ -40,6 +40,17 @@ namespace Lopital
         /// The side the player looks at the map from; NE shows the map as it is stored.
         /// </summary>
         public Direction m_rotation = Direction.NE;
+        /// <summary>
+        /// The hard-core options, each for all patients or only the player-controlled ones and
+        /// those of controlled doctors; the level counts the options on (0 to 3).
+        /// </summary>
+        public bool m_diagnosePercentageAll;
+        public bool m_diagnosePercentageControlled;
+        public bool m_hiddenSymptomNumberAll;
+        public bool m_hiddenSymptomNumberControlled;
+        public bool m_pulsingHiddenSymptomAll;
+        public bool m_pulsingHiddenSymptomControlled;
+        public int m_hardCoreModelevel;
     }
 
     /// <summary>

@@ -20,6 +20,7 @@ public class DepartmentTests
         Assert.False(emergency.AcceptsOutpatients());
 
         TileObject officeDesk = MapScriptInterface.Instance.GetCenterObjectAt(new Vector2i(12, 2), 0);
+        HiringManager.Instance.Reset();
         HiringManager.Instance.m_workspace = officeDesk;
         HiringManager.Instance.m_shift = Shift.DAY;
         HiringManager.Instance.HireCharacter(HiringManager.Instance.m_availableCharacters[emergency.GetDepartmentType()].m_availableNormalDoctors[0]);
