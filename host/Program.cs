@@ -36,13 +36,53 @@ public static class Program
         "MapEditorUIController",
         "InspectorDebugController",
         "InGameMenuController",
+        "closed ExaminationsPanelController",
+        "closed DiagnosesTable",
+        "closed HardCoreModePanelController",
+        "closed DepartmentManagementLogisticsHybridController",
+        "LogisticsUIController",
+        "closed EmployeesTable",
     };
+
+    /// <summary>
+    /// The lists of objects the scene's panels and prefabs hold, with their lengths.
+    /// </summary>
+    static readonly string[] SceneLists =
+    {
+        "HiringPanelController.m_doctorCharacters 4",
+        "HiringPanelController.m_doctorCharactersBackGround 4",
+        "HiringPanelController.m_nurseCharacters 4",
+        "HiringPanelController.m_nurseCharactersBackGround 4",
+        "HiringPanelController.m_technologistCharacters 6",
+        "HiringPanelController.m_technologistCharactersBackGround 6",
+        "HiringPanelController.m_administationCharacters 1",
+        "HiringPanelController.m_administationCharactersBackGround 1",
+        "LogisticsWorkspacePanelController.m_dayRoles 5",
+        "LogisticsWorkspacePanelController.m_nightRoles 5",
+    };
+
+    /// <summary>
+    /// The children that an object of the scene's panels and prefabs holds, by the component each
+    /// child holds, in order.
+    /// </summary>
+    static readonly string[] SceneChildren =
+    {
+        "CharacterPanelController.m_prefabTabButton Image Image IconButtonController",
+    };
+
+    /// <summary>
+    /// The components the game adds to objects itself at run time, which the scene never holds.
+    /// </summary>
+    static readonly string[] RunTimeComponents = { "TableController" };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };
 
     static bool sm_failed;
 
     static GameObject sm_hovered;
+
+    /// <summary>What the last call returned, named `_` in a path.</summary>
+    static object sm_result;
 
     public static int Main(string[] args)
     {
@@ -80,6 +120,15 @@ public static class Program
     /// </summary>
     public static void BuildScene()
     {
+        foreach (string entry in SceneLists)
+        {
+            GameObject.sm_sceneListSizes[entry.Split(' ')[0]] = int.Parse(entry.Split(' ')[1]);
+        }
+        GameObject.sm_runTimeComponents.UnionWith(RunTimeComponents.Select(FindType));
+        foreach (string entry in SceneChildren)
+        {
+            GameObject.sm_sceneChildren[entry.Split(' ')[0]] = entry.Split(' ').Skip(1).Select(FindType).ToArray();
+        }
         foreach (string entry in SceneBehaviours)
         {
             string name = entry.Replace("closed ", "");
@@ -237,6 +286,7 @@ public static class Program
         object result = method.Invoke(method.IsStatic ? null : owner, values);
         if (method.ReturnType != typeof(void))
         {
+            sm_result = result;
             Console.WriteLine(Format(result));
         }
     }
@@ -297,15 +347,15 @@ public static class Program
         int first = 1;
         string head = parts[0];
         int index = ParseIndex(ref head);
-        Type headType = FindType(head);
+        Type headType = head == "_" ? sm_result?.GetType() : FindType(head);
         while (headType == null && first < parts.Length)
         {
             head = head + "." + parts[first++];
             headType = FindType(head);
         }
-        object current = null;
+        object current = head == "_" ? sm_result : null;
         type = headType ?? throw new ArgumentException("no type " + parts[0]);
-        if (typeof(MonoBehaviour).IsAssignableFrom(headType))
+        if (current == null && typeof(MonoBehaviour).IsAssignableFrom(headType))
         {
             current = FindBehaviour(parts[0]);
         }
@@ -402,6 +452,13 @@ public static class Program
 
     static object Convert(string text, Type type)
     {
+        if (typeof(Delegate).IsAssignableFrom(type) && text != "null")
+        {
+            // A method given by path, bound to its object as a scene's event is.
+            int dot = text.LastIndexOf('.');
+            object owner = Resolve(text.Substring(0, dot), out Type ownerType);
+            return owner == null ? Delegate.CreateDelegate(type, ownerType, text.Substring(dot + 1)) : Delegate.CreateDelegate(type, owner, text.Substring(dot + 1));
+        }
         if (type == typeof(string) || type == typeof(object))
         {
             return text;

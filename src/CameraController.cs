@@ -11,6 +11,12 @@ public class CameraController : MonoBehaviour
 
     public Vector2 m_position;
 
+    /// <summary>
+    /// The doctor mode's panel of controlled doctors, whose camera follow the character panel's
+    /// follow turns off.
+    /// </summary>
+    public GameObject m_controlledDoctorsPanel;
+
     void Awake()
     {
         sm_instance = this;

@@ -84,7 +84,7 @@ public class CharacterPanelController : MonoBehaviour, SelectDepartmentListener
                     GlobalEventManager.Instance.OnGlobalEvent(new GlobalEvent
                     {
                         m_eventType = GlobalEventType.CHARACTER_SELECTED_PATIENT,
-                        m_entity = m_character
+                        m_entity = value
                     });
                 }
                 else if (value.GetComponent<BehaviorDoctor>() != null)
@@ -92,7 +92,7 @@ public class CharacterPanelController : MonoBehaviour, SelectDepartmentListener
                     GlobalEventManager.Instance.OnGlobalEvent(new GlobalEvent
                     {
                         m_eventType = GlobalEventType.CHARACTER_SELECTED_DOCTOR,
-                        m_entity = m_character
+                        m_entity = value
                     });
                 }
                 else if (value.GetComponent<BehaviorNurse>() != null)
@@ -100,7 +100,7 @@ public class CharacterPanelController : MonoBehaviour, SelectDepartmentListener
                     GlobalEventManager.Instance.OnGlobalEvent(new GlobalEvent
                     {
                         m_eventType = GlobalEventType.CHARACTER_SELECTED_NURSE,
-                        m_entity = m_character
+                        m_entity = value
                     });
                 }
                 else if (value.GetComponent<BehaviorLabSpecialist>() != null)
@@ -108,7 +108,7 @@ public class CharacterPanelController : MonoBehaviour, SelectDepartmentListener
                     GlobalEventManager.Instance.OnGlobalEvent(new GlobalEvent
                     {
                         m_eventType = GlobalEventType.CHARACTER_SELECTED_LAB_SPECIALIST,
-                        m_entity = m_character
+                        m_entity = value
                     });
                 }
             }

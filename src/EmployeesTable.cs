@@ -464,7 +464,7 @@ public class EmployeesTable : MonoBehaviour, TableSelectionListener {
         }
 
         // Shift:
-        if (employeeComp.m_state.m_shift == EShift.DAY_SHIFT)
+        if (employeeComp.m_state.m_shift == Shift.DAY)
         {
             
             tableController.GetItem(rowToFillIndex, 6).m_gameObject.GetComponentInChildren<Image>().sprite =

@@ -319,7 +319,7 @@ public class HiringPanelController : MonoBehaviour, SelectDepartmentListener
 
     public void UpdateShiftButtons(bool clinic)
     {
-        if( HiringManager.Instance.m_shift == Shift.DayShift )
+        if( HiringManager.Instance.m_shift == Shift.DAY )
         {
             m_buttonDayShift.SetActive( true );
             m_buttonNightShift.SetActive( false );

@@ -61,6 +61,14 @@ public class MapEditorController : MonoBehaviour
         Hospital.Instance.Update(Time.deltaTime);
     }
 
+    /// <summary>
+    /// Hospital.m_currentFloorIndex changed. The floor renderer would draw the floor now shown;
+    /// its stand-in draws nothing, so there is nothing to draw again.
+    /// </summary>
+    public void OnFloorChanged()
+    {
+    }
+
     public void SetState(MapEditorState state, string objectID)
     {
         m_mapEditorState = state;

@@ -27,5 +27,25 @@ namespace Lopital
         {
             m_characterHistory.RemoveAll(pointer => pointer == character);
         }
+
+        /// <summary>
+        /// A character already in the history keeps its place.
+        /// </summary>
+        public void AddCharacterToHistory(Entity character)
+        {
+            if (!m_characterHistory.Exists(pointer => pointer == character))
+            {
+                m_characterHistory.Add(character);
+            }
+        }
+
+        /// <summary>
+        /// The history itself, without characters that no longer exist.
+        /// </summary>
+        public List<EntityIDPointer<Entity>> GetCharacterHistory()
+        {
+            m_characterHistory.RemoveAll(pointer => pointer.GetEntity() == null);
+            return m_characterHistory;
+        }
     }
 }

@@ -14,6 +14,14 @@ namespace Lopital
         {
             return m_firstName + " " + m_lastName;
         }
+
+        /// <summary>
+        /// The gender, as the staff table shows it.
+        /// </summary>
+        public string GetGendrage()
+        {
+            return StringTable.GetInstance().GetLocalizedText(m_gender.Entry);
+        }
     }
 
     public class CharacterPersonalInfoComponent : GLib.Component
@@ -33,6 +41,12 @@ namespace Lopital
         public override object GetPersistentData()
         {
             return m_personalInfo;
+        }
+
+        public void SetName( string firstName, string lastName )
+        {
+            m_personalInfo.m_firstName = firstName;
+            m_personalInfo.m_lastName = lastName;
         }
 
         public override void Update( float deltaTime )

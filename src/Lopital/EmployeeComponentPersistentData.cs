@@ -38,5 +38,9 @@ namespace Lopital
         public EntityIDPointer<Entity> m_reservedByPatient;
         public string m_reservedForProcedureLocID;
         public bool m_playerCreatedCharacter;
+        /// <summary>
+        /// The day he was hired.
+        /// </summary>
+        public int m_startDay;
     }
 }

@@ -30,6 +30,10 @@ namespace Lopital
         public GlobalEventType m_eventType;
         public string m_databaseID;
         public GameDBDepartment m_department;
+        /// <summary>
+        /// The character the event is about (a selected character).
+        /// </summary>
+        public GLib.EntityIDPointer<GLib.Entity> m_entity;
     }
 
     public class GlobalEventManager

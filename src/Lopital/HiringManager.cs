@@ -156,6 +156,7 @@ namespace Lopital
             EmployeeComponent employee = character.GetComponent<EmployeeComponent>();
             employee.m_state.m_department = department;
             employee.m_state.m_shift = m_shift;
+            employee.m_state.m_startDay = DayTime.Instance.GetDay();
             department.AddCharacter(character);
 
             Vector2i entrance = MapScriptInterface.Instance.GetRandomSpawnPosition();

@@ -94,5 +94,16 @@ namespace Lopital
                 NotificationManager.GetInstance().AddMessage( m_entity, "NOTIF_PERK_REVEALED", StringTable.GetInstance().GetLocalizedText( perkID ) );
             }
         }
+
+        public void RevealAllPerks( bool notify )
+        {
+            foreach( PerkEntry perk in m_perkSet.m_perks )
+            {
+                if( perk.m_hidden )
+                {
+                    RevealPerk( perk.m_perk.m_databaseID, notify );
+                }
+            }
+        }
     }
 }

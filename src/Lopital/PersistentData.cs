@@ -210,6 +210,7 @@ namespace Lopital
         public int m_receptionWorkspaceCount;
         public int m_nursesStationWorkspaceCount;
         public int m_statlabWorkspaceCount;
+        public int m_xrayWorkspaceCount;
         public int m_cleaningCartCount;
     }
 

@@ -695,6 +695,15 @@ namespace Lopital
             return null;
         }
 
+        /// <summary>
+        /// The procedure running on the patient now is a surgery.
+        /// </summary>
+        public bool IsPatientInSurgery()
+        {
+            ProcedureScript script = m_state.m_currentProcedureScript.GetEntity();
+            return script != null && script.m_stateData.m_treatment.Entry != null && script.m_stateData.m_treatment.Entry.TreatmentType == TreatmentType.SURGERY;
+        }
+
         public bool DidPatientHaveSurgery()
         {
             return m_state.m_procedureQueue.m_finishedTreatmentStates.Exists(t => t.m_treatment.Entry.TreatmentType == TreatmentType.SURGERY);

@@ -163,6 +163,22 @@ namespace Lopital
             return count;
         }
 
+        /// <summary>
+        /// The employees who have a workspace in the room on that shift.
+        /// </summary>
+        public int GetEmployeeCount(Shift shift)
+        {
+            int count = 0;
+            foreach (TileObject tileObject in GetObjects())
+            {
+                if (tileObject.GetWorkspaceOwner(shift) != null)
+                {
+                    ++count;
+                }
+            }
+            return count;
+        }
+
         public TileObject GetFirstObjectWithTag(string tag, int floorIndex)
         {
             foreach (TileObject tileObject in GetObjects())

@@ -338,7 +338,7 @@ namespace UnityEngine
                     return found;
                 }
             }
-            if (m_sceneStandIn && typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract)
+            if (m_sceneStandIn && typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract && !sm_runTimeComponents.Contains(typeof(T)))
             {
                 return (T)(object)AddComponent(typeof(T));
             }
@@ -420,9 +420,26 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// How many objects the scene wires into a public list, by "Type.field".
+        /// </summary>
+        public static readonly Dictionary<string, int> sm_sceneListSizes = new Dictionary<string, int>();
+
+        /// <summary>
+        /// Components the game adds itself at run time, which no object of the scene holds.
+        /// </summary>
+        public static readonly HashSet<Type> sm_runTimeComponents = new HashSet<Type>();
+
+        /// <summary>
+        /// The children, by the component each holds, that the scene gives the object it wires into
+        /// "Type.field".
+        /// </summary>
+        public static readonly Dictionary<string, Type[]> sm_sceneChildren = new Dictionary<string, Type[]>();
+
+        /// <summary>
         /// Gives the public GameObject and component fields that the inspector would have wired a
-        /// stand-in child object of their own; a public list starts empty, as the inspector leaves
-        /// it.
+        /// stand-in child object of their own, with the children sm_sceneChildren names; a public
+        /// list gets as many as sm_sceneListSizes says; a list not named there, or an array,
+        /// starts empty, as the inspector leaves it.
         /// </summary>
         private void FillSceneFields(Component component)
         {
@@ -439,11 +456,32 @@ namespace UnityEngine
                         GameObject child = new GameObject(field.Name);
                         child.m_sceneStandIn = true;
                         child.transform.SetParent(transform);
+                        foreach (Type kind in sm_sceneChildren.TryGetValue(type.Name + "." + field.Name, out Type[] kinds) ? kinds : Type.EmptyTypes)
+                        {
+                            GameObject grandchild = new GameObject(kind.Name);
+                            grandchild.m_sceneStandIn = true;
+                            grandchild.transform.SetParent(child.transform);
+                            grandchild.AddComponent(kind);
+                        }
                         field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)child : child.FindOrAdd(field.FieldType));
                     }
                     else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
                     {
-                        field.SetValue(component, Activator.CreateInstance(field.FieldType));
+                        IList list = (IList)Activator.CreateInstance(field.FieldType);
+                        Type element = field.FieldType.GetGenericArguments()[0];
+                        sm_sceneListSizes.TryGetValue(type.Name + "." + field.Name, out int count);
+                        for (int i = 0; i < count; i++)
+                        {
+                            GameObject child = new GameObject(field.Name + i);
+                            child.m_sceneStandIn = true;
+                            child.transform.SetParent(transform);
+                            list.Add(element == typeof(GameObject) ? child : child.FindOrAdd(element));
+                        }
+                        field.SetValue(component, list);
+                    }
+                    else if (field.FieldType.IsArray)
+                    {
+                        field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), 0));
                     }
                 }
             }

@@ -61,8 +61,14 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.UI
 {
+    public struct ColorBlock
+    {
+        public Color normalColor;
+    }
+
     public class Selectable : Behaviour
     {
+        public ColorBlock colors;
     }
 
     public class Button : Selectable, IPointerClickHandler

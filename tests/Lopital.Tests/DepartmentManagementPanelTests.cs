@@ -1,0 +1,89 @@
+using System.Linq;
+using Lopital;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class DepartmentManagementPanelTests
+{
+    const string PANEL = "DepartmentManagementLogisticsHybridController";
+
+    // the emergency's management panel, opened on a new game
+    static DepartmentManagementLogisticsHybridController Open()
+    {
+        Game.Start(3);
+        Program.Run("call " + PANEL + ".gameObject.SetActive True");
+        Program.Run("frames 1");
+        return MonoBehaviour.sm_live.OfType<DepartmentManagementLogisticsHybridController>().First();
+    }
+
+    // a day doctor at the emergency's desk with that object index
+    static void HireDoctor(int desk)
+    {
+        HiringManager.Instance.m_shift = Shift.DAY;
+        Program.Run("set HiringManager.Instance.m_workspace Hospital.Instance.m_departments[0].m_departmentPersistentData.m_objects[" + desk + "]");
+        Program.Run("call HiringManager.Instance.HireCharacter HiringManager.Instance.m_availableCharacters[0].Value.m_availableNormalDoctors[0]");
+    }
+
+    static string Icon(GameObject validityIcon)
+    {
+        return validityIcon.GetComponent<Image>().sprite.name;
+    }
+
+    [Fact]
+    public void CertaintyButtonWritesTheThreshold()
+    {
+        DepartmentManagementLogisticsHybridController panel = Open();
+        Program.Run("click " + PANEL + ".m_buttonCertaintyHigh");
+        Assert.Equal(100, Hospital.Instance.GetActiveDepartment().m_departmentPersistentData.m_thresholdOfCertainty);
+        Assert.Equal("High certainty", panel.m_textCertainty.GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void ChiefDoctorIsChosenThroughThePicker()
+    {
+        DepartmentManagementLogisticsHybridController panel = Open();
+        HireDoctor(8);
+        HireDoctor(12);
+        Program.Run("frames 1");
+        Program.Run("click " + PANEL + ".m_chiefDoctorSegmentStatic.transform[0]");
+        Program.Run("frames 1");
+        Program.Run("click SelectCharacterFloatingController.m_rows[1]");
+        Department emergency = Hospital.Instance.GetActiveDepartment();
+        Assert.Equal(emergency.m_departmentPersistentData.m_doctors[1], emergency.m_departmentPersistentData.m_chiefDoctor);
+        Assert.False(panel.m_selectChiefDoctorPanel.activeSelf);
+    }
+
+    [Fact]
+    public void ClosingNeedsConfirmingAndReopeningSpawnsTodaysPatients()
+    {
+        DepartmentManagementLogisticsHybridController panel = Open();
+        panel.m_confirmCloseDepartmentPanel.AddComponent<ConfirmCloseDepartmentPanelController>();
+        panel.m_confirmCloseDepartmentPanel.SetActive(false);
+        InsuranceCompany company = InsuranceManager.Instance.m_state.m_insuranceCompanies[0];
+        company.m_isContracted = true;
+        Program.Run("click " + PANEL + ".m_closeDepartmentButton");
+        Assert.False(Hospital.Instance.GetActiveDepartment().IsClosed());
+        Program.Run("frames 1");
+        Program.Run("click ConfirmCloseDepartmentPanelController.m_confirmButton");
+        Assert.True(Hospital.Instance.GetActiveDepartment().IsClosed());
+        Assert.False(panel.m_confirmCloseDepartmentPanel.activeSelf);
+        Assert.Equal(0, company.DEBUG_CountGeneratedOutpatients());
+        Program.Run("click " + PANEL + ".m_closeDepartmentButton");
+        Assert.False(Hospital.Instance.GetActiveDepartment().IsClosed());
+        Assert.True(company.DEBUG_CountGeneratedOutpatients() > 0);
+    }
+
+    [Fact]
+    public void ValidityIconsFollowTheDepartmentsStaff()
+    {
+        DepartmentManagementLogisticsHybridController panel = Open();
+        Assert.Equal("170", Icon(panel.m_validityIconClinicStaff));
+        HireDoctor(8);
+        // the doctor takes his office when his shift starts at 7:00
+        DayTime.Instance.m_state.m_hours = 6.999f;
+        Program.Run("frames 70");
+        Assert.Equal("169", Icon(panel.m_validityIconClinicStaff));
+        Assert.Equal("170", Icon(panel.m_validityIconHospitalizationStaff));
+    }
+}
