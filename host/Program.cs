@@ -39,6 +39,7 @@ public static class Program
         "closed ExaminationsPanelController",
         "closed DiagnosesTable",
         "closed HardCoreModePanelController",
+        "closed DoctorModePanelController",
     };
 
     static readonly Assembly[] Assemblies = { typeof(StreamingAssetManager).Assembly, typeof(GameObject).Assembly, typeof(object).Assembly };

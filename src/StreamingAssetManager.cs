@@ -12,6 +12,8 @@ public class StreamingAssetManager : MonoBehaviour
 
     public bool m_loadRequested;
 
+    public GameObject m_segmentItemControlledPatientPortraitPrefab;
+
     private bool m_ready;
 
     public static StreamingAssetManager GetInstance()

@@ -37,6 +37,10 @@ namespace Lopital
         public int m_successfulEventsInARow;
         public List<EntityIDPointer<Entity>> m_controlledDoctors = new List<EntityIDPointer<Entity>>();
         /// <summary>
+        /// The controlled doctor whose patients the doctor-mode panel lists; unset for none.
+        /// </summary>
+        public EntityIDPointer<Entity> m_selectedControlledDoctor;
+        /// <summary>
         /// The side the player looks at the map from; NE shows the map as it is stored.
         /// </summary>
         public Direction m_rotation = Direction.NE;
@@ -353,6 +357,31 @@ namespace Lopital
         /// <summary>
         /// On Halloween the dead walk.
         /// </summary>
+        /// <summary>
+        /// The patients in the hospital whose doctor this is; with includePastPatients also those he
+        /// has seen who now have another doctor, with includeLeaving those already sent home or away,
+        /// and with includeHospitalized those staying in a ward.
+        /// </summary>
+        public PatientsOfADoctor GetPatientsOfADoctor(Entity doctor, bool includeLeaving, bool includePastPatients, bool includeHospitalized)
+        {
+            PatientsOfADoctor patients = new PatientsOfADoctor();
+            foreach (Entity character in m_characters)
+            {
+                BehaviorPatient behavior = character.GetComponent<BehaviorPatient>();
+                if (behavior == null
+                    || (!includeLeaving && (behavior.m_state.m_sentHome || behavior.m_state.m_sentAway))
+                    || (!includeHospitalized && character.GetComponent<HospitalizationComponent>().IsHospitalized()))
+                {
+                    continue;
+                }
+                if (behavior.m_state.m_doctor == doctor || (includePastPatients && behavior.m_state.m_pastDoctors.Contains(doctor)))
+                {
+                    patients.m_currentPatients.Add(character);
+                }
+            }
+            return patients;
+        }
+
         public bool IsZombieTime()
         {
             return System.DateTime.Now.Month == 10 && System.DateTime.Now.Day == 31;
