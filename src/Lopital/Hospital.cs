@@ -355,9 +355,6 @@ namespace Lopital
         }
 
         /// <summary>
-        /// On Halloween the dead walk.
-        /// </summary>
-        /// <summary>
         /// The patients in the hospital whose doctor this is; with includePastPatients also those he
         /// has seen who now have another doctor, with includeLeaving those already sent home or away,
         /// and with includeHospitalized those staying in a ward.
@@ -382,6 +379,9 @@ namespace Lopital
             return patients;
         }
 
+        /// <summary>
+        /// On Halloween the dead walk.
+        /// </summary>
         public bool IsZombieTime()
         {
             return System.DateTime.Now.Month == 10 && System.DateTime.Now.Day == 31;
