@@ -105,6 +105,8 @@ namespace Lopital
         /// </summary>
         public void Reset()
         {
+            m_workspace = null;
+            HiredCharacter = null;
             m_availableCharacters = new Dictionary<GameDBDepartment, AvailableCharacters>();
             foreach (GameDBDepartment department in Database.Instance.GetEntries<GameDBDepartment>())
             {

@@ -14,6 +14,7 @@ public static class Game
     {
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "lopital-tests-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.Reload();
+        Time.deltaTime = 1f / 30f;
         foreach (MonoBehaviour behaviour in MonoBehaviour.sm_live.ToArray())
         {
             UnityEngine.Object.DestroyImmediate(behaviour.gameObject);

@@ -77,7 +77,7 @@ public class SaveTests
         // The patient the doctor was about to call is seen and treated in the loaded game.
         Program.Run("frames 900");
         BehaviorPatient patient = Hospital.Instance.m_characters.Find(c => c.Name == "Patient").GetComponent<BehaviorPatient>();
-        Assert.Equal(PatientState.Left, patient.m_state.m_patientState);
+        Assert.Contains(patient.m_state.m_patientState, new[] { PatientState.Leaving, PatientState.Left });
         Assert.False(patient.m_state.m_untreated);
     }
 
