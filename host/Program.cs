@@ -42,6 +42,7 @@ public static class Program
         "closed DepartmentManagementLogisticsHybridController",
         "LogisticsUIController",
         "closed EmployeesTable",
+        "closed DoctorModePanelController",
     };
 
     /// <summary>

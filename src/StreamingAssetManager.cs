@@ -13,6 +13,7 @@ public class StreamingAssetManager : MonoBehaviour
     public bool m_loadRequested;
 
     public GameObject m_segmentItemSmallIconTextTextPrefab;
+    public GameObject m_segmentItemControlledPatientPortraitPrefab;
 
     private bool m_ready;
 
