@@ -15,6 +15,7 @@ public static class Game
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "lopital-tests-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.Reload();
         Time.deltaTime = 1f / 30f;
+        UnityEngine.Random.InitState(1);
         foreach (MonoBehaviour behaviour in MonoBehaviour.sm_live.ToArray())
         {
             UnityEngine.Object.DestroyImmediate(behaviour.gameObject);
