@@ -1,3 +1,5 @@
+// Stand-in for the sound engine's emitter on an entity: it plays nothing. It is in src/ because
+// it is a game component (GLib.Component).
 namespace GLib
 {
     public enum SoundEventCategory
