@@ -1183,6 +1183,7 @@ public class HiringPanelController : MonoBehaviour, SelectDepartmentListener
 
         // Same rule as for anesthesiologists: with a requirement of zero, the text shows the plain
         // count and zero hired is marked optional.
+        m_nurseCharactersBackGround[1].SetActive(false);
         if (surgeryNurseNeeded == 0)
         {
             if (surgeryNurseHired == 0)
