@@ -88,17 +88,12 @@ namespace Lopital
         /// </summary>
         public EntityIDPointer<TileObject> m_workspace;
         public Shift m_shift;
-        public Dictionary<GameDBDepartment, AvailableCharacters> m_availableCharacters;
+        public Dictionary<GameDBDepartment, AvailableCharacters> m_availableCharacters = new Dictionary<GameDBDepartment, AvailableCharacters>();
 
         /// <summary>
         /// An employee hired with no workspace, until the player places him.
         /// </summary>
         public Entity HiredCharacter { get; set; }
-
-        private HiringManager()
-        {
-            Reset();
-        }
 
         /// <summary>
         /// New pools of candidates for a new game, for every department type of the database.
