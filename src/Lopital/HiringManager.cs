@@ -181,13 +181,7 @@ namespace Lopital
             LopitalTypes occupationType = GetOccupationType(characterType);
             Entity character = new Entity(characterType.ToString(), (uint)occupationType);
 
-            CharacterPersonalInfoComponent personalInfo = new CharacterPersonalInfoComponent(character);
-            List<GameDBGender> genders = new List<GameDBGender>(Database.Instance.GetEntries<GameDBGender>());
-            GameDBGender gender = genders[Random.Range(0, genders.Count)];
-            personalInfo.m_personalInfo.m_gender = gender;
-            personalInfo.m_personalInfo.m_firstName = gender.FirstNames[Random.Range(0, gender.FirstNames.Length)];
-            personalInfo.m_personalInfo.m_lastName = gender.LastNames[Random.Range(0, gender.LastNames.Length)];
-            character.AddComponent(personalInfo);
+            CharacterPersonalInfoComponent personalInfo = LopitalEntityFactory.AddRandomPersonalInfo(character);
 
             EmployeeComponent employee = new EmployeeComponent(character);
             int maxLevel = occupationType == LopitalTypes.CharacterDoctor ? 5 : 3;

@@ -159,14 +159,8 @@ namespace Lopital
         {
             Entity patient = new Entity("Patient", (uint)LopitalTypes.CharacterPatient);
 
-            CharacterPersonalInfoComponent personalInfo = new CharacterPersonalInfoComponent(patient);
-            List<GameDBGender> genders = new List<GameDBGender>(Database.Instance.GetEntries<GameDBGender>());
-            GameDBGender gender = genders[UnityEngine.Random.Range(0, genders.Count)];
-            personalInfo.m_personalInfo.m_gender = gender;
-            personalInfo.m_personalInfo.m_firstName = gender.FirstNames[UnityEngine.Random.Range(0, gender.FirstNames.Length)];
-            personalInfo.m_personalInfo.m_lastName = gender.LastNames[UnityEngine.Random.Range(0, gender.LastNames.Length)];
+            CharacterPersonalInfoComponent personalInfo = AddRandomPersonalInfo(patient);
             personalInfo.m_personalInfo.m_insuranceCompany = insuranceCompany;
-            patient.AddComponent(personalInfo);
 
             BehaviorPatient behavior = new BehaviorPatient(patient);
             behavior.m_state.m_medicalCondition = new MedicalCondition(condition);
@@ -174,13 +168,7 @@ namespace Lopital
             behavior.m_state.m_fVisitTime = DayTime.Instance.GetDayTimeHours();
             patient.AddComponent(behavior);
 
-            WalkComponent walkComponent = new WalkComponent(patient);
-            walkComponent.m_state.m_currentPosition = spawn;
-            walkComponent.m_state.m_floorIndex = floor.m_floorIndex;
-            patient.AddComponent(walkComponent);
-            GridComponent gridComponent = new GridComponent(patient);
-            gridComponent.SetGridPosition(spawn);
-            patient.AddComponent(gridComponent);
+            AddWalkAndGrid(patient, floor, spawn);
 
             patient.AddComponent(new HospitalizationComponent(patient));
             patient.AddComponent(new ProcedureComponent(patient));
@@ -200,14 +188,34 @@ namespace Lopital
         {
             Entity visitor = new Entity("Visitor", (uint)LopitalTypes.CharacterVisitor);
             visitor.AddComponent(new BehaviorVisitor(visitor));
-            WalkComponent walkComponent = new WalkComponent(visitor);
-            walkComponent.m_state.m_currentPosition = spawn;
-            walkComponent.m_state.m_floorIndex = floor.m_floorIndex;
-            visitor.AddComponent(walkComponent);
-            GridComponent gridComponent = new GridComponent(visitor);
-            gridComponent.SetGridPosition(spawn);
-            visitor.AddComponent(gridComponent);
+            AddWalkAndGrid(visitor, floor, spawn);
             return visitor;
+        }
+
+        /// <summary>
+        /// A person of a random gender of the database, with a first and last name of that gender.
+        /// </summary>
+        public static CharacterPersonalInfoComponent AddRandomPersonalInfo(Entity character)
+        {
+            CharacterPersonalInfoComponent personalInfo = new CharacterPersonalInfoComponent(character);
+            List<GameDBGender> genders = new List<GameDBGender>(Database.Instance.GetEntries<GameDBGender>());
+            GameDBGender gender = genders[UnityEngine.Random.Range(0, genders.Count)];
+            personalInfo.m_personalInfo.m_gender = gender;
+            personalInfo.m_personalInfo.m_firstName = gender.FirstNames[UnityEngine.Random.Range(0, gender.FirstNames.Length)];
+            personalInfo.m_personalInfo.m_lastName = gender.LastNames[UnityEngine.Random.Range(0, gender.LastNames.Length)];
+            character.AddComponent(personalInfo);
+            return personalInfo;
+        }
+
+        private static void AddWalkAndGrid(Entity character, Floor floor, Vector2i tile)
+        {
+            WalkComponent walkComponent = new WalkComponent(character);
+            walkComponent.m_state.m_currentPosition = tile;
+            walkComponent.m_state.m_floorIndex = floor.m_floorIndex;
+            character.AddComponent(walkComponent);
+            GridComponent gridComponent = new GridComponent(character);
+            gridComponent.SetGridPosition(tile);
+            character.AddComponent(gridComponent);
         }
     }
 
