@@ -441,6 +441,14 @@ namespace UnityEngine
         /// list gets as many as sm_sceneListSizes says; a list not named there, or an array,
         /// starts empty, as the inspector leaves it.
         /// </summary>
+        private static GameObject NewStandInChild(string name, Transform parent)
+        {
+            GameObject child = new GameObject(name);
+            child.m_sceneStandIn = true;
+            child.transform.SetParent(parent);
+            return child;
+        }
+
         private void FillSceneFields(Component component)
         {
             for (Type type = component.GetType(); type != null && type.Assembly != typeof(GameObject).Assembly; type = type.BaseType)
@@ -453,15 +461,10 @@ namespace UnityEngine
                     }
                     if (field.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract))
                     {
-                        GameObject child = new GameObject(field.Name);
-                        child.m_sceneStandIn = true;
-                        child.transform.SetParent(transform);
+                        GameObject child = NewStandInChild(field.Name, transform);
                         foreach (Type kind in sm_sceneChildren.TryGetValue(type.Name + "." + field.Name, out Type[] kinds) ? kinds : Type.EmptyTypes)
                         {
-                            GameObject grandchild = new GameObject(kind.Name);
-                            grandchild.m_sceneStandIn = true;
-                            grandchild.transform.SetParent(child.transform);
-                            grandchild.AddComponent(kind);
+                            NewStandInChild(kind.Name, child.transform).AddComponent(kind);
                         }
                         field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)child : child.FindOrAdd(field.FieldType));
                     }
@@ -472,9 +475,7 @@ namespace UnityEngine
                         sm_sceneListSizes.TryGetValue(type.Name + "." + field.Name, out int count);
                         for (int i = 0; i < count; i++)
                         {
-                            GameObject child = new GameObject(field.Name + i);
-                            child.m_sceneStandIn = true;
-                            child.transform.SetParent(transform);
+                            GameObject child = NewStandInChild(field.Name + i, transform);
                             list.Add(element == typeof(GameObject) ? child : child.FindOrAdd(element));
                         }
                         field.SetValue(component, list);
