@@ -202,16 +202,30 @@ namespace Lopital
         }
 
         /// <summary>
-        /// The hospital's patient figures for today are the sums of the departments' figures.
+        /// The hospital's patient figures, incomes and wages for today are the sums of the
+        /// departments' figures; its reputation is the mean of those of the departments that take
+        /// patients.
         /// </summary>
         public void UpdateCurrentStatistics()
         {
             DailyStatistics sum = new DailyStatistics();
+            int activeDepartments = 0;
             foreach (Department department in m_departments)
             {
                 sum.Add(department.m_departmentPersistentData.m_todaysStatistics);
+                if (department.AcceptsOutpatients() || department.AcceptsInpatients())
+                {
+                    sum.m_reputation += department.m_departmentPersistentData.m_todaysStatistics.m_reputation;
+                    ++activeDepartments;
+                }
             }
             DailyStatistics today = m_state.m_dailyStatistics;
+            today.m_incomeClinic = sum.m_incomeClinic;
+            today.m_incomeHospitalization = sum.m_incomeHospitalization;
+            today.m_incomeFood = sum.m_incomeFood;
+            today.m_wagesClinic = sum.m_wagesClinic;
+            today.m_wagesHospitalization = sum.m_wagesHospitalization;
+            today.m_reputation = activeDepartments > 0 ? sum.m_reputation / activeDepartments : 0f;
             today.m_treatedPatients = sum.m_treatedPatients;
             today.m_treatedAmbulancePatients = sum.m_treatedAmbulancePatients;
             today.m_untreatedPatients = sum.m_untreatedPatients;

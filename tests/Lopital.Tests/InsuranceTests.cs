@@ -75,6 +75,13 @@ public class InsuranceTests
         Assert.Equal(105000, Hospital.Instance.m_state.m_budget.m_currentBalance);
         Assert.True(Company(0).m_unlockedExtraPatients);
         Assert.False(MapScriptInterface.Instance.GetDepartmentOfType(Database.Instance.GetEntry<GameDBDepartment>("DPT_NEUROLOGY")).m_departmentPersistentData.m_locked);
+
+        // The hospital's prestige is the mean of the departments that take patients: the
+        // emergency's alone here.
+        Emergency().m_departmentPersistentData.m_todaysStatistics.m_reputation = 0.6f;
+        Hospital.Instance.UpdateCurrentStatistics();
+        InsuranceManager.Instance.UpdateInsuranceCompanyRequirementsAndObjectives(InsuranceCheckMode.DAY_START);
+        Assert.Equal(4, Company(0).m_activeObjective);
     }
 
     [Fact]

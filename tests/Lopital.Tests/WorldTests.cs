@@ -52,6 +52,25 @@ public class WorldTests
     }
 
     [Fact]
+    public void HospitalDayFiguresAreTheDepartmentsFigures()
+    {
+        Game.Start();
+        Department emergency = Hospital.Instance.m_departments[0];
+        AvailableCharacters available = HiringManager.Instance.m_availableCharacters[emergency.GetDepartmentType()];
+        HiringManager.Instance.m_shift = Shift.DAY;
+        HiringManager.Instance.m_workspace = emergency.m_departmentPersistentData.m_objects[8].GetEntity();
+        HiringManager.Instance.HireCharacter(available.m_availableNormalDoctors[0]);
+        HiringManager.Instance.m_workspace = emergency.m_departmentPersistentData.m_objects[0].GetEntity();
+        HiringManager.Instance.HireCharacter(available.m_availableReceptionists[0]);
+        Program.Run("frames 38000");
+        DailyStatistics hospital = Hospital.Instance.m_state.m_statisticsHistory[1];
+        DailyStatistics department = emergency.m_departmentPersistentData.m_statistics[1];
+        Assert.True(hospital.m_reputation > 0f);
+        Assert.Equal((department.m_reputation, department.m_incomeClinic, department.m_incomeHospitalization, department.m_wagesClinic, department.m_profit),
+            (hospital.m_reputation, hospital.m_incomeClinic, hospital.m_incomeHospitalization, hospital.m_wagesClinic, hospital.m_profit));
+    }
+
+    [Fact]
     public void OnlyTheFirstQueuedCharacterHasItsTurn()
     {
         Game.Start(2);
