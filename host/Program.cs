@@ -16,8 +16,9 @@ using UnityEngine.UI;
 public static class Program
 {
     /// <summary>
-    /// The behaviours the game's scene holds, in the order the scene creates them; "closed " marks
-    /// a panel the scene holds inactive until the player opens it.
+    /// The behaviours the game's scene holds, in the order the scene creates them (a panel before
+    /// the panels whose fields point at it); "closed " marks a panel the scene holds inactive until
+    /// the player opens it.
     /// </summary>
     static readonly string[] SceneBehaviours =
     {
@@ -33,15 +34,16 @@ public static class Program
         "PrefabManager",
         "ViewModeController",
         "CameraController",
+        "closed EmployeesTable",
+        "closed ConfirmCloseDepartmentPanelController",
+        "closed DepartmentManagementLogisticsHybridController",
         "MapEditorUIController",
         "InspectorDebugController",
         "InGameMenuController",
         "closed ExaminationsPanelController",
         "closed DiagnosesTable",
         "closed HardCoreModePanelController",
-        "closed DepartmentManagementLogisticsHybridController",
         "LogisticsUIController",
-        "closed EmployeesTable",
         "closed DoctorModePanelController",
     };
 
@@ -70,6 +72,35 @@ public static class Program
     {
         "CharacterPanelController.m_prefabTabButton Image Image IconButtonController",
     };
+
+    /// <summary>
+    /// The panel of the scene, by its behaviour, that a field of the scene's panels points at.
+    /// </summary>
+    static readonly string[] ScenePanelLinks =
+    {
+        "DepartmentManagementLogisticsHybridController.m_confirmCloseDepartmentPanel ConfirmCloseDepartmentPanelController",
+        "DepartmentManagementLogisticsHybridController.m_dressCodePanel DressCodePanelController",
+        "DepartmentManagementLogisticsHybridController.m_tableStaff EmployeesTable",
+        "DoctorModePanelController.m_hardCoreModePanel HardCoreModePanelController",
+        "MapEditorUIController.m_logisticsPanel DepartmentManagementLogisticsHybridController",
+        "HiringPanelController.m_panel HiringPanelController",
+    };
+
+    /// <summary>
+    /// The sub-panels of the scene's panels that the scene holds inactive until the game opens them.
+    /// </summary>
+    static readonly string[] SceneClosedChildren =
+    {
+        "DepartmentManagementLogisticsHybridController.m_selectChiefDoctorPanel",
+        "DepartmentManagementLogisticsHybridController.m_tablePatients",
+        "HiringPanelController.m_characterEditor",
+        "HiringPanelController.m_characterEditorPanel",
+    };
+
+    /// <summary>
+    /// The values the scene's inspector gives the fields of its behaviours.
+    /// </summary>
+    static readonly string[] SceneValues = { "Blinker.m_blinkTime 0.5", "Blinker.m_blinkSizePercent 20" };
 
     /// <summary>
     /// The components the game adds to objects itself at run time, which the scene never holds.
@@ -130,6 +161,15 @@ public static class Program
         {
             GameObject.sm_sceneChildren[entry.Split(' ')[0]] = entry.Split(' ').Skip(1).Select(FindType).ToArray();
         }
+        foreach (string entry in ScenePanelLinks)
+        {
+            GameObject.sm_scenePanelLinks[entry.Split(' ')[0]] = entry.Split(' ')[1];
+        }
+        foreach (string entry in SceneValues)
+        {
+            GameObject.sm_sceneValues[entry.Split(' ')[0]] = entry.Split(' ')[1];
+        }
+        GameObject.sm_sceneClosedChildren.UnionWith(SceneClosedChildren);
         foreach (string entry in SceneBehaviours)
         {
             string name = entry.Replace("closed ", "");
@@ -200,21 +240,39 @@ public static class Program
                 if (!behaviour.m_awoken)
                 {
                     behaviour.m_awoken = true;
-                    behaviour.SendLifecycle("Awake");
-                    behaviour.SendLifecycle("OnEnable");
+                    Send(behaviour, "Awake");
+                    Send(behaviour, "OnEnable");
                 }
                 behaviour.m_started = true;
-                behaviour.SendLifecycle("Start");
+                Send(behaviour, "Start");
             }
         }
         foreach (MonoBehaviour behaviour in live)
         {
             if (behaviour != null && behaviour.gameObject.activeInHierarchy && behaviour.enabled && behaviour.m_started)
             {
-                behaviour.SendLifecycle("Update");
+                Send(behaviour, "Update");
             }
         }
         Input.EndFrame();
+    }
+
+    /// <summary>
+    /// Sends a lifecycle message; as Unity does, an exception is printed and the frame goes on
+    /// with the other behaviours.
+    /// </summary>
+    static void Send(MonoBehaviour behaviour, string message)
+    {
+        try
+        {
+            behaviour.SendLifecycle(message);
+        }
+        catch (Exception e)
+        {
+            sm_failed = true;
+            Console.WriteLine("error: " + behaviour.GetType().Name + "." + message + ": " + e.GetType().Name + ": " + e.Message);
+            Console.Error.WriteLine(e.StackTrace);
+        }
     }
 
     /// <summary>
@@ -244,7 +302,10 @@ public static class Program
         return target as GameObject ?? (target as UnityEngine.Component)?.gameObject;
     }
 
-    /// <summary>Sends a click to the object's click handlers: its Button, IconButtonController...</summary>
+    /// <summary>
+    /// Sends a click to the object's click handlers: its Button, IconButtonController...; as Unity
+    /// does, none on an inactive object, and none to a disabled one.
+    /// </summary>
     static void Click(object target)
     {
         List<IPointerClickHandler> handlers = ObjectOf(target).Components.OfType<IPointerClickHandler>().ToList();
@@ -252,7 +313,10 @@ public static class Program
         {
             throw new ArgumentException("nothing to click");
         }
-        handlers.ForEach(h => h.OnPointerClick(null));
+        if (ObjectOf(target).activeInHierarchy)
+        {
+            handlers.Where(h => !(h is Behaviour b) || b.enabled).ToList().ForEach(h => h.OnPointerClick(null));
+        }
     }
 
     /// <summary>Moves the pointer off the last hovered object and onto this one (none if null).</summary>

@@ -436,11 +436,20 @@ namespace UnityEngine
         public static readonly Dictionary<string, Type[]> sm_sceneChildren = new Dictionary<string, Type[]>();
 
         /// <summary>
-        /// Gives the public GameObject and component fields that the inspector would have wired a
-        /// stand-in child object of their own, with the children sm_sceneChildren names; a public
-        /// list gets as many as sm_sceneListSizes says; a list not named there, or an array,
-        /// starts empty, as the inspector leaves it.
+        /// The scene panel, by its behaviour's type name, that the inspector wires into "Type.field".
         /// </summary>
+        public static readonly Dictionary<string, string> sm_scenePanelLinks = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The "Type.field" whose stand-in child the scene holds inactive until the game opens it.
+        /// </summary>
+        public static readonly HashSet<string> sm_sceneClosedChildren = new HashSet<string>();
+
+        /// <summary>
+        /// The inspector's values, by "Type.field".
+        /// </summary>
+        public static readonly Dictionary<string, string> sm_sceneValues = new Dictionary<string, string>();
+
         private static GameObject NewStandInChild(string name, Transform parent)
         {
             GameObject child = new GameObject(name);
@@ -449,22 +458,39 @@ namespace UnityEngine
             return child;
         }
 
+        /// <summary>
+        /// Gives the public GameObject and component fields that the inspector would have wired the
+        /// scene panel sm_scenePanelLinks names, or else a stand-in child object of their own (held
+        /// inactive if sm_sceneClosedChildren names it), with the children sm_sceneChildren names;
+        /// a public list gets as many as sm_sceneListSizes says; a list not named there, or an
+        /// array, starts empty, as the inspector leaves it; a value field gets sm_sceneValues' value.
+        /// </summary>
         private void FillSceneFields(Component component)
         {
             for (Type type = component.GetType(); type != null && type.Assembly != typeof(GameObject).Assembly; type = type.BaseType)
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
+                    string key = type.Name + "." + field.Name;
+                    if (sm_sceneValues.TryGetValue(key, out string text))
+                    {
+                        field.SetValue(component, Convert.ChangeType(text, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                    }
                     if (field.GetValue(component) != null || field.IsInitOnly)
                     {
                         continue;
                     }
                     if (field.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract))
                     {
-                        GameObject child = NewStandInChild(field.Name, transform);
-                        foreach (Type kind in sm_sceneChildren.TryGetValue(type.Name + "." + field.Name, out Type[] kinds) ? kinds : Type.EmptyTypes)
+                        GameObject child = sm_scenePanelLinks.TryGetValue(key, out string panel) ? MonoBehaviour.sm_live.Find(b => b.GetType().Name == panel)?.gameObject : null;
+                        if (child == null)
                         {
-                            NewStandInChild(kind.Name, child.transform).AddComponent(kind);
+                            child = NewStandInChild(field.Name, transform);
+                            child.m_active = !sm_sceneClosedChildren.Contains(key);
+                            foreach (Type kind in sm_sceneChildren.TryGetValue(key, out Type[] kinds) ? kinds : Type.EmptyTypes)
+                            {
+                                NewStandInChild(kind.Name, child.transform).AddComponent(kind);
+                            }
                         }
                         field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)child : child.FindOrAdd(field.FieldType));
                     }
@@ -472,7 +498,7 @@ namespace UnityEngine
                     {
                         IList list = (IList)Activator.CreateInstance(field.FieldType);
                         Type element = field.FieldType.GetGenericArguments()[0];
-                        sm_sceneListSizes.TryGetValue(type.Name + "." + field.Name, out int count);
+                        sm_sceneListSizes.TryGetValue(key, out int count);
                         for (int i = 0; i < count; i++)
                         {
                             GameObject child = NewStandInChild(field.Name + i, transform);

@@ -79,9 +79,15 @@ namespace UnityEngine.UI
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
+        /// <summary>
+        /// A disabled button, or one on an inactive object, takes no click.
+        /// </summary>
         public void OnPointerClick(PointerEventData eventData)
         {
-            onClick.Invoke();
+            if (enabled && gameObject.activeInHierarchy)
+            {
+                onClick.Invoke();
+            }
         }
     }
 

@@ -46,6 +46,10 @@ public class BuildingTests
         Assert.Equal("OBJ_CLEANING_CART", ObjectAt(17, 7).m_state.m_gameDBObject.m_databaseID);
         Assert.Equal(100000, Hospital.Instance.m_state.m_budget.m_currentBalance);
         Assert.Equal("Something already stands there.", BuildingPanelController.Instance.m_textStatusBar.GetComponent<Text>().text);
+        Program.Run("frames 5");
+        Assert.True(BuildingPanelController.Instance.m_textStatusBar.transform.localScale.x > 1.1f);
+        Program.Run("frames 20");
+        Assert.Equal(1f, BuildingPanelController.Instance.m_textStatusBar.transform.localScale.x);
     }
 
     [Fact]

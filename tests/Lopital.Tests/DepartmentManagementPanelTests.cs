@@ -58,12 +58,12 @@ public class DepartmentManagementPanelTests
     public void ClosingNeedsConfirmingAndReopeningSpawnsTodaysPatients()
     {
         DepartmentManagementLogisticsHybridController panel = Open();
-        panel.m_confirmCloseDepartmentPanel.AddComponent<ConfirmCloseDepartmentPanelController>();
-        panel.m_confirmCloseDepartmentPanel.SetActive(false);
+        Assert.False(panel.m_confirmCloseDepartmentPanel.activeSelf);
         InsuranceCompany company = InsuranceManager.Instance.m_state.m_insuranceCompanies[0];
         company.m_isContracted = true;
         Program.Run("click " + PANEL + ".m_closeDepartmentButton");
         Assert.False(Hospital.Instance.GetActiveDepartment().IsClosed());
+        Assert.True(MonoBehaviour.sm_live.OfType<ConfirmCloseDepartmentPanelController>().Single().gameObject.activeSelf);
         Program.Run("frames 1");
         Program.Run("click ConfirmCloseDepartmentPanelController.m_confirmButton");
         Assert.True(Hospital.Instance.GetActiveDepartment().IsClosed());
@@ -72,6 +72,26 @@ public class DepartmentManagementPanelTests
         Program.Run("click " + PANEL + ".m_closeDepartmentButton");
         Assert.False(Hospital.Instance.GetActiveDepartment().IsClosed());
         Assert.True(company.DEBUG_CountGeneratedOutpatients() > 0);
+    }
+
+    [Fact]
+    public void DressCodeButtonOpensTheScenesDressCodePanel()
+    {
+        DepartmentManagementLogisticsHybridController panel = Open();
+        DressCodePanelController dressCode = MonoBehaviour.sm_live.OfType<DressCodePanelController>().Single();
+        Assert.False(dressCode.gameObject.activeSelf);
+        Program.Run("click " + PANEL + ".m_dressCodeButton");
+        Assert.True(dressCode.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void OtherPanelsReachTheOneManagementPanelAndStaffTable()
+    {
+        DepartmentManagementLogisticsHybridController panel = Open();
+        Assert.Same(panel.gameObject, MapEditorUIController.Instance.m_logisticsPanel);
+        Program.Run("click " + PANEL + ".m_buttonTableStaff");
+        Assert.True(MonoBehaviour.sm_live.OfType<EmployeesTable>().Single().gameObject.activeSelf);
+        Assert.Single(MonoBehaviour.sm_live.OfType<DepartmentManagementLogisticsHybridController>());
     }
 
     [Fact]

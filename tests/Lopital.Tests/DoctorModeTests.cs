@@ -29,6 +29,16 @@ public class DoctorModeTests
     }
 
     [Fact]
+    public void HardCoreButtonOpensTheScenesHardCorePanel()
+    {
+        Game.Start(3);
+        Program.Run("call DoctorModePanelController.gameObject.SetActive True");
+        Program.Run("frames 1");
+        Program.Run("click DoctorModePanelController.m_hardCoreModeButton");
+        Assert.True(MonoBehaviour.sm_live.OfType<HardCoreModePanelController>().Single().gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ControlledDoctorsPatientsAreListedEightAPageWithHandedOverOnesBarred()
     {
         Game.Start();

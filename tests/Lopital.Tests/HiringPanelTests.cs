@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GLib;
 using Lopital;
+using UnityEngine;
 using Xunit;
 
 public class HiringPanelTests
@@ -28,6 +29,15 @@ public class HiringPanelTests
         Assert.Same(candidate, desk.GetWorkspaceOwner(Shift.DAY));
         Assert.DoesNotContain(candidate, candidates);
         Assert.Contains(candidate, Hospital.Instance.GetActiveDepartment().m_departmentPersistentData.m_doctors.Select(doctor => doctor.GetEntity()));
+    }
+
+    [Fact]
+    public void CloseHidesThePanelWithItsCardsAndForgetsTheDesk()
+    {
+        OpenDoctorDeskCard();
+        Program.Run("click HiringPanelController.m_buttonClose");
+        Assert.False(MonoBehaviour.sm_live.OfType<HiringCardCharacterPanelController>().First().gameObject.activeInHierarchy);
+        Assert.Null(HiringManager.Instance.m_workspace.GetEntity());
     }
 
     [Fact]
