@@ -35,6 +35,7 @@ public static class Program
         "ViewModeController",
         "CameraController",
         "closed EmployeesTable",
+        "closed PatientsTable",
         "closed ConfirmCloseDepartmentPanelController",
         "closed DepartmentManagementLogisticsHybridController",
         "MapEditorUIController",
@@ -81,6 +82,8 @@ public static class Program
         "DepartmentManagementLogisticsHybridController.m_confirmCloseDepartmentPanel ConfirmCloseDepartmentPanelController",
         "DepartmentManagementLogisticsHybridController.m_dressCodePanel DressCodePanelController",
         "DepartmentManagementLogisticsHybridController.m_tableStaff EmployeesTable",
+        "DepartmentManagementLogisticsHybridController.m_tablePatients PatientsTable",
+        "CharacterPanelController.m_patientsTable PatientsTable",
         "DoctorModePanelController.m_hardCoreModePanel HardCoreModePanelController",
         "MapEditorUIController.m_logisticsPanel DepartmentManagementLogisticsHybridController",
         "HiringPanelController.m_panel HiringPanelController",
@@ -92,7 +95,6 @@ public static class Program
     static readonly string[] SceneClosedChildren =
     {
         "DepartmentManagementLogisticsHybridController.m_selectChiefDoctorPanel",
-        "DepartmentManagementLogisticsHybridController.m_tablePatients",
         "HiringPanelController.m_characterEditor",
         "HiringPanelController.m_characterEditorPanel",
     };
