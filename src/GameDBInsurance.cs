@@ -48,6 +48,7 @@ public class GameDBInsuranceCompanyReward
 /// </summary>
 public class GameDBEvent : DatabaseEntry
 {
+    public string ScriptName;
     public GameDBEventVariation[] Variations;
 }
 

@@ -88,13 +88,34 @@ namespace Lopital
         }
 
         /// <summary>
-        /// Every frame of a running game.
+        /// Every frame of a running game: the running scripts; then, when events are unlocked or
+        /// the trigger asks for one, no script is active and the cooldown has passed, one of the
+        /// unlocked events starts with the script its entry names.
         /// </summary>
         public void Update(float deltaTime)
         {
             foreach (GlobalScript globalScript in m_globalScripts)
             {
                 globalScript.ScriptUpdate(deltaTime);
+            }
+            InsuranceManagerPersistentData insurance = InsuranceManager.Instance.m_state;
+            TutorialControllerPersistentData tutorial = TutorialController.Instance.m_state;
+            // The cooldown is an hour of today that may be past 24: at midnight it comes a day nearer.
+            if (DayTime.Instance.GetDayTimeHours() < DayTime.Instance.RealTimeSecondsToIngameTimeHours(deltaTime))
+            {
+                tutorial.m_randomEventCooldownTime -= 24f;
+            }
+            // Unlocking events or the random events, or the trigger, opens every event; a single
+            // unlocked event opens itself.
+            List<GameDBEvent> events = insurance.m_eventsUnlocked || insurance.m_randomEventsUnlocked || (tutorial.m_randomEventTrigger && !tutorial.m_randomEventTriggered) ?
+                new List<GameDBEvent>(Database.Instance.GetEntries<GameDBEvent>()) : insurance.m_unlockedEvents.ConvertAll(unlockedEvent => unlockedEvent.Entry);
+            if (events.Count > 0 && m_globalScripts.TrueForAll(globalScript => globalScript.IsIdle()) && DayTime.Instance.GetDayTimeHours() >= tutorial.m_randomEventCooldownTime)
+            {
+                GameDBEvent gameDBEvent = events[UnityEngine.Random.Range(0, events.Count)];
+                if (StartEvent(gameDBEvent.ScriptName, gameDBEvent.DatabaseID) != null)
+                {
+                    tutorial.m_randomEventTriggered = tutorial.m_randomEventTrigger;
+                }
             }
         }
     }

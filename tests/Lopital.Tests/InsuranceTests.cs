@@ -20,6 +20,86 @@ public class InsuranceTests
         department.m_departmentPersistentData.m_departmentValidity.m_outpatientDoctors = open ? 1 : 0;
     }
 
+    /// <summary>
+    /// A doctor and a nurse on each shift at the office, the nurses' station and the on-call
+    /// room, and the morning played until they are at work: the emergency can take an event in.
+    /// </summary>
+    private static void HireEventStaffAndPlayToTheMorning()
+    {
+        foreach (string shift in new[] { "DAY", "NIGHT" })
+        {
+            Program.Run("set HiringManager.Instance.m_shift " + shift);
+            foreach (int desk in new[] { 8, 10, 12 })
+            {
+                Program.Run("set HiringManager.Instance.m_workspace Hospital.Instance.m_departments[0].m_departmentPersistentData.m_objects[" + desk + "]");
+                Program.Run("call HiringManager.Instance.HireCharacter HiringManager.Instance.m_availableCharacters[0].Value.m_available" + (desk == 10 ? "NormalNurses" : "NormalDoctors") + "[0]");
+            }
+        }
+        Program.Run("frames 1900");
+    }
+
+    private static void PlayPastMidnight()
+    {
+        DayTime.Instance.m_state.m_hours = 23.99f;
+        Program.Run("frames 20");
+    }
+
+    [Fact]
+    public void UnlockedEventsStartByThemselvesAndAgainOnlyAfterTheCooldown()
+    {
+        Game.Start();
+        HireEventStaffAndPlayToTheMorning();
+        Assert.Empty(GlobalEventManager.Instance.m_globalScripts);
+
+        InsuranceManager.Instance.m_state.m_eventsUnlocked = true;
+        Program.Run("frames 2");
+        GlobalScript script = Assert.Single(GlobalEventManager.Instance.m_globalScripts);
+        Assert.Contains(NotificationManager.GetInstance().m_notifications, n => n.m_localizationID == "NOTIF_EVENT_START");
+        Assert.NotEmpty(script.m_stateData.m_characters);
+
+        script.m_stateData.m_timeInState = DayTime.Instance.IngameTimeHoursToRealTimeSeconds(24f);
+        Program.Run("frames 1");
+        float endHour = DayTime.Instance.GetDayTimeHours();
+        PlayPastMidnight();
+        PlayPastMidnight();
+        DayTime.Instance.m_state.m_hours = endHour - 0.05f;
+        Program.Run("frames 30");
+        Assert.Single(GlobalEventManager.Instance.m_globalScripts);
+        Program.Run("frames 30");
+        Assert.Equal(2, GlobalEventManager.Instance.m_globalScripts.Count);
+    }
+
+    [Fact]
+    public void ASingleUnlockedEventStartsWithTheScriptItsEntryNames()
+    {
+        Game.Start();
+        HireEventStaffAndPlayToTheMorning();
+        InsuranceManager.Instance.UnlockEvent(Database.Instance.GetEntry<GameDBEvent>("EVENT_NATURAL_DISASTER"));
+        Program.Run("frames 1");
+
+        GlobalScript script = Assert.Single(GlobalEventManager.Instance.m_globalScripts);
+        Assert.IsType<EventScriptNaturalDisaster>(script);
+        Assert.Equal("EVENT_NATURAL_DISASTER", script.m_stateData.m_event.Entry.DatabaseID);
+    }
+
+    [Fact]
+    public void TheTriggerStartsOneEventOnly()
+    {
+        Game.Start();
+        HireEventStaffAndPlayToTheMorning();
+        TutorialController.Instance.m_state.m_randomEventTrigger = true;
+        Program.Run("frames 1");
+        GlobalScript script = Assert.Single(GlobalEventManager.Instance.m_globalScripts);
+        Assert.True(TutorialController.Instance.m_state.m_randomEventTriggered);
+
+        script.m_stateData.m_timeInState = DayTime.Instance.IngameTimeHoursToRealTimeSeconds(24f);
+        Program.Run("frames 1");
+        PlayPastMidnight();
+        PlayPastMidnight();
+        PlayPastMidnight();
+        Assert.Single(GlobalEventManager.Instance.m_globalScripts);
+    }
+
     [Fact]
     public void DayStartSendsTheDailyPatientsAndPaysTheMetObjective()
     {
