@@ -109,7 +109,8 @@ public class GameDBOccupation : DatabaseEntry
 /// <summary>
 /// What a treatment or examination needs: the rooms (the first one is where a hospitalization
 /// takes place), the room tags and skill of a lab test, the department that performs it
-/// when it is not the patient's own, and how many game hours it takes.
+/// when it is not the patient's own, how many game hours it takes and the skills (any one of
+/// them) it trains.
 /// </summary>
 public class GameDBProcedure : DatabaseEntry
 {
@@ -120,6 +121,7 @@ public class GameDBProcedure : DatabaseEntry
     public DatabaseEntryRef<GameDBSkill> RequiredStatLabQualificationRef;
     public DatabaseEntryRef<GameDBDepartment> FallbackLabDepartmentRef;
     public float DurationHours;
+    public DatabaseEntryRef<GameDBSkill>[] RequiredSkills;
 }
 
 public class GameDBTreatment : DatabaseEntry

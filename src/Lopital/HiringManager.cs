@@ -155,6 +155,7 @@ namespace Lopital
             employee.m_state.m_shift = m_shift;
             employee.m_state.m_startDay = DayTime.Instance.GetDay();
             department.AddCharacter(character);
+            employee.SwitchDressCodeColors(department);
 
             Vector2i entrance = MapScriptInterface.Instance.GetRandomSpawnPosition();
             character.GetComponent<WalkComponent>().m_state.m_currentPosition = entrance;

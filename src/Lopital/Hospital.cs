@@ -244,6 +244,27 @@ namespace Lopital
                 department.RemoveCharacter(character);
             }
             m_characters.Remove(character);
+            // A leaving employee lets go of every patient they serve, so each gets another.
+            foreach (Entity other in m_characters)
+            {
+                BehaviorPatient patient = other.GetComponent<BehaviorPatient>();
+                if (patient != null && patient.m_state.m_doctor == character)
+                {
+                    patient.SetDoctor(null);
+                }
+                if (patient != null && patient.m_state.m_nurse == character)
+                {
+                    patient.m_state.m_nurse = null;
+                }
+                if (patient != null && patient.m_state.m_watchingNurse == character)
+                {
+                    patient.m_state.m_watchingNurse = null;
+                }
+                if (patient != null && patient.m_state.m_labSpecialist == character)
+                {
+                    patient.m_state.m_labSpecialist = null;
+                }
+            }
             foreach (Floor floor in m_floors)
             {
                 floor.RemoveCharacter(character);

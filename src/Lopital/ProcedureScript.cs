@@ -129,14 +129,32 @@ namespace Lopital
                     }
                     break;
                 case ProcedureScriptState.Running:
-                    if (m_stateData.m_timeInState >= DayTime.Instance.IngameTimeHoursToRealTimeSeconds(m_stateData.m_procedure.Entry.DurationHours))
+                    // The performer's efficiency (and a hangover's) stretches the duration; a
+                    // procedure that needs a skill trains the performer in it.
+                    EmployeeComponent performer = GetPerformer();
+                    float timeMultiplier = performer != null ? performer.GetEfficiencyTimeMultiplier() / performer.m_state.m_efficiency : 1f;
+                    if (m_stateData.m_timeInState >= DayTime.Instance.IngameTimeHoursToRealTimeSeconds(m_stateData.m_procedure.Entry.DurationHours) * timeMultiplier)
                     {
                         ApplyResult();
+                        if (performer != null && m_stateData.m_procedure.Entry.RequiredSkills != null)
+                        {
+                            performer.AddPointsToAnyApplicableSkillLevel(m_stateData.m_procedure.Entry.RequiredSkills, Database.Instance.GetEntry<GameDBTweakableInt>("TWEAKABLE_PROCEDURE_TRAINING_POINTS").Value);
+                        }
                         Release();
                         SwitchState(ProcedureScriptState.Finished);
                     }
                     break;
             }
+        }
+
+        /// <summary>
+        /// The employee who performs the procedure: the doctor, else the lab specialist, else the
+        /// nurse; null when none is left.
+        /// </summary>
+        private EmployeeComponent GetPerformer()
+        {
+            Entity staff = m_stateData.m_procedureScene.m_doctor.GetEntity() ?? m_stateData.m_procedureScene.m_labSpecialist.GetEntity() ?? m_stateData.m_procedureScene.m_nurse.GetEntity();
+            return staff != null ? staff.GetComponent<EmployeeComponent>() : null;
         }
 
         private void SwitchState(ProcedureScriptState state)

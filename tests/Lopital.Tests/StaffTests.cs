@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using GLib;
 using Lopital;
+using UnityEngine;
 using Xunit;
 
 public class StaffTests
@@ -141,5 +143,71 @@ public class StaffTests
         GameDBColor color = other.m_departmentPersistentData.m_dressCodes[DressCodeCategories.DRESS_CODE_NURSES];
         Assert.Contains(nurse, other.m_departmentPersistentData.m_nurses);
         Assert.Equal((float)color.G, nurse.GetComponent<AnimModelComponent>().m_state.m_clothes.m_colorClothesCoat.y);
+    }
+
+    // the first candidate of that list hired to the emergency's object of that index, as the
+    // hiring panel does
+    private static Entity Hire(string shift, int desk, string candidates)
+    {
+        Program.Run("set HiringManager.Instance.m_shift " + shift);
+        Program.Run("set HiringManager.Instance.m_workspace Hospital.Instance.m_departments[0].m_departmentPersistentData.m_objects[" + desk + "]");
+        Program.Run("call HiringManager.Instance.HireCharacter HiringManager.Instance.m_availableCharacters[0].Value." + candidates + "[0]");
+        return Emergency().m_departmentPersistentData.m_doctors.Concat(Emergency().m_departmentPersistentData.m_nurses).Last().GetEntity();
+    }
+
+    // half-second frames until the condition holds
+    private static void RunUntil(Func<bool> done)
+    {
+        Time.deltaTime = 0.5f;
+        for (int i = 0; i < 5000 && !done(); ++i)
+        {
+            Program.Run("frames 1");
+        }
+        Assert.True(done());
+    }
+
+    [Fact]
+    public void FiredOnCallDoctorLetsGoOfHisHospitalizedPatient()
+    {
+        Game.Start(3);
+        Hire("DAY", 8, "m_availableNormalDoctors");
+        Entity doctor = Hire("NIGHT", 12, "m_availableNormalDoctors");
+        Hire("NIGHT", 10, "m_availableNormalNurses");
+        BehaviorPatient patient = null;
+        RunUntil(() => (patient = Hospital.Instance.m_characters.Select(c => c.GetComponent<BehaviorPatient>()).FirstOrDefault(p => p != null && p.m_state.m_doctor == doctor)) != null);
+        Assert.True(patient.GetComponent<HospitalizationComponent>().IsHospitalized());
+        doctor.GetComponent<EmployeeComponent>().GetFired();
+        RunUntil(() => !Hospital.Instance.m_characters.Contains(doctor));
+        Program.Run("frames 120");
+        Assert.True(patient.m_state.m_doctor == null);
+    }
+
+    [Fact]
+    public void OfficeDoctorTrainsInHisExaminationsSkillAndAHangoverSlowsThem()
+    {
+        float[] firstExaminationHour = new float[2];
+        foreach (float efficiency in new float[] { 1f, 0.5f })
+        {
+            Game.Start(3);
+            EmployeeComponent doctor = Hire("DAY", 8, "m_availableNormalDoctors").GetComponent<EmployeeComponent>();
+            Skill medicine = doctor.m_state.m_skillSet.GetSkill(Database.Instance.GetEntry<GameDBSkill>("SKILL_DOC_QUALIF_GENERAL_MEDICINE"));
+            float level = medicine.m_level;
+            RunUntil(() => DayTime.Instance.GetDay() == 2 && DayTime.Instance.GetDayTimeHours() > 6.5f);
+            doctor.m_state.m_efficiency = efficiency;
+            RunUntil(() => Emergency().m_departmentPersistentData.m_todaysStatistics.m_examinations > 0);
+            firstExaminationHour[efficiency == 1f ? 0 : 1] = DayTime.Instance.GetDayTimeHours();
+            Assert.True(doctor.m_state.m_points > 0);
+            Assert.True(medicine.m_level > level);
+        }
+        Assert.True(firstExaminationHour[1] > firstExaminationHour[0]);
+    }
+
+    [Fact]
+    public void HiredDoctorWearsTheDepartmentsDressCodeAtOnce()
+    {
+        Game.Start(3);
+        Entity doctor = Hire("DAY", 8, "m_availableNormalDoctors");
+        GameDBColor color = Emergency().m_departmentPersistentData.m_dressCodes[DressCodeCategories.DRESS_CODE_DOCTORS_CLINIC];
+        Assert.Equal(new Vector3(color.R, color.G, color.B), doctor.GetComponent<AnimModelComponent>().m_state.m_clothes.m_colorClothesCoat);
     }
 }
