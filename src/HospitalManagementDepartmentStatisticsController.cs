@@ -31,6 +31,12 @@ public class HospitalManagementDepartmentStatisticsController : MonoBehaviour
 		});
 	}
 
+	// Opening the page shows today.
+	public void OnEnable()
+	{
+		m_day = Lopital.DayTime.Instance.GetDay();
+	}
+
 	// Update is called once per frame
 	public void Update()
 	{

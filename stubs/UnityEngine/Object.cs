@@ -229,12 +229,20 @@ namespace UnityEngine
             }
         }
 
-        internal void Wake()
+        /// <summary>
+        /// Awake and OnEnable when the object is first active; OnEnable again each time it
+        /// becomes active after that (enabling), as the engine does.
+        /// </summary>
+        internal void Wake(bool enabling = false)
         {
             if (!m_awoken && gameObject.activeInHierarchy)
             {
                 m_awoken = true;
                 SendLifecycle("Awake");
+                SendLifecycle("OnEnable");
+            }
+            else if (enabling && m_awoken && enabled)
+            {
                 SendLifecycle("OnEnable");
             }
         }
@@ -279,14 +287,15 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            bool enabling = value && !activeInHierarchy;
             m_active = value;
             if (value)
             {
-                RunAwake();
+                RunAwake(enabling);
             }
         }
 
-        internal void RunAwake()
+        internal void RunAwake(bool enabling = false)
         {
             if (!activeInHierarchy)
             {
@@ -294,11 +303,11 @@ namespace UnityEngine
             }
             foreach (Component c in m_components.ToArray())
             {
-                (c as MonoBehaviour)?.Wake();
+                (c as MonoBehaviour)?.Wake(enabling);
             }
             foreach (Transform child in transform.Children)
             {
-                child.gameObject.RunAwake();
+                child.gameObject.RunAwake(enabling);
             }
         }
 

@@ -32,8 +32,10 @@ public class DepartmentPanelTests
         dayOne.m_averageTimeToSeeSpecialist = 1.5f;
         DayTime.Instance.m_state.m_hours = 23.99f;
         Program.Run("frames 40");
-        Program.Run("set HospitalManagementDepartmentStatisticsController.m_day 1");
         HospitalManagementDepartmentStatisticsController panel = Open<HospitalManagementDepartmentStatisticsController>();
+        Assert.Equal("Today", panel.m_todayYesterdayText.GetComponent<Text>().text);
+        Program.Run("click HospitalManagementDepartmentStatisticsController.m_buttonPreviousDay");
+        Program.Run("frames 1");
         Assert.Contains("Treated: 4\n", panel.m_textClinic.GetComponent<Text>().text);
         Assert.Contains("Time to see a specialist: 01:30\n", panel.m_textClinic.GetComponent<Text>().text);
         Program.Run("click HospitalManagementDepartmentStatisticsController.m_buttonPreviousDay");
@@ -59,14 +61,19 @@ public class DepartmentPanelTests
     }
 
     [Fact]
-    public void PrestigeGaugeShowsOnlyForAnActiveDepartment()
+    public void PrestigeTooltipShowsTheDepartmentsRowAndTheNoneIconOnceClosed()
     {
-        Game.Start();
-        PrestigeNameGaugeController row = MonoBehaviour.sm_live.OfType<PrestigeNameGaugeController>().First();
-        Program.Run("call PrestigeNameGaugeController.UpdateData Neurology True 40");
-        Assert.Equal(40f, row.m_prestigeGauge.GetComponent<GaugeIconsController>().m_value);
+        Game.Start(3);
+        Open<HospitalManagementDepartmentStatisticsController>();
+        Program.Run("hover HospitalManagementDepartmentStatisticsController.m_departmentTooltip");
+        Program.Run("frames 20");
+        PrestigeNameGaugeController row = MonoBehaviour.sm_live.OfType<PrestigeNameGaugeController>().Last();
+        Department department = Hospital.Instance.GetActiveDepartment();
+        Assert.Equal("Emergency", row.m_textName.GetComponent<Text>().text);
+        Assert.Equal((int)(100 * department.m_departmentPersistentData.m_todaysStatistics.m_reputation), row.m_prestigeGauge.GetComponent<GaugeIconsController>().m_value);
         Assert.False(row.m_iconNone.activeSelf);
-        Program.Run("call PrestigeNameGaugeController.UpdateData Neurology False 0");
+        department.SetClosed(true);
+        Program.Run("frames 1");
         Assert.True(row.m_iconNone.activeSelf);
         Assert.False(row.m_prestigeGauge.activeSelf);
     }
