@@ -22,6 +22,11 @@ public class LogisticsUIController : MonoBehaviour
     public static LogisticsUIController Instance;
 
     public GameObject m_workspacePanelPrefab;
+    public GameObject m_bedPanelPrefab;
+    /// <summary>
+    /// The character panel a bed panel's patient is opened in.
+    /// </summary>
+    public GameObject m_characterPanel;
     public GameObject m_selectCharactersPanel;
     public GameObject m_buttonDay;
     public GameObject m_buttonNight;
@@ -35,6 +40,8 @@ public class LogisticsUIController : MonoBehaviour
 
     private List<LogisticsWorkspacePanelController> m_workspacePanels = new List<LogisticsWorkspacePanelController>();
     private List<TileObject> m_workspaces = new List<TileObject>();
+    private List<LogisticsBedPanelController> m_bedPanels = new List<LogisticsBedPanelController>();
+    private List<TileObject> m_beds = new List<TileObject>();
     /// <summary>
     /// The active department when the panels were made; null while none are shown.
     /// </summary>
@@ -78,6 +85,7 @@ public class LogisticsUIController : MonoBehaviour
                     foreach (EntityIDPointer<Room> room in department.m_departmentPersistentData.m_rooms)
                     {
                         CreateWorkspacePanels(room.GetEntity());
+                        CreateBedPanels(room.GetEntity());
                     }
                 }
             }
@@ -85,6 +93,10 @@ public class LogisticsUIController : MonoBehaviour
         for (int i = 0; i < m_workspacePanels.Count; i++)
         {
             m_workspacePanels[i].SetCharacter(m_workspaces[i].GetWorkspaceOwner(Shift.DAY), m_workspaces[i].GetWorkspaceOwner(Shift.NIGHT));
+        }
+        for (int i = 0; i < m_bedPanels.Count; i++)
+        {
+            m_bedPanels[i].SetCharacter(m_beds[i].User);
         }
     }
 
@@ -118,6 +130,12 @@ public class LogisticsUIController : MonoBehaviour
         }
         m_workspacePanels.Clear();
         m_workspaces.Clear();
+        foreach (LogisticsBedPanelController panel in m_bedPanels)
+        {
+            Destroy(panel.gameObject);
+        }
+        m_bedPanels.Clear();
+        m_beds.Clear();
         m_shownDepartment = null;
     }
 
@@ -194,6 +212,32 @@ public class LogisticsUIController : MonoBehaviour
             });
             m_workspacePanels.Add(panel);
             m_workspaces.Add(workspace);
+        }
+    }
+
+    /// <summary>
+    /// A panel on each bed of the room showing the patient in it; clicking it opens that patient
+    /// in the character panel.
+    /// </summary>
+    private void CreateBedPanels(Room room)
+    {
+        foreach (TileObject bed in room.GetObjects())
+        {
+            if (!bed.HasTag("hospitalization"))
+            {
+                continue;
+            }
+            GameObject panelObject = Instantiate(m_bedPanelPrefab);
+            panelObject.transform.SetParent(transform);
+            LogisticsBedPanelController panel = panelObject.GetComponent<LogisticsBedPanelController>();
+            panel.SetBedButtonClickedDelegate(() =>
+            {
+                m_characterPanel.GetComponent<CharacterPanelController>().Character = bed.User;
+                m_characterPanel.SetActive(true);
+                m_characterPanel.GetComponent<DraggablePanelController>().MoveToFront();
+            });
+            m_bedPanels.Add(panel);
+            m_beds.Add(bed);
         }
     }
 

@@ -70,17 +70,35 @@ public class StaffPanelTests
     }
 
     [Fact]
-    public void BedPanelShowsItsPatient()
+    public void LogisticsViewShowsEachWardBedWithItsPatientAndOpensHimOnClick()
     {
-        Game.Start();
-        Entity patient = Patient();
-        LogisticsBedPanelController bed = Panel<LogisticsBedPanelController>();
+        Game.Start(3);
+        Program.Run("set HiringManager.Instance.m_shift DAY");
+        Program.Run("set HiringManager.Instance.m_workspace Hospital.Instance.m_departments[0].m_departmentPersistentData.m_objects[8]");
+        Program.Run("call HiringManager.Instance.HireCharacter HiringManager.Instance.m_availableCharacters[0].Value.m_availableNormalDoctors[0]");
+        System.Action<System.Func<bool>> runUntil = done =>
+        {
+            for (int i = 0; i < 3000 && !done(); i++)
+            {
+                Program.Run("frames 1");
+            }
+        };
+        runUntil(() => Hospital.Instance.m_departments[0].HasWorkingClinic());
+        // a patient with a concussion, whom the doctor sends to the ward, comes in
+        Hospital.Instance.GetGroundFloor().AddCharacter(LopitalEntityFactory.CreateCharacterPatient(Hospital.Instance.GetGroundFloor(), new Vector2i(3, 0),
+            Database.Instance.GetEntry<GameDBMedicalCondition>("DIAG_CONCUSSION"), PatientMobility.MOBILE, null));
+        TileObject[] beds = Hospital.Instance.m_departments[0].m_departmentPersistentData.m_objects.Select(o => o.GetEntity()).Where(o => o.HasTag("hospitalization")).ToArray();
+        runUntil(() => beds.Any(bed => bed.User != null));
+        Program.Run("call ViewModeController.SwitchMode LOGISTICS");
         Program.Run("frames 1");
-        bed.SetCharacter(patient);
-        Assert.Equal("Anna Kovac", bed.m_name.GetComponent<Text>().text);
-        Assert.Same(PortraitManager.Instance.GetSlot(patient).GetTexture(), bed.m_portrait.GetComponent<RawImage>().texture);
-        Assert.False(bed.m_icon.activeSelf);
-        Assert.Equal("166", bed.m_hazardIcon.GetComponent<Image>().sprite.name);
-        Assert.True(bed.m_button.activeSelf);
+        LogisticsBedPanelController[] panels = MonoBehaviour.sm_live.OfType<LogisticsBedPanelController>().ToArray();
+        Assert.Equal(beds.Select(bed => bed.User?.GetComponent<CharacterPersonalInfoComponent>().m_personalInfo.GetFullName()),
+            panels.Select(panel => panel.m_button.activeSelf ? panel.m_name.GetComponent<Text>().text : null));
+        int taken = System.Array.FindIndex(beds, bed => bed.User != null);
+        Program.Run("click LogisticsBedPanelController[" + taken + "].m_button");
+        Assert.Same(beds[taken].User, MonoBehaviour.sm_live.OfType<CharacterPanelController>().Single().Character);
+        Program.Run("call ViewModeController.SwitchMode GAME");
+        Program.Run("frames 1");
+        Assert.Empty(MonoBehaviour.sm_live.OfType<LogisticsBedPanelController>());
     }
 }
