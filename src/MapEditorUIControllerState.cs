@@ -137,10 +137,13 @@ public partial class MapEditorUIController : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The palette lists the objects that pass the filter, also after it listed prefabs.
+	/// </summary>
 	public void SetObjectFilter(string[] tags)
 	{
 		this.m_objectFilter = tags;
-		this.UpdateObjectButtons();
+		this.m_buildingPanel.GetComponent<BuildingPanelController>().SwitchMainCategory(BuildingModeCategories.OBJECTS, null);
 	}
 
 	/// <summary>

@@ -63,11 +63,15 @@ public class BuildingTests
     }
 
     [Fact]
-    public void AnObjectFilterNarrowsThePalette()
+    public void AnObjectFilterNarrowsThePaletteAlsoAfterAPrefabFilter()
     {
         Game.Start(3);
-        MonoBehaviour.sm_live.OfType<FilterButtonController>().First(f => f.m_filter == "decoration").GetComponent<IconButtonController>().OnPointerClick(null);
-        string[] palette = BuildingPanelController.Instance.m_panelItems.GetComponentsInChildren<BuildingModeButtonController>(false).Select(b => b.gameObject.name).ToArray();
-        Assert.Equal(new[] { "OBJ_VENDING_MACHINE", "OBJ_PLANT" }, palette);
+        System.Func<string, string[]> filter = tag =>
+        {
+            MonoBehaviour.sm_live.OfType<FilterButtonController>().First(f => f.m_filter == tag).GetComponent<IconButtonController>().OnPointerClick(null);
+            return BuildingPanelController.Instance.m_panelItems.GetComponentsInChildren<BuildingModeButtonController>(false).Select(b => b.gameObject.name).ToArray();
+        };
+        Assert.Equal(new[] { "PREFAB_EMERGENCY_DOCTORS_OFFICE" }, filter("emergency"));
+        Assert.Equal(new[] { "OBJ_VENDING_MACHINE", "OBJ_PLANT" }, filter("decoration"));
     }
 }
