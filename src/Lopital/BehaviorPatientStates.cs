@@ -95,6 +95,12 @@ namespace Lopital
                     m_state.m_waitingTime += deltaTime;
                     m_state.m_continuousWaitingTime += deltaTime;
                     UpdateWaitingTimeModifiers();
+                    UpdateMedicalCondition(deltaTime);
+                    if (m_state.m_collapseSymptom != null)
+                    {
+                        GoToCollapse();
+                        break;
+                    }
                     FindDoctorOrLabSpecialist();
                     break;
                 case PatientState.WaitingBeingCalled:
@@ -107,6 +113,26 @@ namespace Lopital
                     if (!GetComponent<ProcedureComponent>().IsBusy())
                     {
                         UpdateStateAtStatLab();
+                    }
+                    break;
+                case PatientState.GoingToCollapse:
+                    UpdateMedicalCondition(deltaTime);
+                    if (!GetComponent<WalkComponent>().IsBusy())
+                    {
+                        Collapse();
+                    }
+                    break;
+                case PatientState.Collapsing:
+                    if (!GetComponent<ProcedureComponent>().IsBusy())
+                    {
+                        UpdateMedicalCondition(deltaTime);
+                        UpdateStateCollapsing();
+                    }
+                    break;
+                case PatientState.OverriddenByHospitalization:
+                    if (GetComponent<HospitalizationComponent>().IsHospitalized() && GetComponent<HospitalizationComponent>().IsFree())
+                    {
+                        UpdateMedicalCondition(deltaTime);
                     }
                     break;
                 case PatientState.Leaving:
@@ -706,6 +732,99 @@ namespace Lopital
             if (!keepSymptom)
             {
                 m_state.m_collapseSymptom = null;
+            }
+        }
+
+        /// <summary>
+        /// The condition moves on (MedicalCondition.Update): a symptom that shows itself is known
+        /// and, in hospital, reacted to; a collapse is left to the patient's state or the
+        /// hospitalization; a death is triggered.
+        /// </summary>
+        private void UpdateMedicalCondition(float deltaTime)
+        {
+            Symptom symptom;
+            switch (m_state.m_medicalCondition.Update(deltaTime, m_state.m_collapseSymptom != null || m_state.m_collapseProcedure != null, out symptom))
+            {
+                case MedicalConditionChange.SymptomActivated:
+                    m_state.m_medicalCondition.UpdatePossibleDiagnoses(m_entity, false);
+                    m_examinationsDirty = true;
+                    if (GetComponent<HospitalizationComponent>().IsHospitalized())
+                    {
+                        GetComponent<HospitalizationComponent>().ActivatedSymptomCheck(deltaTime);
+                    }
+                    break;
+                case MedicalConditionChange.Collapse:
+                    m_state.m_collapseSymptom = symptom;
+                    break;
+                case MedicalConditionChange.DeathTriggered:
+                    m_state.m_deathTriggered = true;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// A waiting outpatient gives up his place, seat and tile and goes down on the free tile
+        /// closest to the middle of the waiting room.
+        /// </summary>
+        private void GoToCollapse()
+        {
+            SetupCollapseProcedure(false);
+            WalkComponent walkComponent = GetComponent<WalkComponent>();
+            Room waitingRoom = m_state.m_waitingRoom.GetEntity();
+            Vector2i near = waitingRoom != null ? waitingRoom.GetCenter().ToVector2i() : walkComponent.GetCurrentTile();
+            if (waitingRoom != null)
+            {
+                waitingRoom.DequeueCharacter(m_entity);
+                m_state.m_waitingRoom = null;
+            }
+            if (m_state.m_reservedWaitingRoomTile != Vector2i.ZERO_VECTOR)
+            {
+                MapScriptInterface.Instance.FreeTile(m_state.m_reservedWaitingRoomTile, walkComponent.GetFloorIndex());
+                m_state.m_reservedWaitingRoomTile = Vector2i.ZERO_VECTOR;
+            }
+            m_state.m_chair = null;
+
+            walkComponent.SetDestination(MapScriptInterface.Instance.FindClosestTileToCollapseOn(near, walkComponent.GetFloorIndex()), walkComponent.GetFloorIndex(), MovementType.WALKING);
+            SwitchState(PatientState.GoingToCollapse);
+        }
+
+        private void Collapse()
+        {
+            GetComponent<SpeechComponent>().SetBubble("BUBBLE_COLLAPSE", 5f);
+            NotificationManager.GetInstance().AddMessage(m_entity, m_state.m_bookmarked ? "NOTIF_FAVORITE_PATIENT_COLLAPSING" : "NOTIF_PATIENT_COLLAPSING");
+            GetDepartment().m_departmentPersistentData.m_todaysStatistics.m_clinicCollapsed++;
+            m_state.m_collapseCount++;
+            SwitchState(PatientState.Collapsing);
+        }
+
+        /// <summary>
+        /// The collapsed outpatient dies once death is triggered; otherwise a free doctor of the
+        /// clinic performs the collapse procedure where he lies, and after it he waits again.
+        /// </summary>
+        private void UpdateStateCollapsing()
+        {
+            if (m_state.m_deathTriggered)
+            {
+                GetComponent<HospitalizationComponent>().Die();
+                SwitchState(PatientState.Dead);
+                return;
+            }
+
+            if (m_state.m_collapseProcedure == null)
+            {
+                GoToWaitingRoom();
+                return;
+            }
+
+            if (m_state.m_doctor.GetEntity() == null || !m_state.m_doctor.GetEntity().GetComponent<BehaviorDoctor>().IsFree(m_entity))
+            {
+                FindClinicDoctor();
+            }
+
+            ProcedureComponent procedureComponent = GetComponent<ProcedureComponent>();
+            if (procedureComponent.ReserveProcedure(m_state.m_collapseProcedure.Entry, m_entity, GetDepartment(), null, AccessRights.PATIENT_PROCEDURE, m_state.m_collapseProcedure.Entry.DatabaseID.ToString()) == ProcedureSceneAvailability.AVAILABLE)
+            {
+                procedureComponent.StartReservedProcedure(m_state.m_collapseProcedure.Entry, m_entity);
             }
         }
 

@@ -15,6 +15,11 @@ namespace Lopital
         public bool m_active = true;
         public bool m_suppressed;
         public bool m_killedPatient;
+        /// <summary>
+        /// Real seconds the symptom has been getting worse since it began or since its last
+        /// collapse was handled.
+        /// </summary>
+        public float m_worseningTime;
 
         /// <summary>
         /// The colour of the symptom's danger; a symptom that can make the patient collapse has
@@ -174,6 +179,48 @@ namespace Lopital
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// The condition moves on: a symptom that can make the patient collapse, while neither
+        /// treated nor suppressed, gets worse. Hidden, it shows itself after
+        /// TWEAKABLE_SYMPTOM_ACTIVATION_HOURS; it makes the patient collapse after
+        /// TWEAKABLE_SYMPTOM_COLLAPSE_HOURS; a collapse not handled within
+        /// TWEAKABLE_COLLAPSE_DEATH_HOURS more triggers death. The symptom is given out.
+        /// </summary>
+        public MedicalConditionChange Update(float deltaTime, bool collapsed, out Symptom changed)
+        {
+            changed = null;
+            foreach (Symptom symptom in m_symptoms)
+            {
+                if (!symptom.m_active || symptom.m_suppressed || symptom.m_symptom.Entry.CollapseProcedureRef == null)
+                {
+                    continue;
+                }
+
+                symptom.m_worseningTime += deltaTime;
+                float hours = DayTime.Instance.RealTimeSecondsToIngameTimeHours(symptom.m_worseningTime);
+                float collapseHours = Database.Instance.GetEntry<GameDBTweakableFloat>("TWEAKABLE_SYMPTOM_COLLAPSE_HOURS").Value;
+                changed = symptom;
+                if (collapsed)
+                {
+                    if (hours >= collapseHours + Database.Instance.GetEntry<GameDBTweakableFloat>("TWEAKABLE_COLLAPSE_DEATH_HOURS").Value)
+                    {
+                        return MedicalConditionChange.DeathTriggered;
+                    }
+                }
+                else if (hours >= collapseHours)
+                {
+                    return MedicalConditionChange.Collapse;
+                }
+                else if (symptom.m_hidden && hours >= Database.Instance.GetEntry<GameDBTweakableFloat>("TWEAKABLE_SYMPTOM_ACTIVATION_HOURS").Value)
+                {
+                    symptom.m_hidden = false;
+                    return MedicalConditionChange.SymptomActivated;
+                }
+            }
+            changed = null;
+            return MedicalConditionChange.None;
         }
 
         public Symptom GetLastCollapseSymptom()

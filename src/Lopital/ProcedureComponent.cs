@@ -485,10 +485,21 @@ namespace Lopital
             return AddUnitBits(result);
         }
 
+        /// <summary>
+        /// A procedure where the patient is, with the patient's doctor.
+        /// </summary>
         public ProcedureSceneAvailability ReserveProcedure(GameDBProcedure procedure, Entity patient, Department department, Room room, AccessRights accessRights, string locID)
         {
+            Entity doctor;
+            Entity labSpecialist;
+            GetStaff(null, null, out doctor, out labSpecialist);
+            if (doctor == null)
+            {
+                return ProcedureSceneAvailability.STAFF_UNAVAILABLE | ProcedureSceneAvailability.NOT_AVAILABLE_UNITS_OFFLINE;
+            }
+
             ProcedureScene scene;
-            ProcedureSceneAvailability result = FindScene(procedure, patient, department, room ?? MapScriptInterface.Instance.GetRoomAt(patient.GetComponent<WalkComponent>()), null, null, null, accessRights, false, out scene);
+            ProcedureSceneAvailability result = FindScene(procedure, patient, department, room ?? MapScriptInterface.Instance.GetRoomAt(patient.GetComponent<WalkComponent>()), doctor, null, null, accessRights, false, out scene);
             if (result == ProcedureSceneAvailability.AVAILABLE)
             {
                 m_state.m_reservedProcedureScript = CreateScript(procedure, scene, true);
@@ -730,6 +741,10 @@ namespace Lopital
             }
             m_state.m_procedureQueue.m_finishedTreatmentStates.AddRange(m_state.m_procedureQueue.m_activeTreatmentStates);
             m_state.m_procedureQueue.m_activeTreatmentStates.Clear();
+            if (GetComponent<BehaviorPatient>().m_state.m_collapseCount > 0)
+            {
+                GetComponent<HospitalizationComponent>().CheckSurvivedCollapseCount();
+            }
         }
 
         #endregion

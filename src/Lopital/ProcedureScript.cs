@@ -212,6 +212,10 @@ namespace Lopital
                 medicalCondition.TreatSymptoms(treatment);
                 queue.m_activeTreatmentStates.RemoveAll(t => t.m_treatment == treatment);
                 queue.m_finishedTreatmentStates.Add(new TreatmentState() { m_treatment = treatment });
+                if (behaviorPatient.m_state.m_collapseCount > 0)
+                {
+                    patient.GetComponent<HospitalizationComponent>().CheckSurvivedCollapseCount();
+                }
 
                 if (department != null)
                 {
@@ -223,6 +227,19 @@ namespace Lopital
                     else
                     {
                         department.m_departmentPersistentData.m_todaysStatistics.m_treatments++;
+                    }
+                }
+            }
+
+            // The collapse is handled: the patient survives it, and its symptom gets worse anew.
+            if (behaviorPatient.m_state.m_collapseProcedure != null && behaviorPatient.m_state.m_collapseProcedure.Entry == m_stateData.m_procedure.Entry)
+            {
+                behaviorPatient.m_state.m_collapseProcedure = null;
+                foreach (Symptom symptom in medicalCondition.m_symptoms)
+                {
+                    if (symptom.m_symptom.Entry.CollapseProcedureRef != null && symptom.m_symptom.Entry.CollapseProcedureRef.Entry == m_stateData.m_procedure.Entry)
+                    {
+                        symptom.m_worseningTime = 0f;
                     }
                 }
             }
