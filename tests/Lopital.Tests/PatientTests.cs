@@ -71,11 +71,16 @@ public class PatientTests
 
     private static void RunUntilLeft(BehaviorPatient patient)
     {
+        RunUntil(patient, PatientState.Left);
+    }
+
+    private static void RunUntil(BehaviorPatient patient, PatientState state)
+    {
         float deltaTime = Time.deltaTime;
         Time.deltaTime = 0.5f;
         try
         {
-            for (int i = 0; i < 1000 && patient.m_state.m_patientState != PatientState.Left; ++i)
+            for (int i = 0; i < 1000 && patient.m_state.m_patientState != state; ++i)
             {
                 Program.Run("frames 1");
             }
@@ -84,7 +89,67 @@ public class PatientTests
         {
             Time.deltaTime = deltaTime;
         }
-        Assert.Equal(PatientState.Left, patient.m_state.m_patientState);
+        Assert.Equal(state, patient.m_state.m_patientState);
+    }
+
+    /// <summary>
+    /// An arrhythmia patient left waiting, his doctor moved to the night shift, until he collapses.
+    /// </summary>
+    private static BehaviorPatient LeftWaiting()
+    {
+        BehaviorPatient patient = WalkIn("DIAG_ARRHYTHMIA");
+        RunUntil(patient, PatientState.GoToQueueMachine);
+        LogisticsUIController.SwitchShift(Emergency().m_departmentPersistentData.m_doctors[0].GetEntity(), Shift.NIGHT);
+        RunUntil(patient, PatientState.Collapsing);
+        Assert.False(patient.m_state.m_medicalCondition.m_symptoms[0].m_hidden);
+        Assert.Equal(1, patient.m_state.m_collapseCount);
+        Assert.Equal(1, Emergency().m_departmentPersistentData.m_todaysStatistics.m_clinicCollapsed);
+        return patient;
+    }
+
+    [Fact]
+    public void CollapseHandledByAFreeDoctorIsSurvivedOnceTreated()
+    {
+        BehaviorPatient patient = LeftWaiting();
+        LogisticsUIController.SwitchShift(Emergency().m_departmentPersistentData.m_doctors[0].GetEntity(), Shift.DAY);
+        RunUntilLeft(patient);
+        Assert.False(patient.m_state.m_untreated);
+        Assert.Equal(1, InsuranceManager.Instance.m_state.m_maxSurvivedCollapses);
+    }
+
+    [Fact]
+    public void CollapseWithNoDoctorToHandleItKillsThePatient()
+    {
+        BehaviorPatient patient = LeftWaiting();
+        RunUntil(patient, PatientState.Dead);
+        Assert.Equal(1, Emergency().m_departmentPersistentData.m_todaysStatistics.m_deadPatients);
+        Assert.Contains(NotificationManager.GetInstance().m_notifications, n => n.m_localizationID == "NOTIF_PATIENT_DIED");
+        Assert.Equal(0, InsuranceManager.Instance.m_state.m_maxSurvivedCollapses);
+    }
+
+    [Fact]
+    public void TreatedArrhythmiaDoesNotCollapse()
+    {
+        BehaviorPatient patient = WalkIn("DIAG_ARRHYTHMIA");
+        RunUntilLeft(patient);
+        Assert.Equal(0, patient.m_state.m_collapseCount);
+        Assert.False(patient.m_state.m_medicalCondition.HasActiveCollapseSymptom());
+    }
+
+    [Fact]
+    public void CollapseSymptomShowsItselfThenCollapsesThenKillsUnlessSuppressed()
+    {
+        Game.Start();
+        MedicalCondition condition = new MedicalCondition(Database.Instance.GetEntry<GameDBMedicalCondition>("DIAG_ARRHYTHMIA"));
+        float hour = DayTime.Instance.IngameTimeHoursToRealTimeSeconds(1f);
+        Symptom symptom;
+        Assert.Equal(MedicalConditionChange.SymptomActivated, condition.Update(hour, false, out symptom));
+        Assert.Equal(MedicalConditionChange.Collapse, condition.Update(hour, false, out symptom));
+        Assert.Same(condition.m_symptoms[0], symptom);
+        Assert.Equal(MedicalConditionChange.None, condition.Update(hour / 2f, true, out symptom));
+        Assert.Equal(MedicalConditionChange.DeathTriggered, condition.Update(hour / 2f, true, out symptom));
+        condition.m_symptoms[0].m_suppressed = true;
+        Assert.Equal(MedicalConditionChange.None, condition.Update(hour, true, out symptom));
     }
 
     [Fact]
