@@ -130,7 +130,8 @@ namespace Lopital
                     }
                     break;
                 case PatientState.OverriddenByHospitalization:
-                    if (GetComponent<HospitalizationComponent>().IsHospitalized() && GetComponent<HospitalizationComponent>().IsFree())
+                    HospitalizationState hospitalizationState = GetComponent<HospitalizationComponent>().m_state.m_hospitalizationState;
+                    if (GetComponent<HospitalizationComponent>().IsHospitalized() && hospitalizationState != HospitalizationState.CollapsingInBed && hospitalizationState != HospitalizationState.Collapsing)
                     {
                         UpdateMedicalCondition(deltaTime);
                     }
