@@ -18,6 +18,7 @@ namespace Lopital
         public DoctorStatistics m_allTimeStatisics = new DoctorStatistics();
         public float m_patientScoreSum;
         public int m_patientScoreCount;
+        public EntityIDPointer<Entity> m_roundsPatient;
         public Vector2i m_reservedTile;
         public float m_timeInState;
     }
@@ -110,7 +111,7 @@ namespace Lopital
                     && !hospitalization.m_state.m_finishedDoctorsRounds && patient.GetComponent<BehaviorPatient>().m_state.m_doctor == m_entity )
                 {
                     TileObject bed = hospitalization.m_state.m_bed.GetEntity();
-                    CurrentPatient = patient;
+                    m_state.m_roundsPatient = patient;
                     hospitalization.SwitchState( HospitalizationState.OverridenByDoctorsRounds );
                     m_state.m_reservedTile = MapScriptInterface.Instance.FindClosestTileToCollapseOn( bed.GetDefaultUseTile(), bed.GetFloorIndex() );
                     MapScriptInterface.Instance.ReserveTile( m_state.m_reservedTile, m_entity, bed.GetFloorIndex() );
@@ -128,7 +129,7 @@ namespace Lopital
         /// </summary>
         private void UpdateStateDoctorsRounds()
         {
-            Entity patient = CurrentPatient;
+            Entity patient = m_state.m_roundsPatient.GetEntity();
             HospitalizationComponent hospitalization = patient == null ? null : patient.GetComponent<HospitalizationComponent>();
             bool held = hospitalization != null && hospitalization.m_state.m_hospitalizationState == HospitalizationState.OverridenByDoctorsRounds;
             if( held && !GetComponent<EmployeeComponent>().IsFired() && !IsHidden() )
@@ -149,7 +150,7 @@ namespace Lopital
             {
                 hospitalization.SwitchState( HospitalizationState.InBed );
             }
-            CurrentPatient = null;
+            m_state.m_roundsPatient = null;
             MapScriptInterface.Instance.FreeTile( m_state.m_reservedTile, GetComponent<WalkComponent>().GetFloorIndex() );
             m_state.m_reservedTile = Vector2i.ZERO_VECTOR;
             m_state.m_doctorState = DoctorState.Idle;

@@ -96,4 +96,18 @@ public class WardCareTests
         Assert.False(patient.m_state.m_lunchReady);
         Assert.DoesNotContain(HospitalizationState.OverridenByNurseCheckUp, states);
     }
+
+    [Fact]
+    public void AFiredNurseLeavesTheCheckUpUndoneAndThePatientBackAtRest()
+    {
+        HospitalizationComponent patient = PatientInBed(Shift.DAY);
+        Run(patient, () => patient.m_state.m_hospitalizationState == HospitalizationState.OverridenByNurseCheckUp, 300);
+        Entity nurse = patient.GetComponent<BehaviorPatient>().m_state.m_nurse.GetEntity();
+        nurse.GetComponent<EmployeeComponent>().GetFired();
+        Program.Run("frames 1");
+        Assert.True(patient.IsFree());
+        Assert.Null(patient.GetComponent<BehaviorPatient>().m_state.m_nurse.GetEntity());
+        Assert.True(nurse.GetComponent<BehaviorNurse>().IsFree());
+        Assert.True(DayTime.Instance.RealTimeSecondsToIngameTimeHours(patient.m_state.m_checkUpTime) > patient.CheckUpTime());
+    }
 }
