@@ -262,19 +262,23 @@ namespace Lopital
             foreach (Entity other in m_characters)
             {
                 BehaviorPatient patient = other.GetComponent<BehaviorPatient>();
-                if (patient != null && patient.m_state.m_doctor == character)
+                if (patient == null)
+                {
+                    continue;
+                }
+                if (patient.m_state.m_doctor == character)
                 {
                     patient.SetDoctor(null);
                 }
-                if (patient != null && patient.m_state.m_nurse == character)
+                if (patient.m_state.m_nurse == character)
                 {
                     patient.m_state.m_nurse = null;
                 }
-                if (patient != null && patient.m_state.m_watchingNurse == character)
+                if (patient.m_state.m_watchingNurse == character)
                 {
                     patient.m_state.m_watchingNurse = null;
                 }
-                if (patient != null && patient.m_state.m_labSpecialist == character)
+                if (patient.m_state.m_labSpecialist == character)
                 {
                     patient.m_state.m_labSpecialist = null;
                 }
