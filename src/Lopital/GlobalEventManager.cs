@@ -105,11 +105,15 @@ namespace Lopital
             {
                 tutorial.m_randomEventCooldownTime -= 24f;
             }
+            if (!m_globalScripts.TrueForAll(globalScript => globalScript.IsIdle()) || DayTime.Instance.GetDayTimeHours() < tutorial.m_randomEventCooldownTime)
+            {
+                return;
+            }
             // Unlocking events or the random events, or the trigger, opens every event; a single
             // unlocked event opens itself.
             List<GameDBEvent> events = insurance.m_eventsUnlocked || insurance.m_randomEventsUnlocked || (tutorial.m_randomEventTrigger && !tutorial.m_randomEventTriggered) ?
                 new List<GameDBEvent>(Database.Instance.GetEntries<GameDBEvent>()) : insurance.m_unlockedEvents.ConvertAll(unlockedEvent => unlockedEvent.Entry);
-            if (events.Count > 0 && m_globalScripts.TrueForAll(globalScript => globalScript.IsIdle()) && DayTime.Instance.GetDayTimeHours() >= tutorial.m_randomEventCooldownTime)
+            if (events.Count > 0)
             {
                 GameDBEvent gameDBEvent = events[UnityEngine.Random.Range(0, events.Count)];
                 if (StartEvent(gameDBEvent.ScriptName, gameDBEvent.DatabaseID) != null)
