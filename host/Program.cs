@@ -16,9 +16,9 @@ using UnityEngine.UI;
 public static class Program
 {
     /// <summary>
-    /// The behaviours the game's scene holds, in the order the scene creates them (a panel before
-    /// the panels whose fields point at it); "closed " marks a panel the scene holds inactive until
-    /// the player opens it.
+    /// The behaviours the game's scene holds, in the order the scene creates them; "closed " marks a
+    /// panel the scene holds inactive until the player opens it, "Canvas/" one that sits under the
+    /// scene's canvas.
     /// </summary>
     static readonly string[] SceneBehaviours =
     {
@@ -27,25 +27,26 @@ public static class Program
         "TooltipManager",
         "MapEditorController",
         "PortraitManager",
-        "closed DepartmentTable",
-        "closed HospitalManagementDepartmentStatisticsController",
-        "closed DressCodePanelController",
+        "closed Canvas/DepartmentTable",
+        "closed Canvas/HospitalManagementDepartmentStatisticsController",
+        "closed Canvas/DressCodePanelController",
         "PrestigeNameGaugeController",
         "PrefabManager",
         "ViewModeController",
         "CameraController",
-        "closed EmployeesTable",
-        "closed PatientsTable",
-        "closed ConfirmCloseDepartmentPanelController",
-        "closed DepartmentManagementLogisticsHybridController",
+        "closed Canvas/EmployeesTable",
+        "closed Canvas/PatientsTable",
+        "closed Canvas/CharacterPanelController",
+        "closed Canvas/ConfirmCloseDepartmentPanelController",
+        "closed Canvas/DepartmentManagementLogisticsHybridController",
         "MapEditorUIController",
         "InspectorDebugController",
         "InGameMenuController",
-        "closed ExaminationsPanelController",
-        "closed DiagnosesTable",
-        "closed HardCoreModePanelController",
+        "closed Canvas/ExaminationsPanelController",
+        "closed Canvas/DiagnosesTable",
+        "closed Canvas/HardCoreModePanelController",
         "LogisticsUIController",
-        "closed DoctorModePanelController",
+        "closed Canvas/DoctorModePanelController",
     };
 
     /// <summary>
@@ -66,11 +67,14 @@ public static class Program
     };
 
     /// <summary>
-    /// The children that an object of the scene's panels and prefabs holds, by the component each
-    /// child holds, in order.
+    /// The children that an object of the scene's panels and prefabs (by the field that points at
+    /// it) or of the scene (by its behaviour) holds, by the component each child holds, in order.
     /// </summary>
     static readonly string[] SceneChildren =
     {
+        "EmployeesTable Text",
+        "DepartmentTable Text",
+        "DiagnosesTable Text",
         "CharacterPanelController.m_prefabTabButton Image Image IconButtonController",
     };
 
@@ -84,6 +88,9 @@ public static class Program
         "DepartmentManagementLogisticsHybridController.m_tableStaff EmployeesTable",
         "DepartmentManagementLogisticsHybridController.m_tablePatients PatientsTable",
         "CharacterPanelController.m_patientsTable PatientsTable",
+        "EmployeesTable.m_characterPanelController CharacterPanelController",
+        "PatientsTable.m_characterPanelController CharacterPanelController",
+        "LogisticsUIController.m_characterPanel CharacterPanelController",
         "DoctorModePanelController.m_hardCoreModePanel HardCoreModePanelController",
         "MapEditorUIController.m_logisticsPanel DepartmentManagementLogisticsHybridController",
         "HiringPanelController.m_panel HiringPanelController",
@@ -150,7 +157,8 @@ public static class Program
     }
 
     /// <summary>
-    /// Builds each scene behaviour, but for one kept from the scene before (DontDestroyOnLoad).
+    /// Makes the scene's objects, then builds each scene behaviour on its object, but for one kept
+    /// from the scene before (DontDestroyOnLoad).
     /// </summary>
     public static void BuildScene()
     {
@@ -172,18 +180,34 @@ public static class Program
             GameObject.sm_sceneValues[entry.Split(' ')[0]] = entry.Split(' ')[1];
         }
         GameObject.sm_sceneClosedChildren.UnionWith(SceneClosedChildren);
+        GameObject.sm_scenePanels.Clear();
+        GameObject canvas = new GameObject("Canvas");
         foreach (string entry in SceneBehaviours)
         {
-            string name = entry.Replace("closed ", "");
-            if (MonoBehaviour.sm_live.Any(b => b.GetType().Name == name && b.gameObject.m_dontDestroyOnLoad))
+            string name = BehaviourName(entry);
+            MonoBehaviour kept = MonoBehaviour.sm_live.Find(b => b.GetType().Name == name && b.gameObject.m_dontDestroyOnLoad);
+            if (kept != null)
             {
+                GameObject.sm_scenePanels[name] = kept.gameObject;
                 continue;
             }
-            GameObject gameObject = new GameObject(name);
-            gameObject.m_sceneStandIn = true;
-            gameObject.SetActive(name == entry);
-            gameObject.AddComponent(FindType(name));
+            GameObject gameObject = GameObject.NewStandInChild(name, entry.Contains("Canvas/") ? canvas.transform : null);
+            gameObject.SetActive(!entry.StartsWith("closed "));
+            GameObject.AddSceneChildren(name, gameObject.transform);
+            GameObject.sm_scenePanels[name] = gameObject;
         }
+        foreach (string name in SceneBehaviours.Select(BehaviourName))
+        {
+            if (!GameObject.sm_scenePanels[name].m_dontDestroyOnLoad)
+            {
+                GameObject.sm_scenePanels[name].AddComponent(FindType(name));
+            }
+        }
+    }
+
+    static string BehaviourName(string entry)
+    {
+        return entry.Replace("closed ", "").Replace("Canvas/", "");
     }
 
     public static void Run(string line)

@@ -440,7 +440,7 @@ namespace UnityEngine
 
         /// <summary>
         /// The children, by the component each holds, that the scene gives the object it wires into
-        /// "Type.field".
+        /// "Type.field", or the object of the scene behaviour "Type", ahead of what the game adds.
         /// </summary>
         public static readonly Dictionary<string, Type[]> sm_sceneChildren = new Dictionary<string, Type[]>();
 
@@ -459,12 +459,30 @@ namespace UnityEngine
         /// </summary>
         public static readonly Dictionary<string, string> sm_sceneValues = new Dictionary<string, string>();
 
-        private static GameObject NewStandInChild(string name, Transform parent)
+        /// <summary>
+        /// The scene's objects, by the behaviour each stands for, made before any behaviour is
+        /// added, so that panels whose fields point at each other find one another.
+        /// </summary>
+        public static readonly Dictionary<string, GameObject> sm_scenePanels = new Dictionary<string, GameObject>();
+
+        public static GameObject NewStandInChild(string name, Transform parent)
         {
             GameObject child = new GameObject(name);
             child.m_sceneStandIn = true;
             child.transform.SetParent(parent);
             return child;
+        }
+
+        /// <summary>
+        /// Gives the object the children sm_sceneChildren names under key ("Type.field", or a scene
+        /// behaviour's name).
+        /// </summary>
+        public static void AddSceneChildren(string key, Transform parent)
+        {
+            foreach (Type kind in sm_sceneChildren.TryGetValue(key, out Type[] kinds) ? kinds : Type.EmptyTypes)
+            {
+                NewStandInChild(kind.Name, parent).AddComponent(kind);
+            }
         }
 
         /// <summary>
@@ -491,15 +509,12 @@ namespace UnityEngine
                     }
                     if (field.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract))
                     {
-                        GameObject child = sm_scenePanelLinks.TryGetValue(key, out string panel) ? MonoBehaviour.sm_live.Find(b => b.GetType().Name == panel)?.gameObject : null;
+                        GameObject child = sm_scenePanelLinks.TryGetValue(key, out string panel) ? (sm_scenePanels.GetValueOrDefault(panel) ?? MonoBehaviour.sm_live.Find(b => b.GetType().Name == panel)?.gameObject) : null;
                         if (child == null)
                         {
                             child = NewStandInChild(field.Name, transform);
                             child.m_active = !sm_sceneClosedChildren.Contains(key);
-                            foreach (Type kind in sm_sceneChildren.TryGetValue(key, out Type[] kinds) ? kinds : Type.EmptyTypes)
-                            {
-                                NewStandInChild(kind.Name, child.transform).AddComponent(kind);
-                            }
+                            AddSceneChildren(key, child.transform);
                         }
                         field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)child : child.FindOrAdd(field.FieldType));
                     }

@@ -85,13 +85,21 @@ public class DepartmentManagementPanelTests
     }
 
     [Fact]
-    public void OtherPanelsReachTheOneManagementPanelAndStaffTable()
+    public void OtherPanelsReachTheOneManagementPanelStaffTableAndCharacterPanel()
     {
         DepartmentManagementLogisticsHybridController panel = Open();
         Assert.Same(panel.gameObject, MapEditorUIController.Instance.m_logisticsPanel);
         Program.Run("click " + PANEL + ".m_buttonTableStaff");
-        Assert.True(MonoBehaviour.sm_live.OfType<EmployeesTable>().Single().gameObject.activeSelf);
+        EmployeesTable table = MonoBehaviour.sm_live.OfType<EmployeesTable>().Single();
+        Assert.True(table.gameObject.activeSelf);
         Assert.Single(MonoBehaviour.sm_live.OfType<DepartmentManagementLogisticsHybridController>());
+        // the filter writes the table's heading, ahead of the header row
+        Program.Run("click EmployeesTable.m_buttonDoctors");
+        Assert.Equal(new[] { "Doctors", "Name" }, table.gameObject.GetComponentsInChildren<Text>(false).Take(2).Select(text => text.text));
+        GameObject characterPanel = MonoBehaviour.sm_live.OfType<CharacterPanelController>().Single().gameObject;
+        Assert.Same(characterPanel, table.m_characterPanelController);
+        Assert.Same(characterPanel, MonoBehaviour.sm_live.OfType<PatientsTable>().Single().m_characterPanelController);
+        Assert.Same(characterPanel, MonoBehaviour.sm_live.OfType<LogisticsUIController>().Single().m_characterPanel);
     }
 
     [Fact]

@@ -59,8 +59,9 @@ public class UITests
         Game.Start();
         GameObject button = new GameObject("button");
         button.AddComponent<HoverTooltipDelay>();
-        button.AddComponent<IconButtonController>().m_toolTipTextLocalizationID = "LOADING_V2";
-        Program.Run("hover IconButtonController");
+        IconButtonController iconButton = button.AddComponent<IconButtonController>();
+        iconButton.m_toolTipTextLocalizationID = "LOADING_V2";
+        Program.Run("hover IconButtonController[" + MonoBehaviour.sm_live.OfType<IconButtonController>().ToList().IndexOf(iconButton) + "]");
         Program.Run("frames 10");
         Assert.Empty(ShownTooltips());
         Program.Run("frames 10");
