@@ -70,9 +70,10 @@ namespace Lopital
         }
 
         /// <summary>
-        /// The part every employee's behaviour shares: a fired employee walks out and leaves the
-        /// hospital; otherwise the workplace and mood modifiers are checked every
-        /// EMPLOYEE_CHECK_INTERVAL seconds and an idle employee walks back to the workplace.
+        /// The part every employee's behaviour shares: a fired employee lets go of his patients,
+        /// walks out and leaves the hospital; otherwise the workplace and mood modifiers are
+        /// checked every EMPLOYEE_CHECK_INTERVAL seconds and an idle employee walks back to the
+        /// workplace.
         /// </summary>
         protected void UpdateEmployee( float deltaTime )
         {
@@ -85,6 +86,7 @@ namespace Lopital
                 {
                     m_leaving = true;
                     employee.ResetWorkspace( true );
+                    Hospital.Instance.ReleasePatients( m_entity );
                     walk.SetDestination( MapScriptInterface.Instance.GetRandomSpawnPosition(), 0, MovementType.WALKING );
                 }
                 else if( !walk.IsBusy() )

@@ -258,31 +258,7 @@ namespace Lopital
                 department.RemoveCharacter(character);
             }
             m_characters.Remove(character);
-            // A leaving employee lets go of every patient they serve, so each gets another.
-            foreach (Entity other in m_characters)
-            {
-                BehaviorPatient patient = other.GetComponent<BehaviorPatient>();
-                if (patient == null)
-                {
-                    continue;
-                }
-                if (patient.m_state.m_doctor == character)
-                {
-                    patient.SetDoctor(null);
-                }
-                if (patient.m_state.m_nurse == character)
-                {
-                    patient.m_state.m_nurse = null;
-                }
-                if (patient.m_state.m_watchingNurse == character)
-                {
-                    patient.m_state.m_watchingNurse = null;
-                }
-                if (patient.m_state.m_labSpecialist == character)
-                {
-                    patient.m_state.m_labSpecialist = null;
-                }
-            }
+            ReleasePatients(character);
             foreach (Floor floor in m_floors)
             {
                 floor.RemoveCharacter(character);
@@ -294,6 +270,37 @@ namespace Lopital
                 ArchivedPatientManager.Instance.ArchivePatient(character);
             }
             character.Destroy();
+        }
+
+        /// <summary>
+        /// A leaving employee lets go of every patient they serve, so each gets another.
+        /// </summary>
+        public void ReleasePatients(Entity employee)
+        {
+            foreach (Entity other in m_characters)
+            {
+                BehaviorPatient patient = other.GetComponent<BehaviorPatient>();
+                if (patient == null)
+                {
+                    continue;
+                }
+                if (patient.m_state.m_doctor == employee)
+                {
+                    patient.SetDoctor(null);
+                }
+                if (patient.m_state.m_nurse == employee)
+                {
+                    patient.m_state.m_nurse = null;
+                }
+                if (patient.m_state.m_watchingNurse == employee)
+                {
+                    patient.m_state.m_watchingNurse = null;
+                }
+                if (patient.m_state.m_labSpecialist == employee)
+                {
+                    patient.m_state.m_labSpecialist = null;
+                }
+            }
         }
 
         public void ValidateDepartments()

@@ -204,6 +204,7 @@ namespace Lopital
         private ProcedureScript CreateScript(GameDBProcedure procedure, ProcedureScene scene, bool reservedStaff)
         {
             ProcedureScript script = new ProcedureScript(new ProcedureScriptStateData() { m_procedure = procedure, m_procedureScene = scene, m_reservedStaff = reservedStaff });
+            script.SetStaffState(ProcedureScriptState.Reserved);
 
             foreach (EntityIDPointer<TileObject> equipment in scene.m_equipment)
             {

@@ -161,14 +161,49 @@ namespace Lopital
         {
             m_stateData.m_scriptState = state;
             m_stateData.m_timeInState = 0f;
+            SetStaffState(state);
         }
 
         /// <summary>
-        /// Frees the equipment and, for a reserved script, the staff held for the patient.
+        /// The scene's staff take no other patient while the script has them: reserved for the
+        /// procedure and its patient while it waits for the patient, busy with it while it runs,
+        /// and idle again, with the reservation cleared, once it is finished.
+        /// </summary>
+        public void SetStaffState(ProcedureScriptState state)
+        {
+            ProcedureScene scene = m_stateData.m_procedureScene;
+            bool finished = state == ProcedureScriptState.Finished;
+            bool running = state == ProcedureScriptState.Running;
+            foreach (EntityIDPointer<Entity> staff in new EntityIDPointer<Entity>[] { scene.m_doctor, scene.m_nurse, scene.m_labSpecialist })
+            {
+                if (staff.GetEntity() != null)
+                {
+                    staff.GetEntity().GetComponent<EmployeeComponent>().SetReserved(finished ? null : m_stateData.m_procedure.Entry.DatabaseID.ToString(), finished ? null : scene.m_patient.GetEntity());
+                }
+            }
+
+            if (scene.m_doctor.GetEntity() != null)
+            {
+                scene.m_doctor.GetEntity().GetComponent<BehaviorDoctor>().m_state.m_doctorState = finished ? DoctorState.Idle : running ? DoctorState.OverridenByProcedureScript : DoctorState.OverridenReservedForProcedure;
+            }
+            if (scene.m_nurse.GetEntity() != null)
+            {
+                scene.m_nurse.GetEntity().GetComponent<BehaviorNurse>().m_state.m_nurseState = finished ? NurseState.Idle : running ? NurseState.OverridenByProcedureScript : NurseState.OverridenReservedForProcedure;
+            }
+            if (scene.m_labSpecialist.GetEntity() != null)
+            {
+                scene.m_labSpecialist.GetEntity().GetComponent<BehaviorLabSpecialist>().m_state.m_labSpecialistState = finished ? LabSpecialistState.Idle : running ? LabSpecialistState.OverridenByProcedureScript : LabSpecialistState.OverridenReservedForProcedure;
+            }
+        }
+
+        /// <summary>
+        /// Frees the equipment and the staff; for a reserved script, the staff are no longer busy
+        /// with the patient.
         /// </summary>
         public void Release()
         {
             Entity patient = m_stateData.m_procedureScene.m_patient.GetEntity();
+            SetStaffState(ProcedureScriptState.Finished);
             foreach (EntityIDPointer<TileObject> equipment in m_stateData.m_procedureScene.m_equipment)
             {
                 if (equipment.GetEntity() != null && equipment.GetEntity().User == patient)

@@ -183,6 +183,36 @@ public class StaffTests
     }
 
     [Fact]
+    public void FiredDoctorCallingAPatientLetsGoOfHimAsHeLeaves()
+    {
+        Game.Start(3);
+        Entity doctor = Hire("DAY", 8, "m_availableNormalDoctors");
+        RunUntil(() => doctor.GetComponent<BehaviorDoctor>().CurrentPatient != null);
+        BehaviorPatient patient = doctor.GetComponent<BehaviorDoctor>().CurrentPatient.GetComponent<BehaviorPatient>();
+        Assert.Equal(PatientState.WaitingBeingCalled, patient.m_state.m_patientState);
+        doctor.GetComponent<EmployeeComponent>().GetFired();
+        Program.Run("frames 1");
+        Assert.Contains(doctor, Hospital.Instance.m_characters);
+        Assert.True(patient.m_state.m_doctor == null);
+    }
+
+    [Fact]
+    public void OfficeDoctorIsReservedForTheCallHeldByTheExaminationAndThenIdle()
+    {
+        Game.Start(3);
+        Entity doctor = Hire("DAY", 8, "m_availableNormalDoctors");
+        BehaviorDoctor behavior = doctor.GetComponent<BehaviorDoctor>();
+        EmployeeComponent employee = doctor.GetComponent<EmployeeComponent>();
+        RunUntil(() => behavior.m_state.m_doctorState == DoctorState.OverridenReservedForProcedure);
+        string patient = behavior.CurrentPatient.GetComponent<CharacterPersonalInfoComponent>().m_personalInfo.GetFullName();
+        Assert.Equal(" Calling the patient - " + patient, employee.GetReservationText());
+        RunUntil(() => employee.GetReservationText() == " Office visit - " + patient);
+        Assert.Equal(DoctorState.OverridenByProcedureScript, behavior.m_state.m_doctorState);
+        RunUntil(() => behavior.m_state.m_doctorState == DoctorState.Idle);
+        Assert.Equal("", employee.GetReservationText());
+    }
+
+    [Fact]
     public void OfficeDoctorTrainsInHisExaminationsSkillAndAHangoverSlowsThem()
     {
         float[] firstExaminationHour = new float[2];
