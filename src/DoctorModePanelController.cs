@@ -142,6 +142,12 @@ public class DoctorModePanelController : MonoBehaviour
         // With 0 patients (count - 1) / 8 is 0 under integer division, so pageCount is 1 and no
         // page suffix is shown; 17 patients give 1 + 16 / 8 = 3 pages.
         int pageCount = 1 + (m_doctorPatientCount-1) / 8;
+        // A shorter list (fewer patients, another doctor) moves the view back to its last page.
+        if (currentPage > pageCount)
+        {
+            m_doctorPatientsStartIndex = (pageCount - 1) * PATIENT_PORTRAIT_SLOTS;
+            currentPage = pageCount;
+        }
 
         if(m_doctorsPatientsPanel.GetComponent<CursorTracker>().m_isCursorOver)
         {
@@ -187,6 +193,11 @@ public class DoctorModePanelController : MonoBehaviour
         // update scroller
         int currentPage = 1 + m_controlledPatientsStartIndex / 8;
         int pageCount = 1 + (m_controlledPatientCount-1) / 8;
+        if (currentPage > pageCount)
+        {
+            m_controlledPatientsStartIndex = (pageCount - 1) * PATIENT_PORTRAIT_SLOTS;
+            currentPage = pageCount;
+        }
 
         if (m_controlledPatientsPanel.GetComponent<CursorTracker>().m_isCursorOver)
         {
@@ -308,12 +319,12 @@ public class DoctorModePanelController : MonoBehaviour
                 // Time on screen accrues for every listed patient each frame, including those on
                 // other pages.
                 behavior.m_state.m_shownInControlledUITime += Time.deltaTime;
-                // Patients with planned or active procedures never raise the heading warning, even
-                // if critical. This list ignores lab procedures, while the controlled list below
-                // counts them.
+                // Patients with planned or active procedures, lab procedures included, never raise
+                // the heading warning, even if critical.
                 bool patientIsDoingSomething = procedure.m_state.m_procedureQueue.m_plannedTreatmentStates.Count > 0
                     || procedure.m_state.m_procedureQueue.m_plannedExaminationStates.Count > 0
-                    || procedure.m_state.m_procedureQueue.m_activeExamination != null;
+                    || procedure.m_state.m_procedureQueue.m_activeExamination != null
+                    || procedure.m_state.m_procedureQueue.m_labProcedures.Count > 0;
 
                 if (!anyCriticalPatients && !patientIsDoingSomething
                     && ControlledPatientPortraitSegmentController.ShowAsCritical(controlledPatient))
@@ -390,7 +401,7 @@ public class DoctorModePanelController : MonoBehaviour
 
             ProcedureComponent procedure = patientObject.GetComponent<ProcedureComponent>();
             behavior.m_state.m_shownInControlledUITime += Time.deltaTime;
-            // Unlike the doctor's list, pending lab procedures also count as being busy here.
+            // As in the doctor's list, pending lab procedures also count as being busy here.
             bool patientIsDoingSomething = patientObject.GetComponent<ProcedureComponent>().m_state.m_procedureQueue.m_plannedTreatmentStates.Count > 0
                     || patientObject.GetComponent<ProcedureComponent>().m_state.m_procedureQueue.m_plannedExaminationStates.Count > 0
                     || patientObject.GetComponent<ProcedureComponent>().m_state.m_procedureQueue.m_activeExamination != null

@@ -176,9 +176,7 @@ public class ExaminationsPanelController : MonoBehaviour
                         UnavailableTooltip(m_availableExaminationsStaticSegment, examination, foundAvailableExaminations, procedureComponent.m_examinationAvailability[examination]);
                     }
 
-                    // Only the big custom icon is checked here, yet the small one is dereferenced
-                    // as well.
-                    if (examination.CustomIconBigAssetRef != null)
+                    if (examination.CustomIconBigAssetRef != null && examination.CustomIconSmallAssetRef != null)
                     {
                         m_availableExaminationsStaticSegment.GetComponent<SegmentController>().SetItem(foundAvailableExaminations,
                             IconManager.Instance.GetIcon(examination.CustomIconSmallAssetRef.XmlID), IconManager.Instance.GetIcon(examination.CustomIconBigAssetRef.XmlID),

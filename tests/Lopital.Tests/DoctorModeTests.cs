@@ -62,5 +62,12 @@ public class DoctorModeTests
         Assert.Equal(patients.Skip(8).Select(Name), Shown(panel, s => s.m_name.GetComponent<Text>().text));
         Assert.Equal(new[] { false, true }, Shown(panel, s => s.m_barred.activeSelf));
         Assert.True(panel.m_doctorsPatientsHeadingWarningIcon.activeSelf);
+
+        // the list shrinks to one page while the second is shown: the grid goes back to it
+        patients[8].m_state.m_sentHome = true;
+        patients[9].m_state.m_sentHome = true;
+        Program.Run("frames 2");
+        Assert.Equal("Patients of your doctors", panel.m_doctorsPatientsHeadingText.GetComponent<Text>().text);
+        Assert.Equal(patients.Take(8).Select(Name), Shown(panel, s => s.m_name.GetComponent<Text>().text));
     }
 }

@@ -51,6 +51,8 @@ public class PatientPanelTests
         panel.ResetPages();
         panel.SetDelegateOnRecommendedClicked(procedures.PlanExamination);
         panel.SetDelegateOnPlannedClicked(procedures.CancelPlannedExamination);
+        // an examination with a big custom icon and no small one shows its plain icon
+        Database.Instance.GetEntry<GameDBExamination>("EXM_PHYSICAL").CustomIconBigAssetRef = new GameDBAssetRef { XmlID = "physical_big" };
         panel.UpdateExaminations(patient);
         Assert.Equal(new[] { "Physical examination", "Blood test" }, Texts(panel.m_availableExaminationsStaticSegment));
 
