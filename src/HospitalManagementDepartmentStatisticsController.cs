@@ -48,7 +48,7 @@ public class HospitalManagementDepartmentStatisticsController : MonoBehaviour
 		// error.
 		var departementStat = m_day == Lopital.DayTime.Instance.GetDay()
 			? department.m_departmentPersistentData.m_todaysStatistics
-			: department.m_departmentPersistentData.m_statistics.Count > (m_day - 1)
+			: m_day >= 1 && department.m_departmentPersistentData.m_statistics.Count > (m_day - 1)
 				? department.m_departmentPersistentData.m_statistics[m_day - 1]
 				: new Lopital.DailyStatistics();
 

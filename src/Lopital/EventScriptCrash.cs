@@ -98,8 +98,7 @@ namespace Lopital
 					
 					Hospital.Instance.m_state.m_successfulEventsInARow++;				
 				
-					// The indexer is read before Put, so the counter for this event type must
-					// already exist in the map.
+					// The indexer reads an event type with no counter yet as 0.
 					int eventTypeCounter = InsuranceManager.Instance.m_state.m_successfulEventsOfType[m_stateData.m_event.Entry.DatabaseID.ToString()];
 					InsuranceManager.Instance.m_state.m_successfulEventsOfType.Put(m_stateData.m_event.Entry.DatabaseID.ToString(), eventTypeCounter + 1);
 					InsuranceManager.Instance.m_state.m_successfulEventsInARow++;

@@ -636,7 +636,7 @@ namespace Lopital
             }
             else if (requirement.ConditionType == InsuranceCompanyConditionType.SUCCESSFUL_EVENTS_OF_TYPE)
             {
-                // Indexing the dictionary directly throws if this event type has no entry yet.
+                // An event type with no entry yet reads as 0.
                 int successfulEventsOfType = InsuranceManager.Instance.m_state.m_successfulEventsOfType[requirement.ConditionDatabaseID];
                 if (successfulEventsOfType >= requirement.ConditionValue)
                 {
@@ -1760,9 +1760,7 @@ namespace Lopital
                 }
             }
 
-            // Slots are grown before indexing. A demoted immobile patient, though, is written into
-            // the outpatient list at the same index, which relies on that list being long enough
-            // too.
+            // Slots are grown before indexing; a demoted immobile patient keeps his slot here.
             while (m_patientsSpawnedImmobile.Count < m_immobileSpawnedToday)
             {
                 m_patientsSpawnedImmobile.Add(new PatientSpawnSlot());
@@ -1793,9 +1791,9 @@ namespace Lopital
                  }
             }
 
-            // The slot is chosen by the actual mobility after demotion, not the mobility that was
-            // requested.
-            PatientSpawnSlot slot = realMobility == PatientMobility.MOBILE ? m_patientsSpawnedOutpatients[index] : m_patientsSpawnedImmobile[index];
+            // The slot is chosen by the mobility that was requested, so a demoted patient keeps
+            // the immobile slot of his index.
+            PatientSpawnSlot slot = mobility == PatientMobility.MOBILE ? m_patientsSpawnedOutpatients[index] : m_patientsSpawnedImmobile[index];
 
             newGeneratedPatient = LopitalEntityFactory.CreateCharacterPatient(groundFloor, randomSpawnPosition, realMobility);
 

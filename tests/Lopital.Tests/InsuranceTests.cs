@@ -123,6 +123,18 @@ public class InsuranceTests
     }
 
     [Fact]
+    public void AmbulancePatientsWithNoAmbulanceComeAsWalkInsBesideTodaysWalkIns()
+    {
+        Game.Start();
+        HireEventStaffAndPlayToTheMorning();
+        Assert.True(Emergency().AcceptsInpatients());
+        PlayPastMidnight();
+        Assert.Equal(Company(0).m_patientsSpawnedToday, Company(0).DEBUG_CountGeneratedOutpatients());
+        Assert.Equal(Company(0).m_immobileSpawnedToday, Company(0).DEBUG_CountGeneratedImmobile());
+        Assert.True(Company(0).m_immobileSpawnedToday > 0);
+    }
+
+    [Fact]
     public void RequirementsLatchAndAnnounceTheCompanyOnce()
     {
         Game.Start();
