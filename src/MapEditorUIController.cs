@@ -673,7 +673,7 @@ public partial class MapEditorUIController : MonoBehaviour
 			else
 			{
 				bestMatch = topObject;
-				Lopital.Hospital.Instance.GetCurrentFloor().m_tileObjects[mouseTilePos.m_x, mouseTilePos.m_y].SetDirty(true);
+				Lopital.Hospital.Instance.GetCurrentFloor().m_tileObjects[isometricTilePos.m_x, isometricTilePos.m_y].SetDirty(true);
 			}
 		}
 		else if (Lopital.Hospital.Instance.GetCurrentFloor().m_roomTiles[isometricTilePos.m_x, isometricTilePos.m_y] != null)

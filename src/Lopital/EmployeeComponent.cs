@@ -599,6 +599,11 @@ namespace Lopital
 				}
 				else
 				{
+					if( m_entity.GetComponent<MoodComponent>().HasSatisfactionModifier( "SAT_MOD_GOOD_BOSS" ) )
+					{
+						m_entity.GetComponent<MoodComponent>().RemoveSatisfactionModifier( "SAT_MOD_GOOD_BOSS" );
+					}
+
 					m_entity.GetComponent<MoodComponent>().AddSatisfactionModifier( "SAT_MOD_HAS_BOSS" );
 				}
 
