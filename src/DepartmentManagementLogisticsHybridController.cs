@@ -154,12 +154,16 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
         m_buttonTableStaffHospitalizationNight.GetComponentInChildren<IconButtonController>().SetOnClickedDelegate(() => { m_tableStaff.GetComponent<EmployeesTable>().SetStandlone(); m_tableStaff.GetComponent<EmployeesTable>().Update(); m_tableStaff.SetActive(true); m_tableStaff.GetComponent<DraggablePanelController>().MoveToFront(); });
 
         // Setup static chief doctor segment
-        m_chiefDoctorSegmentStatic.GetComponent<SegmentController>().SetLayout((Hospital.Instance.GetActiveDepartment().m_departmentPersistentData.m_chiefDoctor == null) ? SegmentLayoutMode.LAYOUT_1x1 : SegmentLayoutMode.LAYOUT_11x1, 1);
+        Department activeDepartment = Hospital.Instance.GetActiveDepartment();
+        m_chiefDoctorSegmentStatic.GetComponent<SegmentController>().SetLayout((activeDepartment == null || activeDepartment.m_departmentPersistentData.m_chiefDoctor == null) ? SegmentLayoutMode.LAYOUT_1x1 : SegmentLayoutMode.LAYOUT_11x1, 1);
         m_chiefDoctorSegmentStatic.GetComponentInChildren<Button>().gameObject.AddComponent<HoverTooltipDelay>();
         m_selectChiefDoctorPanel.GetComponent<SelectCharacterFloatingController>().SetOnClickedDelegate(OnDoctorSelected);
 
-        // The certainty buttons show the stored threshold before any click.
-        UpdateCertaintyUI();
+        // The certainty buttons show the stored threshold before any click. With no department
+        // selected, Update shows it once one is.
+        if (activeDepartment != null) {
+            UpdateCertaintyUI();
+        }
         m_buttonCertaintyLow.GetComponent<IconButtonController>().SetOnClickedDelegate(() => { 
             SetCertainty(0);
         });
@@ -1030,10 +1034,10 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
             else
                 TooltipManager.Instance.GetTooltipComponent<TooltipText>().SetText("TOOLTIP_MANAGEMENT_MISSING_ROOMS");
         }
-        // For types without a clinic, day technologists also count as clinic staff.
+        // For types without diagnoses, day technologists also count as clinic staff.
         bool staff = department.m_departmentPersistentData.m_departmentValidity.m_outpatientDoctors > 0 
                      || department.m_departmentPersistentData.m_departmentValidity.m_outpatientSpecialists > 0 
-                     || (department.m_departmentPersistentData.m_departmentType.Entry.NoClinic && department.m_departmentPersistentData.m_departmentValidity.m_technologistCountDay > 0);
+                     || (department.m_departmentPersistentData.m_departmentType.Entry.NoDiagnoses && department.m_departmentPersistentData.m_departmentValidity.m_technologistCountDay > 0);
         m_validityIconClinicStaff.GetComponent<IconController>().SetIcon(staff ? IconManager.ICON_CHECKED : IconManager.ICON_WARNING_RED);
         if (m_validityIconClinicStaff.GetComponent<HoverTooltipDelay>().ShouldShowToolTip()) {
             if (staff)
@@ -1489,7 +1493,7 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
                 IconManager.ICON_USG_TECHNOLOGIST_MANAGEMENT - 5, TextAnchor.UpperLeft);
         else
             TooltipManager.Instance.GetTooltipComponent<TooltipHeadingIconSmallTextController>().UpdateData(StringTable.GetInstance().GetLocalizedText("LAB_TECHNOLOGIST_NEURO"),
-                StringTable.GetInstance().GetLocalizedText("LAB_TECHNOLOGIST_CARDIO_DESCRIPTION") + " " + StringTable.GetInstance().GetLocalizedText(Database.Instance.GetEntry<GameDBSkill>("SKILL_LAB_SPECIALIST_SPEC_NEUROLOGY").DatabaseID.ToString()),
+                StringTable.GetInstance().GetLocalizedText("LAB_TECHNOLOGIST_DESCRIPTION") + " " + StringTable.GetInstance().GetLocalizedText(Database.Instance.GetEntry<GameDBSkill>("SKILL_LAB_SPECIALIST_SPEC_NEUROLOGY").DatabaseID.ToString()),
                 IconManager.ICON_NEUROLOG_MANAGEMENT - 5, TextAnchor.UpperLeft);
     }
     public void ShowJanitorsTooltip() {

@@ -138,6 +138,7 @@ namespace Lopital
                 m_departmentPersistentData.m_nurses.Remove(doctor);
             }
 
+            List<EntityIDPointer<Entity>> brokenLabSpecialists = new List<EntityIDPointer<Entity>>();
             foreach (EntityIDPointer<Entity> labSpecialist in m_departmentPersistentData.m_labSpecialists)
             {
                 if (labSpecialist.GetEntity() != null)
@@ -150,14 +151,33 @@ namespace Lopital
                         labSpecialist.GetEntity().GetComponent<BehaviorLabSpecialist>().m_state.m_currentPatient = null;
                     }
                 }
+                else
+                {
+                    brokenLabSpecialists.Add(labSpecialist);
+                }
+            }
+            foreach (EntityIDPointer<Entity> labSpecialist in brokenLabSpecialists)
+            {
+                Debug.LogWarning("Deparment had a broken lab specialist pointer with ID " + labSpecialist.m_entityID + ", removed.");
+                m_departmentPersistentData.m_labSpecialists.Remove(labSpecialist);
             }
 
+            List<EntityIDPointer<Entity>> brokenCivilians = new List<EntityIDPointer<Entity>>();
             foreach (EntityIDPointer<Entity> routine in m_departmentPersistentData.m_civilianEmployees)
             {
                 if (routine.GetEntity() != null)
                 {
                     routine.GetEntity().GetComponent<EmployeeComponent>().CacheRoleCount();
                 }
+                else
+                {
+                    brokenCivilians.Add(routine);
+                }
+            }
+            foreach (EntityIDPointer<Entity> routine in brokenCivilians)
+            {
+                Debug.LogWarning("Deparment had a broken civilian employee pointer with ID " + routine.m_entityID + ", removed.");
+                m_departmentPersistentData.m_civilianEmployees.Remove(routine);
             }
 
             List<EntityIDPointer<Entity>> patientsWithBrokenDiagnoses = new List<EntityIDPointer<Entity>>();
@@ -1912,14 +1932,13 @@ namespace Lopital
         {
             GameDBRoomType roomType = Database.Instance.GetEntry<GameDBRoomType>(roomTypeDatabaseID);
             int numObjects = 0;
-            // The object's tile is checked on every floor, so an object counts once for each floor
-            // that has a room of this type at its x and y.
+            // Each object is checked on its own floor only.
             foreach (Floor floor in Hospital.Instance.m_floors)
             {
                 foreach (EntityIDPointer<TileObject> entityPtr in m_departmentPersistentData.m_objects)
                 {
                     TileObject tileObject = entityPtr.GetEntity();
-                    if (tileObject.HasTag(tag))
+                    if (tileObject.HasTag(tag) && tileObject.GetFloorIndex() == floor.m_floorIndex)
                     {
                         if (floor.m_roomTiles[tileObject.m_state.m_position.m_x, tileObject.m_state.m_position.m_y] != null && floor.m_roomTiles[tileObject.m_state.m_position.m_x, tileObject.m_state.m_position.m_y].m_roomPersistentData.m_roomType == roomType)
                         {
@@ -1937,7 +1956,7 @@ namespace Lopital
             foreach (EntityIDPointer<TileObject> entityPtr in m_departmentPersistentData.m_objects)
             {
                 TileObject tileObject = entityPtr.GetEntity();
-                // Uses the object's own floor, unlike GetObjectCount.
+                // Uses the object's own floor, as GetObjectCount does.
                 Floor floor = Hospital.Instance.m_floors[tileObject.GetFloorIndex()];
                 if (tileObject.HasTag(tag))
                 {
@@ -2229,7 +2248,15 @@ namespace Lopital
             bool nightStaff;
             if (m_departmentPersistentData.m_departmentType.Entry.NoDiagnoses)
             {
-                nightStaff = m_departmentPersistentData.m_departmentValidity.m_outpatientSpecialistsNight > 0;
+                GameDBDepartment RADIOLOGY_DEPARTMENT = Database.Instance.GetEntry<GameDBDepartment>("DPT_RADIOLOGY");
+                if (m_departmentPersistentData.m_departmentType.Entry == RADIOLOGY_DEPARTMENT)
+                {
+                    nightStaff = m_departmentPersistentData.m_departmentValidity.m_outpatientSpecialistsNight > 0;
+                }
+                else
+                {
+                    nightStaff = m_departmentPersistentData.m_departmentValidity.m_technologistCountNight > 0;
+                }
             }
             else
             {

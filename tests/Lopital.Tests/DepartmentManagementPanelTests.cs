@@ -40,6 +40,19 @@ public class DepartmentManagementPanelTests
     }
 
     [Fact]
+    public void PanelStartsBeforeAnyDepartmentIsSelected()
+    {
+        Game.Start(3);
+        Hospital.Instance.m_activeDepartment = default;
+        Program.Run("call " + PANEL + ".gameObject.SetActive True");
+        DepartmentManagementLogisticsHybridController panel = MonoBehaviour.sm_live.OfType<DepartmentManagementLogisticsHybridController>().First();
+        Assert.Null(Record.Exception(() => panel.Update()));
+        Hospital.Instance.SelectDepartment(0);
+        Program.Run("frames 1");
+        Assert.Equal("Medium certainty", panel.m_textCertainty.GetComponent<Text>().text);
+    }
+
+    [Fact]
     public void ChiefDoctorIsChosenThroughThePicker()
     {
         DepartmentManagementLogisticsHybridController panel = Open();

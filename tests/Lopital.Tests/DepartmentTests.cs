@@ -42,6 +42,34 @@ public class DepartmentTests
         Assert.False(emergency.IsClosed());
         Assert.All(emergency.m_departmentPersistentData.m_rooms, room => Assert.False(room.GetEntity().m_roomPersistentData.m_closed));
     }
+
+    [Fact]
+    public void LabWithNightTechnologistsHasAWorkingNightClinic()
+    {
+        Game.Start(3);
+        Department lab = Hospital.Instance.m_departments[3];
+        Floor floor = Hospital.Instance.GetGroundFloor();
+        RoomPersistentData roomState = new RoomPersistentData { m_roomType = Database.Instance.GetEntry<GameDBRoomType>("ROOM_TYPE_STAT_LAB"), m_department = lab, m_position = new Vector2i(20, 6), m_size = new Vector2i(4, 4) };
+        Room room = new Room(roomState);
+        floor.AddRoom(room);
+        lab.AddRoom(room);
+        TileObject desk = MapEditorController.CreateObject(Database.Instance.GetEntry<GameDBObject>("OBJ_DESK_PC"), new Vector2i(21, 7), Direction.NE, floor, lab);
+        MapEditorController.CreateObject(Database.Instance.GetEntry<GameDBObject>("OBJ_OFFICE_CHAIR"), new Vector2i(21, 8), Direction.NE, floor, lab);
+
+        Hospital.Instance.m_activeDepartment = lab;
+        HiringManager.Instance.m_workspace = desk;
+        foreach (Shift shift in new[] { Shift.DAY, Shift.NIGHT })
+        {
+            HiringManager.Instance.m_shift = shift;
+            HiringManager.Instance.HireCharacter(HiringManager.Instance.m_availableCharacters[lab.GetDepartmentType()].m_availableTechnologists[0]);
+        }
+        // the night technologist takes the desk now, before 7:00, and the day one at 7:00
+        Program.Run("frames 40");
+        DayTime.Instance.m_state.m_hours = 6.999f;
+        Program.Run("frames 70");
+        Assert.Equal(1, lab.m_departmentPersistentData.m_departmentValidity.m_technologistCountNight);
+        Assert.True(lab.HasWorkingNightClinic());
+    }
 }
 
 public class ArchiveTests

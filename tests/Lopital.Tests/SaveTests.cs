@@ -97,6 +97,20 @@ public class SaveTests
     }
 
     [Fact]
+    public void SavedStaffPointersWhoseCharactersAreGoneAreDroppedAfterLoading()
+    {
+        Game.Start(2);
+        Department lab = Hospital.Instance.m_departments[3];
+        lab.m_departmentPersistentData.m_labSpecialists.Add(new EntityIDPointer<Entity> { m_entityID = 999999 });
+        lab.m_departmentPersistentData.m_civilianEmployees.Add(new EntityIDPointer<Entity> { m_entityID = 999998 });
+        InGameMenuController.SaveGame("gone");
+        Click(OpenPanel(Mode.LOAD).m_buttonConfirm);
+        Program.Run("frames 40");
+        Assert.Empty(Hospital.Instance.m_departments[3].m_departmentPersistentData.m_labSpecialists);
+        Assert.Empty(Hospital.Instance.m_departments[3].m_departmentPersistentData.m_civilianEmployees);
+    }
+
+    [Fact]
     public void SavesSortByNameOrNewestFirstAndTheChosenOneIsDeleted()
     {
         Game.Start(2);
