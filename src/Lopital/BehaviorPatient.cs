@@ -12,11 +12,9 @@ namespace Lopital
 
 			if ( sampleToDeliver != null )
 			{
-				// A pending sample takes priority over everything else. The update ends here
-				// unless the patient was actually sent to the stat lab. With onlyAssignSpecialist
-				// set, GetCalledToStatLab always returns false, so in that mode the update always
-				// ends here.
-				if( !GetCalledToStatLab( "CONTROL_PROCEDURE_PATIENT_DELIVER_SAMPLE", sampleToDeliver, onlyAssignSpecialist ) )
+				// A pending sample comes first. The update ends here when the patient was sent
+				// to the stat lab; otherwise the doctor search goes on.
+				if( GetCalledToStatLab( "CONTROL_PROCEDURE_PATIENT_DELIVER_SAMPLE", sampleToDeliver, onlyAssignSpecialist ) )
 					return;
 			}
 			
@@ -25,9 +23,8 @@ namespace Lopital
 
 			if( statLabResultCaption != null )
 			{
-				// Same gate as for sample delivery: ready results must be collected before any
-				// doctor search continues.
-				if( !GetCalledToStatLab("CONTROL_PROCEDURE_PATIENT_STAT_LAB_RESULTS", statLabResultCaption, onlyAssignSpecialist ) )
+				// Same gate as for sample delivery.
+				if( GetCalledToStatLab("CONTROL_PROCEDURE_PATIENT_STAT_LAB_RESULTS", statLabResultCaption, onlyAssignSpecialist ) )
 					return;
 			}
 

@@ -2183,10 +2183,8 @@ namespace Lopital
                     // condition.
                     if (m_state.m_hospitalizationTreatment.Entry == Database.Instance.GetEntry<GameDBTreatment>("TRT_HOSPITALIZATION_ICU"))
                     {
-                        // The treatment is reset before placement, so placement runs against the
-                        // finished ICU stay. CheckPatientPlacement still reads
-                        // m_hospitalizationTreatment.Entry.
-                        ResetHospitalization();
+                        // The treatment is kept, so placement runs against the finished ICU stay. It
+                        // is recorded once, when the next stay replaces it or the stay is reset.
                         if (m_entity.GetComponent<BehaviorPatient>().IsBookmarked() || m_entity.GetComponent<BehaviorPatient>().GetControlMode() == PatientControlMode.PlayerControl)
                         {
                             NotificationManager.GetInstance().AddMessage(m_entity, "NOTIF_ICU_HOSPITALIZATION_OVER");
@@ -2230,7 +2228,7 @@ namespace Lopital
                 StopMonitoring();
                 SwitchState(HospitalizationState.BeingTransportedBackToRoom);
             }
-            else if (m_state.m_bed.GetEntity().Owner != m_entity)
+            else if (m_state.m_bed != null && m_state.m_bed.GetEntity().Owner != m_entity)
             {
                 m_entity.LogWarning("Who stole my bed");
             }

@@ -185,6 +185,17 @@ public class PatientTests
         Assert.Equal("DIAG_MIGRAINE", patient.m_state.m_medicalCondition.m_diagnosedMedicalCondition.Entry.DatabaseID);
     }
 
+    [Fact]
+    public void SampleNoLabSpecialistCanTakeDoesNotKeepThePatientFromTheDoctor()
+    {
+        BehaviorPatient patient = WalkIn("DIAG_MIGRAINE");
+        Emergency().m_departmentPersistentData.m_thresholdOfCertainty = 100;
+        RunUntil(patient, PatientState.WaitingBeingCalled);
+        RunUntil(patient, PatientState.WaitingSitting);
+        Assert.NotNull(patient.GetComponent<ProcedureComponent>().m_state.m_procedureQueue.GetFirstLabSampleToDeliver());
+        RunUntil(patient, PatientState.WaitingBeingCalled);
+    }
+
     private static Entity Patient(string condition)
     {
         Entity patient = new Entity("Patient", (uint)LopitalTypes.CharacterPatient);
