@@ -2183,8 +2183,10 @@ namespace Lopital
                     // condition.
                     if (m_state.m_hospitalizationTreatment.Entry == Database.Instance.GetEntry<GameDBTreatment>("TRT_HOSPITALIZATION_ICU"))
                     {
-                        // The treatment is kept, so placement runs against the finished ICU stay. It
-                        // is recorded once, when the next stay replaces it or the stay is reset.
+                        // The treatment is reset before placement, so the finished ICU stay is
+                        // recorded and placement chooses the next stay afresh; the empty treatment
+                        // reads as no entry there.
+                        ResetHospitalization();
                         if (m_entity.GetComponent<BehaviorPatient>().IsBookmarked() || m_entity.GetComponent<BehaviorPatient>().GetControlMode() == PatientControlMode.PlayerControl)
                         {
                             NotificationManager.GetInstance().AddMessage(m_entity, "NOTIF_ICU_HOSPITALIZATION_OVER");
