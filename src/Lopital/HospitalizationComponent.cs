@@ -1720,7 +1720,6 @@ namespace Lopital
             GLib.Entity doctor = m_entity.GetComponent<BehaviorPatient>().m_state.m_doctor.GetEntity();
             if (doctor != null)
             {
-                GameDBEmployeeRole surgeryRole = Database.Instance.GetEntry<GameDBEmployeeRole>("EMPL_ROLE_EXM_TRT");
                 // Trauma patients accept a surgeon. Every level also accepts the EMPL_ROLE_EXM_TRT
                 // role.
                 if (hospitalizationTreatment == Database.Instance.GetEntry<GameDBTreatment>("TRT_HOSPITALIZATION_TRAUMA") && doctor.GetComponent<EmployeeComponent>().HasRole(Database.Instance.GetEntry<GameDBEmployeeRole>("EMPL_ROLE_SURGERY")))
