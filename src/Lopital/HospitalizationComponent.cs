@@ -3345,8 +3345,7 @@ namespace Lopital
                 // and frame 0 is uncovered.
                 if (index < 2)
                 {
-                    TileObject o = part.GetEntity();
-                    o.GetComponent<AnimatedObjectComponent>().ForceFrame(lyingState == LyingState.COVERED ? 1 : 0);
+                    part.GetEntity().GetComponent<AnimatedObjectComponent>().ForceFrame(lyingState == LyingState.COVERED ? 1 : 0);
                 }
 
                 index++;
@@ -3368,8 +3367,7 @@ namespace Lopital
 
         private LyingState CheckLyingstate()
         {
-            LyingState lyingState = m_state.m_hospitalizationTreatment.Entry == Database.Instance.GetEntry<GameDBTreatment>("TRT_HOSPITALIZATION_TRAUMA") ? LyingState.UNCOVERED : LyingState.COVERED;
-            return lyingState;
+            return m_state.m_hospitalizationTreatment.Entry == Database.Instance.GetEntry<GameDBTreatment>("TRT_HOSPITALIZATION_TRAUMA") ? LyingState.UNCOVERED : LyingState.COVERED;
         }
 
         private bool IsHospitalizationTimeOver()
