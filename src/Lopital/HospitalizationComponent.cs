@@ -3541,11 +3541,11 @@ namespace Lopital
         {
             // Deleted objects are skipped. The list is always emptied afterwards, so a second call
             // does nothing.
-            foreach (var o in m_state.m_monitoringObjects)
+            foreach (var monitoringObject in m_state.m_monitoringObjects)
             {
-                if (o.GetEntity() != null)
+                if (monitoringObject.GetEntity() != null)
                 {
-                    o.GetEntity().GetComponent<AnimatedObjectComponent>().ForceFrame(0);
+                    monitoringObject.GetEntity().GetComponent<AnimatedObjectComponent>().ForceFrame(0);
                 }
             }
 
@@ -3738,14 +3738,14 @@ namespace Lopital
             {
                 EntityIDPointer<Department> roomDept = currentRoom.m_roomPersistentData.m_department;
                 GameDBPointer<GameDBMedicalCondition> diagnosedCondition = behaviorPatient.m_state.m_medicalCondition.m_diagnosedMedicalCondition;
-                GameDBDepartment dept = m_entity.GetComponent<BehaviorPatient>().BelongsToDepartment();
+                GameDBDepartment belongsTo = m_entity.GetComponent<BehaviorPatient>().BelongsToDepartment();
 
                 // Only resting patients are checked. The patient counts as misplaced when the
                 // room's department differs from theirs and either no diagnosis exists or the
                 // diagnosed department matches neither.
                 if ((m_state.m_hospitalizationState == HospitalizationState.InBed || m_state.m_hospitalizationState == HospitalizationState.Sleeping) &&
                     currentDepartment != roomDept &&
-                    (diagnosedCondition == null || dept != currentDepartment.GetDepartmentType() || dept != roomDept.GetEntity().GetDepartmentType()))
+                    (diagnosedCondition == null || belongsTo != currentDepartment.GetDepartmentType() || belongsTo != roomDept.GetEntity().GetDepartmentType()))
                 {
                     return true;
                 }
