@@ -1720,7 +1720,6 @@ namespace Lopital
             GLib.Entity doctor = m_entity.GetComponent<BehaviorPatient>().m_state.m_doctor.GetEntity();
             if (doctor != null)
             {
-                GameDBEmployeeRole surgeryRole = Database.Instance.GetEntry<GameDBEmployeeRole>("EMPL_ROLE_EXM_TRT");
                 // Trauma patients accept a surgeon. Every level also accepts the EMPL_ROLE_EXM_TRT
                 // role.
                 if (hospitalizationTreatment == Database.Instance.GetEntry<GameDBTreatment>("TRT_HOSPITALIZATION_TRAUMA") && doctor.GetComponent<EmployeeComponent>().HasRole(Database.Instance.GetEntry<GameDBEmployeeRole>("EMPL_ROLE_SURGERY")))
@@ -3346,8 +3345,7 @@ namespace Lopital
                 // and frame 0 is uncovered.
                 if (index < 2)
                 {
-                    TileObject o = part.GetEntity();
-                    o.GetComponent<AnimatedObjectComponent>().ForceFrame(lyingState == LyingState.COVERED ? 1 : 0);
+                    part.GetEntity().GetComponent<AnimatedObjectComponent>().ForceFrame(lyingState == LyingState.COVERED ? 1 : 0);
                 }
 
                 index++;
@@ -3369,8 +3367,7 @@ namespace Lopital
 
         private LyingState CheckLyingstate()
         {
-            LyingState lyingState = m_state.m_hospitalizationTreatment.Entry == Database.Instance.GetEntry<GameDBTreatment>("TRT_HOSPITALIZATION_TRAUMA") ? LyingState.UNCOVERED : LyingState.COVERED;
-            return lyingState;
+            return m_state.m_hospitalizationTreatment.Entry == Database.Instance.GetEntry<GameDBTreatment>("TRT_HOSPITALIZATION_TRAUMA") ? LyingState.UNCOVERED : LyingState.COVERED;
         }
 
         private bool IsHospitalizationTimeOver()
@@ -3544,11 +3541,11 @@ namespace Lopital
         {
             // Deleted objects are skipped. The list is always emptied afterwards, so a second call
             // does nothing.
-            foreach (var o in m_state.m_monitoringObjects)
+            foreach (var monitoringObject in m_state.m_monitoringObjects)
             {
-                if (o.GetEntity() != null)
+                if (monitoringObject.GetEntity() != null)
                 {
-                    o.GetEntity().GetComponent<AnimatedObjectComponent>().ForceFrame(0);
+                    monitoringObject.GetEntity().GetComponent<AnimatedObjectComponent>().ForceFrame(0);
                 }
             }
 
@@ -3741,14 +3738,14 @@ namespace Lopital
             {
                 EntityIDPointer<Department> roomDept = currentRoom.m_roomPersistentData.m_department;
                 GameDBPointer<GameDBMedicalCondition> diagnosedCondition = behaviorPatient.m_state.m_medicalCondition.m_diagnosedMedicalCondition;
-                GameDBDepartment dept = m_entity.GetComponent<BehaviorPatient>().BelongsToDepartment();
+                GameDBDepartment belongsTo = m_entity.GetComponent<BehaviorPatient>().BelongsToDepartment();
 
                 // Only resting patients are checked. The patient counts as misplaced when the
                 // room's department differs from theirs and either no diagnosis exists or the
                 // diagnosed department matches neither.
                 if ((m_state.m_hospitalizationState == HospitalizationState.InBed || m_state.m_hospitalizationState == HospitalizationState.Sleeping) &&
                     currentDepartment != roomDept &&
-                    (diagnosedCondition == null || dept != currentDepartment.GetDepartmentType() || dept != roomDept.GetEntity().GetDepartmentType()))
+                    (diagnosedCondition == null || belongsTo != currentDepartment.GetDepartmentType() || belongsTo != roomDept.GetEntity().GetDepartmentType()))
                 {
                     return true;
                 }
