@@ -132,10 +132,10 @@ namespace Lopital
                     }
                 }
             }
-            foreach (EntityIDPointer<Entity> doctor in brokenNurses)
+            foreach (EntityIDPointer<Entity> nurse in brokenNurses)
             {
-                Debug.LogWarning("Deparment had a broken nurse pointer with ID " + doctor.m_entityID + ", removed.");
-                m_departmentPersistentData.m_nurses.Remove(doctor);
+                Debug.LogWarning("Deparment had a broken nurse pointer with ID " + nurse.m_entityID + ", removed.");
+                m_departmentPersistentData.m_nurses.Remove(nurse);
             }
 
             List<EntityIDPointer<Entity>> brokenLabSpecialists = new List<EntityIDPointer<Entity>>();
@@ -163,21 +163,21 @@ namespace Lopital
             }
 
             List<EntityIDPointer<Entity>> brokenCivilians = new List<EntityIDPointer<Entity>>();
-            foreach (EntityIDPointer<Entity> routine in m_departmentPersistentData.m_civilianEmployees)
+            foreach (EntityIDPointer<Entity> civilianEmployee in m_departmentPersistentData.m_civilianEmployees)
             {
-                if (routine.GetEntity() != null)
+                if (civilianEmployee.GetEntity() != null)
                 {
-                    routine.GetEntity().GetComponent<EmployeeComponent>().CacheRoleCount();
+                    civilianEmployee.GetEntity().GetComponent<EmployeeComponent>().CacheRoleCount();
                 }
                 else
                 {
-                    brokenCivilians.Add(routine);
+                    brokenCivilians.Add(civilianEmployee);
                 }
             }
-            foreach (EntityIDPointer<Entity> routine in brokenCivilians)
+            foreach (EntityIDPointer<Entity> civilianEmployee in brokenCivilians)
             {
-                Debug.LogWarning("Deparment had a broken civilian employee pointer with ID " + routine.m_entityID + ", removed.");
-                m_departmentPersistentData.m_civilianEmployees.Remove(routine);
+                Debug.LogWarning("Deparment had a broken civilian employee pointer with ID " + civilianEmployee.m_entityID + ", removed.");
+                m_departmentPersistentData.m_civilianEmployees.Remove(civilianEmployee);
             }
 
             List<EntityIDPointer<Entity>> patientsWithBrokenDiagnoses = new List<EntityIDPointer<Entity>>();
@@ -254,10 +254,10 @@ namespace Lopital
                 department.m_departmentPersistentData.m_labSpecialists.Add(labSpecialist);
                 labSpecialist.GetEntity().GetComponent<EmployeeComponent>().m_state.m_department = department;
             }
-            foreach (EntityIDPointer<Entity> routine in m_departmentPersistentData.m_civilianEmployees)
+            foreach (EntityIDPointer<Entity> civilianEmployee in m_departmentPersistentData.m_civilianEmployees)
             {
-                department.m_departmentPersistentData.m_civilianEmployees.Add(routine);
-                routine.GetEntity().GetComponent<EmployeeComponent>().m_state.m_department = department;
+                department.m_departmentPersistentData.m_civilianEmployees.Add(civilianEmployee);
+                civilianEmployee.GetEntity().GetComponent<EmployeeComponent>().m_state.m_department = department;
             }
 
             // The source lists are cleared only after all copying is done, because clearing them
@@ -426,9 +426,9 @@ namespace Lopital
             {
                 OnDayStart(labSpecialist);
             }
-            foreach (EntityIDPointer<Entity> routine in m_departmentPersistentData.m_civilianEmployees)
+            foreach (EntityIDPointer<Entity> civilianEmployee in m_departmentPersistentData.m_civilianEmployees)
             {
-                OnDayStart(routine);
+                OnDayStart(civilianEmployee);
             }
 
             // The previous day's entry has to be fetched before the list is modified below.
@@ -743,9 +743,9 @@ namespace Lopital
             {
                 if (m_departmentPersistentData.m_departmentType.Entry.LabQualification.Entry == Database.Instance.GetEntry<GameDBSkill>("SKILL_LAB_SPECIALIST_SPEC_RADIOLOGY"))
                 {
-                    foreach (EntityIDPointer<Entity> doctor in m_departmentPersistentData.m_labSpecialists)
+                    foreach (EntityIDPointer<Entity> labSpecialist in m_departmentPersistentData.m_labSpecialists)
                     {
-                        EmployeeComponent employeeComp = doctor.GetEntity().GetComponent<EmployeeComponent>();
+                        EmployeeComponent employeeComp = labSpecialist.GetEntity().GetComponent<EmployeeComponent>();
                         // A lab specialist counts only with both a home room and a work desk. Any
                         // shift other than DAY is counted as night.
                         if (employeeComp.m_state.m_homeRoom != null && employeeComp.m_state.m_workDesk != null)
@@ -763,9 +763,9 @@ namespace Lopital
                 }
                 else
                 {
-                    foreach (EntityIDPointer<Entity> doctor in m_departmentPersistentData.m_labSpecialists)
+                    foreach (EntityIDPointer<Entity> labSpecialist in m_departmentPersistentData.m_labSpecialists)
                     {
-                        EmployeeComponent employeeComp = doctor.GetEntity().GetComponent<EmployeeComponent>();
+                        EmployeeComponent employeeComp = labSpecialist.GetEntity().GetComponent<EmployeeComponent>();
                         if (employeeComp.m_state.m_homeRoom != null && employeeComp.m_state.m_workDesk != null)
                         {
                             if (employeeComp.m_state.m_shift == Shift.DAY)
@@ -817,9 +817,9 @@ namespace Lopital
                     }
                 }
 
-                foreach (EntityIDPointer<Entity> doctor in m_departmentPersistentData.m_labSpecialists)
+                foreach (EntityIDPointer<Entity> labSpecialist in m_departmentPersistentData.m_labSpecialists)
                 {
-                    EmployeeComponent employeeComp = doctor.GetEntity().GetComponent<EmployeeComponent>();
+                    EmployeeComponent employeeComp = labSpecialist.GetEntity().GetComponent<EmployeeComponent>();
                     if (employeeComp.m_state.m_homeRoom != null && employeeComp.m_state.m_workDesk != null)
                     {
                         if (employeeComp.m_state.m_shift == Shift.DAY)
@@ -843,9 +843,9 @@ namespace Lopital
             }
 
             GameDBRoomType RECEPTION_ROOM_TYPE = Database.Instance.GetEntry<GameDBRoomType>("ROOM_TYPE_RECEPTION");
-            foreach (EntityIDPointer<Entity> doctor in m_departmentPersistentData.m_nurses)
+            foreach (EntityIDPointer<Entity> nurse in m_departmentPersistentData.m_nurses)
             {
-                EmployeeComponent employeeComp = doctor.GetEntity().GetComponent<EmployeeComponent>();
+                EmployeeComponent employeeComp = nurse.GetEntity().GetComponent<EmployeeComponent>();
                 // Only nurses with the receptionist skill, placed at a reception room with a desk,
                 // count as receptionists.
                 if (employeeComp.m_state.m_homeRoom != null && employeeComp.m_state.m_homeRoom.GetEntity().m_roomPersistentData.m_roomType.Entry == RECEPTION_ROOM_TYPE && employeeComp.m_state.m_workDesk != null)
@@ -865,9 +865,9 @@ namespace Lopital
             }
 
             GameDBRoomType CLEANING_CLOSET_ROOM_TYPE = Database.Instance.GetEntry<GameDBRoomType>("ROOM_TYPE_CLEANING_CLOSET");
-            foreach (EntityIDPointer<Entity> routine in m_departmentPersistentData.m_civilianEmployees)
+            foreach (EntityIDPointer<Entity> civilianEmployee in m_departmentPersistentData.m_civilianEmployees)
             {
-                EmployeeComponent employeeComp = routine.GetEntity().GetComponent<EmployeeComponent>();
+                EmployeeComponent employeeComp = civilianEmployee.GetEntity().GetComponent<EmployeeComponent>();
                 // Only janitors whose home room is a cleaning closet and who have a desk are
                 // counted.
                 if (employeeComp.m_state.m_homeRoom != null && employeeComp.m_state.m_homeRoom.GetEntity().m_roomPersistentData.m_roomType.Entry == CLEANING_CLOSET_ROOM_TYPE && employeeComp.m_state.m_workDesk != null)
@@ -1037,9 +1037,9 @@ namespace Lopital
                 }
             }
 
-            foreach (EntityIDPointer<Entity> doctor in m_departmentPersistentData.m_labSpecialists)
+            foreach (EntityIDPointer<Entity> labSpecialist in m_departmentPersistentData.m_labSpecialists)
             {
-                EmployeeComponent employeeComp = doctor.GetEntity().GetComponent<EmployeeComponent>();
+                EmployeeComponent employeeComp = labSpecialist.GetEntity().GetComponent<EmployeeComponent>();
                 if (!employeeComp.IsFired() && employeeComp.m_state.m_homeRoom != null && employeeComp.m_state.m_workDesk != null)
                 {
                     if (employeeComp.m_state.m_shift == Shift.DAY)
@@ -1534,13 +1534,13 @@ namespace Lopital
                 rest += mood.m_needs[2].m_currentValue;
                 satisfaction += labSpec.GetEntity().GetComponent<MoodComponent>().GetTotalSatisfaction();
             }
-            foreach (EntityIDPointer<Entity> routine in m_departmentPersistentData.m_civilianEmployees)
+            foreach (EntityIDPointer<Entity> civilianEmployee in m_departmentPersistentData.m_civilianEmployees)
             {
-                Mood mood = routine.GetEntity().GetComponent<MoodComponent>().m_state;
+                Mood mood = civilianEmployee.GetEntity().GetComponent<MoodComponent>().m_state;
                 hungerStaff += mood.m_needs[0].m_currentValue;
                 bladder += mood.m_needs[1].m_currentValue;
                 rest += mood.m_needs[2].m_currentValue;
-                satisfaction += routine.GetEntity().GetComponent<MoodComponent>().GetTotalSatisfaction();
+                satisfaction += civilianEmployee.GetEntity().GetComponent<MoodComponent>().GetTotalSatisfaction();
             }
 
             int count = m_departmentPersistentData.m_doctors.Count + m_departmentPersistentData.m_nurses.Count + m_departmentPersistentData.m_labSpecialists.Count + m_departmentPersistentData.m_civilianEmployees.Count;
@@ -1601,9 +1601,9 @@ namespace Lopital
             {
                 satisfaction += labSpec.GetEntity().GetComponent<MoodComponent>().GetTotalSatisfaction();
             }
-            foreach (EntityIDPointer<Entity> routine in m_departmentPersistentData.m_civilianEmployees)
+            foreach (EntityIDPointer<Entity> civilianEmployee in m_departmentPersistentData.m_civilianEmployees)
             {
-                satisfaction += routine.GetEntity().GetComponent<MoodComponent>().GetTotalSatisfaction();
+                satisfaction += civilianEmployee.GetEntity().GetComponent<MoodComponent>().GetTotalSatisfaction();
             }
             int count = m_departmentPersistentData.m_doctors.Count + m_departmentPersistentData.m_nurses.Count + m_departmentPersistentData.m_labSpecialists.Count + m_departmentPersistentData.m_civilianEmployees.Count;
             // Returns a fraction, not a percentage. For example, two staff at 80 and 60 give 140 /
@@ -1773,10 +1773,10 @@ namespace Lopital
                 nurse.GetEntity().GetComponent<EmployeeComponent>().m_state.m_supervisor = m_departmentPersistentData.m_chiefDoctor;
                 nurse.GetEntity().GetComponent<EmployeeComponent>().CheckBossModifiers();
             }
-            foreach (EntityIDPointer<Entity> routine in m_departmentPersistentData.m_civilianEmployees)
+            foreach (EntityIDPointer<Entity> civilianEmployee in m_departmentPersistentData.m_civilianEmployees)
             {
-                routine.GetEntity().GetComponent<EmployeeComponent>().m_state.m_supervisor = m_departmentPersistentData.m_chiefDoctor;
-                routine.GetEntity().GetComponent<EmployeeComponent>().CheckBossModifiers();
+                civilianEmployee.GetEntity().GetComponent<EmployeeComponent>().m_state.m_supervisor = m_departmentPersistentData.m_chiefDoctor;
+                civilianEmployee.GetEntity().GetComponent<EmployeeComponent>().CheckBossModifiers();
             }
 
             GameDBDepartment EMERGENCY_DEPARTMENT = Database.Instance.GetEntry<GameDBDepartment>("DPT_EMERGENCY");
@@ -1799,10 +1799,10 @@ namespace Lopital
                 labSpec.GetEntity().GetComponent<EmployeeComponent>().m_state.m_supervisor = m_departmentPersistentData.m_chiefDoctor;
                 labSpec.GetEntity().GetComponent<EmployeeComponent>().CheckBossModifiers();
             }
-            foreach (EntityIDPointer<Entity> routine in noDiagnosesDepartment.m_departmentPersistentData.m_civilianEmployees)
+            foreach (EntityIDPointer<Entity> civilianEmployee in noDiagnosesDepartment.m_departmentPersistentData.m_civilianEmployees)
             {
-                routine.GetEntity().GetComponent<EmployeeComponent>().m_state.m_supervisor = m_departmentPersistentData.m_chiefDoctor;
-                routine.GetEntity().GetComponent<EmployeeComponent>().CheckBossModifiers();
+                civilianEmployee.GetEntity().GetComponent<EmployeeComponent>().m_state.m_supervisor = m_departmentPersistentData.m_chiefDoctor;
+                civilianEmployee.GetEntity().GetComponent<EmployeeComponent>().CheckBossModifiers();
             }
         }
 
@@ -2170,9 +2170,9 @@ namespace Lopital
             {
                 PayWages(labSpec, shift);
             }
-            foreach (EntityIDPointer<Entity> routine in m_departmentPersistentData.m_civilianEmployees)
+            foreach (EntityIDPointer<Entity> civilianEmployee in m_departmentPersistentData.m_civilianEmployees)
             {
-                PayWages(routine, shift);
+                PayWages(civilianEmployee, shift);
             }
         }
 
