@@ -29,7 +29,7 @@ namespace Lopital
         bool m_criticalTraumaPatientsCACHED;
         bool m_criticalObservationPatientsCACHED;
 
-        public Department(GameDBDepartment departmentType) : base("Department", 66)
+        public Department(GameDBDepartment departmentType) : base("Department", (uint)LopitalTypes.Department)
         {
             m_departmentPersistentData = new DepartmentPersistentData();
             m_departmentPersistentData.m_departmentType = departmentType;
