@@ -1434,7 +1434,7 @@ namespace Lopital
 
         public int GetWaitingPatientCount()
         {
-            int num = 0;
+            int waitingCount = 0;
             foreach (EntityIDPointer<Entity> patient in m_departmentPersistentData.m_patients)
             {
                 if (patient.GetEntity() != null)
@@ -1445,16 +1445,16 @@ namespace Lopital
                         behaviorPatient.m_state.m_patientState == PatientState.WaitingBeingCalled || behaviorPatient.m_state.m_patientState == PatientState.Wandering ||
                         behaviorPatient.m_state.m_patientState == PatientState.WaitingStandingIdle)
                     {
-                        ++num;
+                        ++waitingCount;
                     }
                 }
             }
-            return num;
+            return waitingCount;
         }
 
         public int GetHospitalizedPatientCount()
         {
-            int num = 0;
+            int hospitalizedCount = 0;
             foreach (EntityIDPointer<Entity> patient in m_departmentPersistentData.m_patients)
             {
                 if (patient.GetEntity() != null)
@@ -1464,11 +1464,11 @@ namespace Lopital
                     // soon as a hospitalization treatment has been requested.
                     if (behaviorPatient.m_state.m_patientState == PatientState.OverriddenByHospitalization || behaviorPatient.m_state.m_requestedHospitalizationTreatment != null)
                     {
-                        ++num;
+                        ++hospitalizedCount;
                     }
                 }
             }
-            return num;
+            return hospitalizedCount;
         }
 
         public Entity GetMostCriticalPatient()
@@ -1990,7 +1990,7 @@ namespace Lopital
 
         public int CountHospitalizedPatientsByRoomType(string roomTag)
         {
-            int facilities = 0;
+            int patientCount = 0;
             foreach (EntityIDPointer<Entity> patientEnt in m_departmentPersistentData.m_patients)
             {
                 if (patientEnt.GetEntity().GetComponent<BehaviorPatient>().m_state.m_patientState == PatientState.OverriddenByHospitalization && patientEnt.GetEntity().GetComponent<HospitalizationComponent>().m_state.m_bed != null)
@@ -1999,11 +1999,11 @@ namespace Lopital
                     Room room = MapScriptInterface.Instance.GetRoomAt(bed.m_state.m_position, bed.GetFloorIndex());
                     if (room != null && room.m_roomPersistentData.m_roomType.Entry.HasTag(roomTag))
                     {
-                        ++facilities;
+                        ++patientCount;
                     }
                 }
             }
-            return facilities;
+            return patientCount;
         }
 
         public Entity GetHappiestPatient()
