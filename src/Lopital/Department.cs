@@ -1277,10 +1277,10 @@ namespace Lopital
                         }
                         else
                         {
-                            // The hazard is compared by its integer value. Patients below 4 are
+                            // Patients whose worst known hazard is below High are
                             // not critical, and neither are patients who are already treated or
                             // still waiting for a bed.
-                            if (behaviorPatient.HasBeenTreated() || (int)behaviorPatient.m_state.m_medicalCondition.GetWorstKnownHazard(patient.GetEntity().GetComponent<ProcedureComponent>().m_state.m_procedureQueue) < 4 ||
+                            if (behaviorPatient.HasBeenTreated() || behaviorPatient.m_state.m_medicalCondition.GetWorstKnownHazard(patient.GetEntity().GetComponent<ProcedureComponent>().m_state.m_procedureQueue) < SymptomHazard.High ||
                                 hospitalizationComponent.m_state.m_hospitalizationState == HospitalizationState.WaitingForBed)
                             {
                                 continue;
