@@ -463,8 +463,7 @@ namespace Lopital
             // Reads history index day - 2, which is yesterday's entry under the index = day - 1
             // layout that OnDayStart keeps. It returns null when the history does not yet reach
             // that far back.
-            DailyStatistics prevStats = m_departmentPersistentData.m_statistics.Count > 0 && m_departmentPersistentData.m_statistics.Count > DayTime.Instance.GetDay() - 2 ? m_departmentPersistentData.m_statistics[DayTime.Instance.GetDay() - 2] : null;
-            return prevStats;
+            return m_departmentPersistentData.m_statistics.Count > 0 && m_departmentPersistentData.m_statistics.Count > DayTime.Instance.GetDay() - 2 ? m_departmentPersistentData.m_statistics[DayTime.Instance.GetDay() - 2] : null;
         }
 
         void OnDayStart(EntityIDPointer<Entity> character)
