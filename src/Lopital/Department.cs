@@ -2145,9 +2145,9 @@ namespace Lopital
                 // For past days, wages are read from the same day - 1 slot of the history. When
                 // the history is empty or the current day is below 2, the wage fields stay at
                 // zero.
-                DailyStatistics wagesDiscoveryStats = m_departmentPersistentData.m_statistics.Count > day - 1 ? m_departmentPersistentData.m_statistics[day - 1] : new DailyStatistics();
-                finalStats.m_wagesClinic = -wagesDiscoveryStats.m_wagesClinic;
-                finalStats.m_wagesHospitalization = -wagesDiscoveryStats.m_wagesHospitalization;
+                DailyStatistics pastDayStats = m_departmentPersistentData.m_statistics.Count > day - 1 ? m_departmentPersistentData.m_statistics[day - 1] : new DailyStatistics();
+                finalStats.m_wagesClinic = -pastDayStats.m_wagesClinic;
+                finalStats.m_wagesHospitalization = -pastDayStats.m_wagesHospitalization;
             }
 
             // Wages have already been negated, so adding them subtracts them.
