@@ -1609,7 +1609,7 @@ namespace Lopital
         {
             if (smoothDistribution)
             {
-                float diff = ((float)(24f - 2f)) / (float)totalPatients;
+                float diff = (24f - 2f) / totalPatients;
 
                 // The jitter is at most three quarters of a band, so a patient never overtakes the
                 // start of the next band.
@@ -1622,7 +1622,7 @@ namespace Lopital
                 // starting at 8.
                 if (patientIndex < (totalPatients / 2f))
                 {
-                    float diff = 2f / ((float)totalPatients / 2f);
+                    float diff = 2f / (totalPatients / 2f);
                     return 8f + patientIndex * diff + UnityEngine.Random.Range(0.0f, 0.25f); // spread over 2 hours
                 }
                 else
@@ -1635,16 +1635,16 @@ namespace Lopital
                     // and index 9 at 17.6 to 19.5.
                     if (department.m_departmentPersistentData.m_departmentValidity.m_outpatientDoctorsNight > 0)
                     {
-                        diff = (float)(24f - 2f) / ((float)totalPatients / 2f);
-                        return ((float)((patientIndex - totalPatients / 2f) * diff)) + UnityEngine.Random.Range(0.0f, 1.9f);
+                        diff = (24f - 2f) / (totalPatients / 2f);
+                        return (patientIndex - totalPatients / 2f) * diff + UnityEngine.Random.Range(0.0f, 1.9f);
                     }
                     else
                     {
                         // Without night doctors, the second half is packed between 10 and 15
                         // o'clock; with 10 patients the bands are 1 hour wide, so index 9 arrives
                         // at about 14.
-                        diff = (endTime - 10f) / ((float)totalPatients / 2f);
-                        return 10f + ((float)((patientIndex - totalPatients / 2f) * diff)) + UnityEngine.Random.Range(0.0f, 0.25f); // spread over 5 hours
+                        diff = (endTime - 10f) / (totalPatients / 2f);
+                        return 10f + (patientIndex - totalPatients / 2f) * diff + UnityEngine.Random.Range(0.0f, 0.25f); // spread over 5 hours
                     }
                 }
             }
