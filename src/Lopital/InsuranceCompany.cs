@@ -1380,9 +1380,9 @@ namespace Lopital
                     m_prestigeBonusPercent = int.Parse(reward.RewardParam);
                     break;
                 case InsuranceCompanyReward.UNLOCK_ALL_HOSPITALIZATIONS:
-                    foreach (Department department1 in Hospital.Instance.m_departments)
+                    foreach (Department hospitalDepartment in Hospital.Instance.m_departments)
                     {
-                        department1.UnlockHospitalization();
+                        hospitalDepartment.UnlockHospitalization();
                     }
                     break;
                 case InsuranceCompanyReward.SET_MOBILE_PATIENT_COUNT:
@@ -1772,7 +1772,7 @@ namespace Lopital
             }
         }
 
-        void AddGeneratedPatient(int index, int patientCounter, PatientMobility mobility, bool smoothDistribution)
+        void AddGeneratedPatient(int index, int totalPatients, PatientMobility mobility, bool smoothDistribution)
         {
             Floor groundFloor = Hospital.Instance.GetGroundFloor();
             Vector2i randomSpawnPosition = MapScriptInterface.Instance.GetRandomSpawnPosition();
@@ -1826,12 +1826,12 @@ namespace Lopital
 
                 // Patients without a referral get their arrival time from the emergency
                 // department's staffing.
-                newGeneratedPatient.GetComponent<BehaviorPatient>().m_state.m_fVisitTime = GetVisitTime(index, patientCounter, smoothDistribution, correctDepartment);
+                newGeneratedPatient.GetComponent<BehaviorPatient>().m_state.m_fVisitTime = GetVisitTime(index, totalPatients, smoothDistribution, correctDepartment);
             }
             else
             {
                 Department departmentEmergency = MapScriptInterface.Instance.GetDepartmentOfType(Database.Instance.GetEntry<GameDBDepartment>("DPT_EMERGENCY"));
-                newGeneratedPatient.GetComponent<BehaviorPatient>().m_state.m_fVisitTime = GetVisitTime(index, patientCounter, smoothDistribution, departmentEmergency);
+                newGeneratedPatient.GetComponent<BehaviorPatient>().m_state.m_fVisitTime = GetVisitTime(index, totalPatients, smoothDistribution, departmentEmergency);
             }
 
             newGeneratedPatient.GetComponent<BehaviorPatient>().m_state.m_patientState = PatientState.Spawned;
