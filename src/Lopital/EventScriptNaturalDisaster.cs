@@ -222,8 +222,8 @@ namespace Lopital
         /// </summary>
         public override float GetRemainingTimeHours()
         {
-            float start = DayTime.Instance.IngameTimeHoursToRealTimeSeconds(m_stateData.m_event.Entry.Variations[m_stateData.m_variationIndex].DurationHours);
-            float remainingTime = start - m_stateData.m_timeInState;
+            float duration = DayTime.Instance.IngameTimeHoursToRealTimeSeconds(m_stateData.m_event.Entry.Variations[m_stateData.m_variationIndex].DurationHours);
+            float remainingTime = duration - m_stateData.m_timeInState;
             return DayTime.Instance.RealTimeSecondsToIngameTimeHours(remainingTime);
         }
     }
