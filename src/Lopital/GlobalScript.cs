@@ -82,9 +82,9 @@ namespace Lopital
             {
                 if (objective is ObjectivePlaceRoom)
                 {
-					ObjectivePlaceRoom rooms = (ObjectivePlaceRoom)objective;
-					if(rooms.m_roomType.Entry.DatabaseID.ToString() == roomTypeName && !MapScriptInterface.Instance.IsRoomOutside(rooms.m_roomType.Entry, MapScriptInterface.Instance.GetActiveDepartment()))
-						rooms.m_finished = true;
+					ObjectivePlaceRoom placeRoom = (ObjectivePlaceRoom)objective;
+					if(placeRoom.m_roomType.Entry.DatabaseID.ToString() == roomTypeName && !MapScriptInterface.Instance.IsRoomOutside(placeRoom.m_roomType.Entry, MapScriptInterface.Instance.GetActiveDepartment()))
+						placeRoom.m_finished = true;
 				}
             }
 		}
