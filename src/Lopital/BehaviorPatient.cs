@@ -19,12 +19,12 @@ namespace Lopital
 			}
 			
 			// Now see if we need to pick up our stat lab results
-			LabProcedure statLabResultCaption = this.GetComponent<ProcedureComponent>().m_state.m_procedureQueue.GetFirstLabProcedureWithResultReady();
+			LabProcedure readyLabResult = this.GetComponent<ProcedureComponent>().m_state.m_procedureQueue.GetFirstLabProcedureWithResultReady();
 
-			if( statLabResultCaption != null )
+			if( readyLabResult != null )
 			{
 				// Same gate as for sample delivery.
-				if( GetCalledToStatLab("CONTROL_PROCEDURE_PATIENT_STAT_LAB_RESULTS", statLabResultCaption, onlyAssignSpecialist ) )
+				if( GetCalledToStatLab("CONTROL_PROCEDURE_PATIENT_STAT_LAB_RESULTS", readyLabResult, onlyAssignSpecialist ) )
 					return;
 			}
 
@@ -672,32 +672,32 @@ namespace Lopital
 
 		public GLib.Entity FindLabSpecialist( GameDBExamination examination, bool hasToBeFree )
 		{
-			GLib.Entity techExaminee = null;
+			GLib.Entity labSpecialist = null;
 
 			// The first room tag that yields a specialist wins. The fallback department is
 			// searched only when the patient's own department has none.
 			foreach (string tag in examination.Procedure.RequiredRoomTags)
 			{
-				techExaminee = MapScriptInterface.Instance.FindLabSpecialistAssingedToARoomTag(m_entity, m_state.m_department.GetEntity(), tag, examination.Procedure.RequiredStatLabQualificationRef, Database.Instance.GetEntry<GameDBEmployeeRole>("EMPL_ROLE_LAB"), hasToBeFree, DayTime.Instance.GetShift());
+				labSpecialist = MapScriptInterface.Instance.FindLabSpecialistAssingedToARoomTag(m_entity, m_state.m_department.GetEntity(), tag, examination.Procedure.RequiredStatLabQualificationRef, Database.Instance.GetEntry<GameDBEmployeeRole>("EMPL_ROLE_LAB"), hasToBeFree, DayTime.Instance.GetShift());
 
-				if (techExaminee != null)
+				if (labSpecialist != null)
 					break;
 			}
 
-			if (techExaminee == null && examination.Procedure.FallbackLabDepartmentRef != null)
+			if (labSpecialist == null && examination.Procedure.FallbackLabDepartmentRef != null)
 			{
 				Department fallbackDepartment = MapScriptInterface.Instance.GetDepartmentOfType(examination.Procedure.FallbackLabDepartmentRef.Entry);
 
 				foreach (string tag in examination.Procedure.RequiredRoomTags)
 				{
-					techExaminee = MapScriptInterface.Instance.FindLabSpecialistAssingedToARoomTag(m_entity, fallbackDepartment, tag, examination.Procedure.RequiredStatLabQualificationRef, Database.Instance.GetEntry<GameDBEmployeeRole>("EMPL_ROLE_LAB"), hasToBeFree, DayTime.Instance.GetShift());
+					labSpecialist = MapScriptInterface.Instance.FindLabSpecialistAssingedToARoomTag(m_entity, fallbackDepartment, tag, examination.Procedure.RequiredStatLabQualificationRef, Database.Instance.GetEntry<GameDBEmployeeRole>("EMPL_ROLE_LAB"), hasToBeFree, DayTime.Instance.GetShift());
 
-					if (techExaminee != null)
+					if (labSpecialist != null)
 						break;
 				}
 			}
 
-			return techExaminee;
+			return labSpecialist;
 		}
 
 		private void UpdateWaitingTimeModifiers()
@@ -766,10 +766,10 @@ namespace Lopital
 			}
 		}
 
-		private void GetCalledToLabSpecialistExamination( GLib.Entity statLabSpecialist )
+		private void GetCalledToLabSpecialistExamination( GLib.Entity labSpecialist )
 		{
 			//Store waiting time mapped to department and store waiting time
-			Department dpt = statLabSpecialist.GetComponent<EmployeeComponent>().m_state.m_department.GetEntity();
+			Department dpt = labSpecialist.GetComponent<EmployeeComponent>().m_state.m_department.GetEntity();
 			
 			// This uses the same 11-entry cap as for doctors and stat labs.
 			if( dpt.m_departmentPersistentData.m_waitingTimesSpecialists.Count > 10 )
@@ -782,8 +782,8 @@ namespace Lopital
 			// room.
 			TileObject machine = MapScriptInterface.Instance.FindClosestObjectWithTag( this.GetComponent<WalkComponent>().GetCurrentTile(), this.GetComponent<WalkComponent>().GetFloorIndex(), m_state.m_department.GetEntity(), "queue", AccessRights.PATIENT, null, false, true, false, false );
 
-			if ( statLabSpecialist.GetComponent<EmployeeComponent>().m_state.m_homeRoom != null &&
-			     statLabSpecialist.GetComponent<EmployeeComponent>().m_state.m_homeRoom.GetEntity().m_roomPersistentData.m_roomType.Entry == Database.Instance.GetEntry<GameDBRoomType>( "ROOM_TYPE_STAT_LAB" ) )
+			if ( labSpecialist.GetComponent<EmployeeComponent>().m_state.m_homeRoom != null &&
+			     labSpecialist.GetComponent<EmployeeComponent>().m_state.m_homeRoom.GetEntity().m_roomPersistentData.m_roomType.Entry == Database.Instance.GetEntry<GameDBRoomType>( "ROOM_TYPE_STAT_LAB" ) )
 			{
 				Debug.LogError( "Called to examination, but technologist is from stat lab!" );
 			}
@@ -792,7 +792,7 @@ namespace Lopital
 			if ( machine != null )
 			{
 				//first set new state, to prevent character from checking for ourselves
-				BehaviorLabSpecialist labTech = statLabSpecialist.GetComponent<BehaviorLabSpecialist>();
+				BehaviorLabSpecialist labTech = labSpecialist.GetComponent<BehaviorLabSpecialist>();
 				// This is set before the call procedure starts, so the specialist is not treated
 				// as free for this or any other patient.
 				labTech.CurrentPatient = m_entity;
@@ -814,8 +814,8 @@ namespace Lopital
 			else
 			{
 				//first set new state, to prevent character from checking for ourselves
-				BehaviorLabSpecialist labTect = statLabSpecialist.GetComponent<BehaviorLabSpecialist>();
-				labTect.CurrentPatient = m_entity;
+				BehaviorLabSpecialist labTech = labSpecialist.GetComponent<BehaviorLabSpecialist>();
+				labTech.CurrentPatient = m_entity;
 
 				// Without a machine, the patient walks directly to the specialist's office.
 				GoToOffice();
