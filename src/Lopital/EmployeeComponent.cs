@@ -644,12 +644,12 @@ namespace Lopital
 
 		public void CheckRoomSatisfactionBonuses()
 		{
-			var cInfo = m_entity.GetComponent<EmployeeComponent>();
-			if(cInfo.m_state.m_homeRoom != null)
+			var employee = m_entity.GetComponent<EmployeeComponent>();
+			if(employee.m_state.m_homeRoom != null)
 			{
 				// Any free decoration in the home room counts as nice. Nice and ugly replace each
 				// other. With no home room nothing changes.
-				TileObject decoration = MapScriptInterface.Instance.FindClosestFreeObjectWithTag( m_entity, null, m_entity.GetComponent<GridComponent>().GetGridPosition(), cInfo.m_state.m_homeRoom.GetEntity(), "decoration", AccessRights.STAFF );
+				TileObject decoration = MapScriptInterface.Instance.FindClosestFreeObjectWithTag( m_entity, null, m_entity.GetComponent<GridComponent>().GetGridPosition(), employee.m_state.m_homeRoom.GetEntity(), "decoration", AccessRights.STAFF );
 				if(decoration != null) // NICE
 				{
 					if(m_entity.GetComponent<MoodComponent>().HasSatisfactionModifier("SAT_MOD_UGLY_ENVIRONMENT"))
@@ -1101,13 +1101,13 @@ namespace Lopital
 		/// </summary>
 		public void CheckChiefNodiagnoseDepartment()
 		{
-			Department d = MapScriptInterface.Instance.GetDepartmentOfType( Database.Instance.GetEntry<GameDBDepartment>("DPT_EMERGENCY") );
+			Department emergencyDepartment = MapScriptInterface.Instance.GetDepartmentOfType( Database.Instance.GetEntry<GameDBDepartment>("DPT_EMERGENCY") );
 
-			if(d.m_departmentPersistentData.m_chiefDoctor != null)
+			if(emergencyDepartment.m_departmentPersistentData.m_chiefDoctor != null)
 			{
 				if( m_state.m_department.GetEntity().GetDepartmentType() == Database.Instance.GetEntry<GameDBDepartment>( "DPT_RADIOLOGY" ) || m_state.m_department.GetEntity().GetDepartmentType() == Database.Instance.GetEntry<GameDBDepartment>( "DPT_LAB" ) )
 				{
-					m_state.m_supervisor = d.m_departmentPersistentData.m_chiefDoctor;
+					m_state.m_supervisor = emergencyDepartment.m_departmentPersistentData.m_chiefDoctor;
 					CheckBossModifiers();
 				}
 			}
