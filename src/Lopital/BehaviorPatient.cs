@@ -71,7 +71,7 @@ namespace Lopital
 			}
 
 			//Otherwise, while still undiagnosed, look for a clinic doctor
-			else if( m_state.m_medicalCondition.m_diagnosedMedicalCondition == (GameDBMedicalCondition)null )
+			else if( m_state.m_medicalCondition.m_diagnosedMedicalCondition == null )
 				FindClinicDoctor();
 
 			//Is there some doctor waiting for us?
