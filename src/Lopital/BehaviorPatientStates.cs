@@ -604,9 +604,9 @@ namespace Lopital
 
             foreach (PossibleDiagnosis possibleDiagnosis in m_state.m_medicalCondition.m_possibleDiagnoses)
             {
-                foreach (var item in possibleDiagnosis.m_diagnosis.Entry.Symptoms)
+                foreach (var conditionSymptom in possibleDiagnosis.m_diagnosis.Entry.Symptoms)
                 {
-                    GameDBSymptom symptom = item.GameDBSymptomRef.Entry;
+                    GameDBSymptom symptom = conditionSymptom.GameDBSymptomRef.Entry;
                     if (m_state.m_medicalCondition.IsKnown(symptom) || symptom.Examinations == null)
                     {
                         continue;
@@ -643,9 +643,9 @@ namespace Lopital
             }
 
             ProcedureComponent procedureComponent = GetComponent<ProcedureComponent>();
-            foreach (var item in m_state.m_medicalCondition.m_diagnosedMedicalCondition.Entry.Symptoms)
+            foreach (var conditionSymptom in m_state.m_medicalCondition.m_diagnosedMedicalCondition.Entry.Symptoms)
             {
-                GameDBSymptom symptom = item.GameDBSymptomRef.Entry;
+                GameDBSymptom symptom = conditionSymptom.GameDBSymptomRef.Entry;
                 if (symptom.Treatments == null || symptom.Treatments.Length == 0 || procedureComponent.HasTreatmentForSymptom(symptom) || procedureComponent.HasPlannedTreatmentForSymptom(symptom))
                 {
                     continue;
