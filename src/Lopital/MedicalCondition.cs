@@ -74,9 +74,9 @@ namespace Lopital
         public MedicalCondition(GameDBMedicalCondition condition)
         {
             m_gameDBMedicalCondition = condition;
-            foreach (var item in condition.Symptoms)
+            foreach (var conditionSymptom in condition.Symptoms)
             {
-                m_symptoms.Add(new Symptom() { m_symptom = item.GameDBSymptomRef.Entry });
+                m_symptoms.Add(new Symptom() { m_symptom = conditionSymptom.GameDBSymptomRef.Entry });
             }
         }
 
@@ -146,9 +146,9 @@ namespace Lopital
                 return false;
             }
 
-            foreach (var item in m_diagnosedMedicalCondition.Entry.Symptoms)
+            foreach (var conditionSymptom in m_diagnosedMedicalCondition.Entry.Symptoms)
             {
-                GameDBSymptom symptom = item.GameDBSymptomRef.Entry;
+                GameDBSymptom symptom = conditionSymptom.GameDBSymptomRef.Entry;
                 if (symptom.Treatments != null && symptom.Treatments.Length > 0 && !IsGiven(symptom, queue.m_activeTreatmentStates) && !IsGiven(symptom, queue.m_finishedTreatmentStates))
                 {
                     return false;
@@ -355,13 +355,13 @@ namespace Lopital
                         fits = false;
                     }
                 }
-                foreach (var item in condition.Symptoms)
+                foreach (var conditionSymptom in condition.Symptoms)
                 {
-                    if (IsKnown(item.GameDBSymptomRef.Entry))
+                    if (IsKnown(conditionSymptom.GameDBSymptomRef.Entry))
                     {
                         ++known;
                     }
-                    else if (IsRuledOut(item.GameDBSymptomRef.Entry, queue))
+                    else if (IsRuledOut(conditionSymptom.GameDBSymptomRef.Entry, queue))
                     {
                         fits = false;
                     }
@@ -402,9 +402,9 @@ namespace Lopital
 
         public static bool HasSymptom(GameDBMedicalCondition condition, GameDBSymptom gameDBSymptom)
         {
-            foreach (var item in condition.Symptoms)
+            foreach (var conditionSymptom in condition.Symptoms)
             {
-                if (item.GameDBSymptomRef.Entry == gameDBSymptom)
+                if (conditionSymptom.GameDBSymptomRef.Entry == gameDBSymptom)
                 {
                     return true;
                 }
