@@ -361,9 +361,9 @@ namespace Lopital
             IEnumerable<GameDBMedicalCondition> conditions = diagnosed ? new[] { medicalCondition.m_diagnosedMedicalCondition.Entry } : medicalCondition.m_possibleDiagnoses.Select(p => p.m_diagnosis.Entry);
             foreach (GameDBMedicalCondition condition in conditions)
             {
-                foreach (var item in condition.Symptoms)
+                foreach (var conditionSymptom in condition.Symptoms)
                 {
-                    GameDBSymptom gameDBSymptom = item.GameDBSymptomRef.Entry;
+                    GameDBSymptom gameDBSymptom = conditionSymptom.GameDBSymptomRef.Entry;
                     if (medicalCondition.IsKnown(gameDBSymptom) || gameDBSymptom.Examinations == null)
                     {
                         continue;
@@ -595,9 +595,9 @@ namespace Lopital
             int index = 0;
             foreach (PossibleDiagnosis possibleDiagnosis in medicalCondition.m_possibleDiagnoses)
             {
-                foreach (var item in possibleDiagnosis.m_diagnosis.Entry.Symptoms)
+                foreach (var conditionSymptom in possibleDiagnosis.m_diagnosis.Entry.Symptoms)
                 {
-                    GameDBSymptom gameDBSymptom = item.GameDBSymptomRef.Entry;
+                    GameDBSymptom gameDBSymptom = conditionSymptom.GameDBSymptomRef.Entry;
                     if (gameDBSymptom.Hazard < SymptomHazard.Medium || medicalCondition.IsKnown(gameDBSymptom) || gameDBSymptom.Examinations == null)
                     {
                         continue;
