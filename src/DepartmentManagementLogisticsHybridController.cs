@@ -297,28 +297,28 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
     void CreateHospitalizationStaffSegmentsNight() { 
         m_staffHospitalizationSegmentDoctorsNight = Instantiate(StreamingAssetManager.GetInstance().m_segmentItemSmallIconTextTextPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         m_staffHospitalizationSegmentDoctorsNight.transform.SetParent(m_staffHospitalizationPanelNight.transform, false);
-        m_staffHospitalizationSegmentDoctorsNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(30, MARGIN_TOP, 0);
+        m_staffHospitalizationSegmentDoctorsNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(COLUMN1, MARGIN_TOP, 0);
         m_staffHospitalizationSegmentSurgeonsNight = Instantiate(StreamingAssetManager.GetInstance().m_segmentItemSmallIconTextTextPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         m_staffHospitalizationSegmentSurgeonsNight.transform.SetParent(m_staffHospitalizationPanelNight.transform, false);
-        m_staffHospitalizationSegmentSurgeonsNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(30, MARGIN_TOP - SPACING, 0);
+        m_staffHospitalizationSegmentSurgeonsNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(COLUMN1, MARGIN_TOP - SPACING, 0);
         m_staffHospitalizationSegmentAnesthesiologistsNight = Instantiate(StreamingAssetManager.GetInstance().m_segmentItemSmallIconTextTextPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         m_staffHospitalizationSegmentAnesthesiologistsNight.transform.SetParent(m_staffHospitalizationPanelNight.transform, false);
-        m_staffHospitalizationSegmentAnesthesiologistsNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(30, MARGIN_TOP - 2 * SPACING, 0);
+        m_staffHospitalizationSegmentAnesthesiologistsNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(COLUMN1, MARGIN_TOP - 2 * SPACING, 0);
         m_staffHospitalizationSegmentNursesNight = Instantiate(StreamingAssetManager.GetInstance().m_segmentItemSmallIconTextTextPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         m_staffHospitalizationSegmentNursesNight.transform.SetParent(m_staffHospitalizationPanelNight.transform, false);
-        m_staffHospitalizationSegmentNursesNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(30, MARGIN_TOP - 3 * SPACING, 0);
+        m_staffHospitalizationSegmentNursesNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(COLUMN1, MARGIN_TOP - 3 * SPACING, 0);
         m_staffHospitalizationSegmentJanitorNight = Instantiate(StreamingAssetManager.GetInstance().m_segmentItemSmallIconTextTextPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         m_staffHospitalizationSegmentJanitorNight.transform.SetParent(m_staffHospitalizationPanelNight.transform, false);
-        m_staffHospitalizationSegmentJanitorNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(30, MARGIN_TOP - 4 * SPACING, 0);
+        m_staffHospitalizationSegmentJanitorNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(COLUMN1, MARGIN_TOP - 4 * SPACING, 0);
         m_staffHospitalizationSegmentSurgeryNursesNight = Instantiate(StreamingAssetManager.GetInstance().m_segmentItemSmallIconTextTextPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         m_staffHospitalizationSegmentSurgeryNursesNight.transform.SetParent(m_staffHospitalizationPanelNight.transform, false);
-        m_staffHospitalizationSegmentSurgeryNursesNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(150, MARGIN_TOP, 0);
+        m_staffHospitalizationSegmentSurgeryNursesNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(COLUMN2, MARGIN_TOP, 0);
         m_staffHospitalizationSegmentCardioTechNight = Instantiate(StreamingAssetManager.GetInstance().m_segmentItemSmallIconTextTextPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         m_staffHospitalizationSegmentCardioTechNight.transform.SetParent(m_staffHospitalizationPanelNight.transform, false);
-        m_staffHospitalizationSegmentCardioTechNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(150, MARGIN_TOP - SPACING, 0);
+        m_staffHospitalizationSegmentCardioTechNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(COLUMN2, MARGIN_TOP - SPACING, 0);
         m_staffHospitalizationSegmentUSGTechNight = Instantiate(StreamingAssetManager.GetInstance().m_segmentItemSmallIconTextTextPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         m_staffHospitalizationSegmentUSGTechNight.transform.SetParent(m_staffHospitalizationPanelNight.transform, false);
-        m_staffHospitalizationSegmentUSGTechNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(150, MARGIN_TOP - 2 * SPACING, 0);
+        m_staffHospitalizationSegmentUSGTechNight.GetComponent<RectTransform>().anchoredPosition = new Vector3(COLUMN2, MARGIN_TOP - 2 * SPACING, 0);
 
         // Add hover tooltip to the buttons
         m_staffHospitalizationSegmentDoctorsNight.GetComponentInChildren<Button>().gameObject.AddComponent<HoverTooltipDelay>();
