@@ -516,7 +516,7 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
             // The emergency department always uses the fixed doctor icon. Other types use their
             // custom sprite when they have one, and otherwise an icon derived from their IconID.
             if (department.m_departmentPersistentData.m_departmentType.Entry != emergencyDepartment && Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef != null) {
-                Sprite sprite = (Sprite)IconManager.Instance.GetIcon(Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef.XmlID);
+                Sprite sprite = IconManager.Instance.GetIcon(Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef.XmlID);
 
                 // If we have a custom icon, we have to use a special icon for doctors
                 m_staffClinicSegmentDoctors.GetComponent<SegmentItemIconTextTextIconController>().UpdateData(
@@ -604,7 +604,7 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
 
             GameDBDepartment emergencyDepartment = Database.Instance.GetEntry<GameDBDepartment>("DPT_EMERGENCY");
             if (department.m_departmentPersistentData.m_departmentType.Entry != emergencyDepartment && Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef != null) {
-                Sprite sprite = (Sprite)IconManager.Instance.GetIcon(Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef.XmlID);
+                Sprite sprite = IconManager.Instance.GetIcon(Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef.XmlID);
 
                 // If we have a custom icon, we have to use a special icon for doctors
                 m_staffClinicSegmentDoctorsNight.GetComponent<SegmentItemIconTextTextIconController>().UpdateData(
@@ -670,7 +670,7 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
         GameDBDepartment ICUDepartment = Database.Instance.GetEntry<GameDBDepartment>("DPT_ICU");
 
         if (Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef != null) {
-            Sprite sprite = (Sprite)IconManager.Instance.GetIcon(Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef.XmlID);
+            Sprite sprite = IconManager.Instance.GetIcon(Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef.XmlID);
 
             // If we have a custom icon, we have to use a special icon for doctors
             m_staffHospitalizationSegmentDoctors.GetComponent<SegmentItemIconTextTextIconController>().UpdateData(
@@ -855,7 +855,7 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
         GameDBDepartment ICUDepartment = Database.Instance.GetEntry<GameDBDepartment>("DPT_ICU");
 
         if (Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef != null) {
-            Sprite sprite = (Sprite)IconManager.Instance.GetIcon(Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef.XmlID);
+            Sprite sprite = IconManager.Instance.GetIcon(Hospital.Instance.m_activeDepartment.GetEntity().GetDepartmentType().CustomIcon_6_SmallLightBackgroundAssetRef.XmlID);
 
             // If we have a custom icon, we have to use a special icon for doctors
             m_staffHospitalizationSegmentDoctorsNight.GetComponent<SegmentItemIconTextTextIconController>().UpdateData(
@@ -1373,10 +1373,10 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
                 GameDBSkill skill = department.m_departmentPersistentData.m_departmentType.Entry.FirstDoctorSpecialization.Entry;
 
                 if (skill.CustomIconAssetRef != null) {
-                    sprite = (Sprite)IconManager.Instance.GetIcon(skill.CustomIconAssetRef.XmlID);
+                    sprite = IconManager.Instance.GetIcon(skill.CustomIconAssetRef.XmlID);
                 }
                 else {
-                    sprite = (Sprite)IconManager.Instance.GetIcon(skill.IconIndex);
+                    sprite = IconManager.Instance.GetIcon(skill.IconIndex);
                 }
                 TooltipManager.Instance.GetTooltipComponent<TooltipHeadingIconSmallTextController>().UpdateData(StringTable.GetInstance().GetLocalizedText("DOCTOR"),
                     StringTable.GetInstance().GetLocalizedText("DOCTOR_CLINIC_DESCRIPTION") + " " + StringTable.GetInstance().GetLocalizedText(department.m_departmentPersistentData.m_departmentType.Entry.FirstDoctorSpecialization.Entry) + "\n\n" +
@@ -1391,10 +1391,10 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
             GameDBSkill skill = department.m_departmentPersistentData.m_departmentType.Entry.FirstDoctorSpecialization.Entry;
 
             if (skill.CustomIconAssetRef != null) {
-                sprite = (Sprite)IconManager.Instance.GetIcon(skill.CustomIconAssetRef.XmlID);
+                sprite = IconManager.Instance.GetIcon(skill.CustomIconAssetRef.XmlID);
             }
             else {
-                sprite = (Sprite)IconManager.Instance.GetIcon(skill.IconIndex);
+                sprite = IconManager.Instance.GetIcon(skill.IconIndex);
             }
 
             TooltipManager.Instance.GetTooltipComponent<TooltipHeadingIconSmallTextController>().UpdateData(StringTable.GetInstance().GetLocalizedText("DOCTOR"),
@@ -1410,10 +1410,10 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
         GameDBSkill skill = department.m_departmentPersistentData.m_departmentType.Entry.FirstDoctorSpecialization.Entry;
 
         if (skill.CustomIconAssetRef != null) {
-            sprite = (Sprite)IconManager.Instance.GetIcon(skill.CustomIconAssetRef.XmlID);
+            sprite = IconManager.Instance.GetIcon(skill.CustomIconAssetRef.XmlID);
         }
         else {
-            sprite = (Sprite)IconManager.Instance.GetIcon(skill.IconIndex);
+            sprite = IconManager.Instance.GetIcon(skill.IconIndex);
         }
         TooltipManager.Instance.GetTooltipComponent<TooltipHeadingIconSmallTextController>().UpdateData(StringTable.GetInstance().GetLocalizedText("SURGEON"),
        StringTable.GetInstance().GetLocalizedText("SURGEON_DESCRIPTION") + " " + StringTable.GetInstance().GetLocalizedText(department.m_departmentPersistentData.m_departmentType.Entry.SurgerySpecialization.Entry) + "\n\n" +
@@ -1456,10 +1456,10 @@ public class DepartmentManagementLogisticsHybridController : MonoBehaviour {
         Sprite sprite = IconManager.Instance.GetIcon(IconManager.ICON_TECHNOLOGIST_MANAGEMENT - 5);
         if (department.m_departmentPersistentData.m_departmentType.Entry.LabQualification != null) {
             if (department.m_departmentPersistentData.m_departmentType.Entry.LabQualification.Entry.CustomIconAssetRef != null) {
-                sprite = (Sprite)IconManager.Instance.GetIcon(department.m_departmentPersistentData.m_departmentType.Entry.LabQualification.Entry.CustomIconAssetRef.XmlID);
+                sprite = IconManager.Instance.GetIcon(department.m_departmentPersistentData.m_departmentType.Entry.LabQualification.Entry.CustomIconAssetRef.XmlID);
             }
             else {
-                sprite = (Sprite)IconManager.Instance.GetIcon(department.m_departmentPersistentData.m_departmentType.Entry.LabQualification.Entry.IconIndex);
+                sprite = IconManager.Instance.GetIcon(department.m_departmentPersistentData.m_departmentType.Entry.LabQualification.Entry.IconIndex);
             }
         }
 
