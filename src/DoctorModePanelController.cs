@@ -365,11 +365,11 @@ public class DoctorModePanelController : MonoBehaviour
             // A critical case takes precedence over a waiting one for the choice of icon.
             if (anyCriticalPatients)
             {
-                m_doctorsPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(170); // warning
+                m_doctorsPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(IconManager.ICON_WARNING_RED); // warning
             }
             else if (anyPatientsWaitingForDecision)
             {
-                m_doctorsPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(169); // check
+                m_doctorsPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(IconManager.ICON_CHECKED); // check
             }
         }
         else
@@ -437,11 +437,11 @@ public class DoctorModePanelController : MonoBehaviour
         m_controlledPatientsHeadingWarningIcon.SetActive(anyCriticalPatients || anyPatientsWaitingForDecision);
         if (anyCriticalPatients)
         {
-            m_controlledPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(170);  // warning
+            m_controlledPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(IconManager.ICON_WARNING_RED);  // warning
         }
         else if (anyPatientsWaitingForDecision)
         {
-            m_controlledPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(169); // check
+            m_controlledPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(IconManager.ICON_CHECKED); // check
         }
     }
 }
