@@ -56,10 +56,6 @@ public class DoctorModePanelController : MonoBehaviour
     private int m_controlledPatientCount = 0;
     private int m_controlledPatientsStartIndex = 0;
 
-    /// <summary>
-    /// The paging maths below divides by a literal 8 rather than this constant, so changing it
-    /// means changing those divisions too.
-    /// </summary>
     private const int PATIENT_PORTRAIT_SLOTS = 8;
     
     // dont allocate this in the update
@@ -138,10 +134,10 @@ public class DoctorModePanelController : MonoBehaviour
     private void UpdateScrollingDoctors()
     {
         // update scroller
-        int currentPage = 1 + m_doctorPatientsStartIndex / 8;
+        int currentPage = 1 + m_doctorPatientsStartIndex / PATIENT_PORTRAIT_SLOTS;
         // With 0 patients (count - 1) / 8 is 0 under integer division, so pageCount is 1 and no
         // page suffix is shown; 17 patients give 1 + 16 / 8 = 3 pages.
-        int pageCount = 1 + (m_doctorPatientCount-1) / 8;
+        int pageCount = 1 + (m_doctorPatientCount-1) / PATIENT_PORTRAIT_SLOTS;
         // A shorter list (fewer patients, another doctor) moves the view back to its last page.
         if (currentPage > pageCount)
         {
@@ -191,8 +187,8 @@ public class DoctorModePanelController : MonoBehaviour
     void UpdateScrollingControlled()
     {
         // update scroller
-        int currentPage = 1 + m_controlledPatientsStartIndex / 8;
-        int pageCount = 1 + (m_controlledPatientCount-1) / 8;
+        int currentPage = 1 + m_controlledPatientsStartIndex / PATIENT_PORTRAIT_SLOTS;
+        int pageCount = 1 + (m_controlledPatientCount-1) / PATIENT_PORTRAIT_SLOTS;
         if (currentPage > pageCount)
         {
             m_controlledPatientsStartIndex = (pageCount - 1) * PATIENT_PORTRAIT_SLOTS;
