@@ -371,9 +371,9 @@ public class DoctorModePanelController : MonoBehaviour
         else
         {
             // No controlled doctor selected, disable all icons
-            foreach (GameObject m_doctorsPatientSegment in m_doctorsPatientSegments)
+            foreach (GameObject segment in m_doctorsPatientSegments)
             {
-                m_doctorsPatientSegment.SetActive(false);
+                segment.SetActive(false);
             }
             m_doctorsPatientsHeadingWarningIcon.SetActive(false);
         }
