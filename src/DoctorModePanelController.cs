@@ -267,7 +267,7 @@ public class DoctorModePanelController : MonoBehaviour
             // Both grids use the same portrait prefab, laid out 4 columns by 2 rows at 60 px
             // horizontal and 85 px vertical spacing, with the first row 35 px down. Slot 5, for
             // example, is column 1, row 1, at (60, -120).
-            GameObject patient = (GameObject)GameObject.Instantiate(StreamingAssetManager.GetInstance().m_segmentItemControlledPatientPortraitPrefab, m_doctorsPatientsPanel.transform);
+            GameObject patient = GameObject.Instantiate(StreamingAssetManager.GetInstance().m_segmentItemControlledPatientPortraitPrefab, m_doctorsPatientsPanel.transform);
             patient.transform.GetComponent<RectTransform>().localScale = Vector3.one;
 
             int column = i % 4;
@@ -279,7 +279,7 @@ public class DoctorModePanelController : MonoBehaviour
 
         for (int i = 0; i < PATIENT_PORTRAIT_SLOTS; i++)
         {
-            GameObject patient = (GameObject)GameObject.Instantiate(StreamingAssetManager.GetInstance().m_segmentItemControlledPatientPortraitPrefab, m_controlledPatientsPanel.transform);
+            GameObject patient = GameObject.Instantiate(StreamingAssetManager.GetInstance().m_segmentItemControlledPatientPortraitPrefab, m_controlledPatientsPanel.transform);
             patient.transform.GetComponent<RectTransform>().localScale = Vector3.one;
 
             int column = i % 4;
