@@ -249,9 +249,7 @@ public class LogisticsWorkspacePanelController : MonoBehaviour, IPointerEnterHan
 
         // Shifts the role-icon row left by 10 units per shown icon so the row stays centred around
         // the slot. With 0 icons the x offset is 30, with 3 icons it is 0, with 5 icons it is -20.
-        Vector3 parentPivot = new Vector3(30 - 10 * index, 0, 0);
-
-        roleParent.GetComponent<RectTransform>().anchoredPosition = parentPivot;
+        roleParent.GetComponent<RectTransform>().anchoredPosition = new Vector3(30 - 10 * index, 0, 0);
 
         return true;
     }
