@@ -297,8 +297,8 @@ public class DoctorModePanelController : MonoBehaviour
         // are hidden.
         if (Hospital.Instance.m_state.m_selectedControlledDoctor != null && Hospital.Instance.m_state.m_selectedControlledDoctor.GetEntity() != null)
         {
-            // The shown code does not reveal what the boolean arguments select, but the result can
-            // include patients of other doctors, which are flagged as barred below.
+            // Past and hospitalized patients are included and leaving ones are not, so the result
+            // can include patients of other doctors, which are flagged as barred below.
             PatientsOfADoctor patientsOfDoctor = Hospital.Instance.GetPatientsOfADoctor(Hospital.Instance.m_state.m_selectedControlledDoctor.GetEntity(), false, true, true);
 
             int index = 0;
