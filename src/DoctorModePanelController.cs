@@ -56,10 +56,6 @@ public class DoctorModePanelController : MonoBehaviour
     private int m_controlledPatientCount = 0;
     private int m_controlledPatientsStartIndex = 0;
 
-    /// <summary>
-    /// The paging maths below divides by a literal 8 rather than this constant, so changing it
-    /// means changing those divisions too.
-    /// </summary>
     private const int PATIENT_PORTRAIT_SLOTS = 8;
     
     // dont allocate this in the update
@@ -138,10 +134,10 @@ public class DoctorModePanelController : MonoBehaviour
     private void UpdateScrollingDoctors()
     {
         // update scroller
-        int currentPage = 1 + m_doctorPatientsStartIndex / 8;
+        int currentPage = 1 + m_doctorPatientsStartIndex / PATIENT_PORTRAIT_SLOTS;
         // With 0 patients (count - 1) / 8 is 0 under integer division, so pageCount is 1 and no
         // page suffix is shown; 17 patients give 1 + 16 / 8 = 3 pages.
-        int pageCount = 1 + (m_doctorPatientCount-1) / 8;
+        int pageCount = 1 + (m_doctorPatientCount-1) / PATIENT_PORTRAIT_SLOTS;
         // A shorter list (fewer patients, another doctor) moves the view back to its last page.
         if (currentPage > pageCount)
         {
@@ -191,8 +187,8 @@ public class DoctorModePanelController : MonoBehaviour
     void UpdateScrollingControlled()
     {
         // update scroller
-        int currentPage = 1 + m_controlledPatientsStartIndex / 8;
-        int pageCount = 1 + (m_controlledPatientCount-1) / 8;
+        int currentPage = 1 + m_controlledPatientsStartIndex / PATIENT_PORTRAIT_SLOTS;
+        int pageCount = 1 + (m_controlledPatientCount-1) / PATIENT_PORTRAIT_SLOTS;
         if (currentPage > pageCount)
         {
             m_controlledPatientsStartIndex = (pageCount - 1) * PATIENT_PORTRAIT_SLOTS;
@@ -271,7 +267,7 @@ public class DoctorModePanelController : MonoBehaviour
             // Both grids use the same portrait prefab, laid out 4 columns by 2 rows at 60 px
             // horizontal and 85 px vertical spacing, with the first row 35 px down. Slot 5, for
             // example, is column 1, row 1, at (60, -120).
-            GameObject patient = (GameObject)GameObject.Instantiate(StreamingAssetManager.GetInstance().m_segmentItemControlledPatientPortraitPrefab, m_doctorsPatientsPanel.transform);
+            GameObject patient = GameObject.Instantiate(StreamingAssetManager.GetInstance().m_segmentItemControlledPatientPortraitPrefab, m_doctorsPatientsPanel.transform);
             patient.transform.GetComponent<RectTransform>().localScale = Vector3.one;
 
             int column = i % 4;
@@ -283,7 +279,7 @@ public class DoctorModePanelController : MonoBehaviour
 
         for (int i = 0; i < PATIENT_PORTRAIT_SLOTS; i++)
         {
-            GameObject patient = (GameObject)GameObject.Instantiate(StreamingAssetManager.GetInstance().m_segmentItemControlledPatientPortraitPrefab, m_controlledPatientsPanel.transform);
+            GameObject patient = GameObject.Instantiate(StreamingAssetManager.GetInstance().m_segmentItemControlledPatientPortraitPrefab, m_controlledPatientsPanel.transform);
             patient.transform.GetComponent<RectTransform>().localScale = Vector3.one;
 
             int column = i % 4;
@@ -301,8 +297,8 @@ public class DoctorModePanelController : MonoBehaviour
         // are hidden.
         if (Hospital.Instance.m_state.m_selectedControlledDoctor != null && Hospital.Instance.m_state.m_selectedControlledDoctor.GetEntity() != null)
         {
-            // The shown code does not reveal what the boolean arguments select, but the result can
-            // include patients of other doctors, which are flagged as barred below.
+            // Past and hospitalized patients are included and leaving ones are not, so the result
+            // can include patients of other doctors, which are flagged as barred below.
             PatientsOfADoctor patientsOfDoctor = Hospital.Instance.GetPatientsOfADoctor(Hospital.Instance.m_state.m_selectedControlledDoctor.GetEntity(), false, true, true);
 
             int index = 0;
@@ -365,19 +361,19 @@ public class DoctorModePanelController : MonoBehaviour
             // A critical case takes precedence over a waiting one for the choice of icon.
             if (anyCriticalPatients)
             {
-                m_doctorsPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(170); // warning
+                m_doctorsPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(IconManager.ICON_WARNING_RED); // warning
             }
             else if (anyPatientsWaitingForDecision)
             {
-                m_doctorsPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(169); // check
+                m_doctorsPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(IconManager.ICON_CHECKED); // check
             }
         }
         else
         {
             // No controlled doctor selected, disable all icons
-            foreach (GameObject m_doctorsPatientSegment in m_doctorsPatientSegments)
+            foreach (GameObject segment in m_doctorsPatientSegments)
             {
-                m_doctorsPatientSegment.SetActive(false);
+                segment.SetActive(false);
             }
             m_doctorsPatientsHeadingWarningIcon.SetActive(false);
         }
@@ -437,11 +433,11 @@ public class DoctorModePanelController : MonoBehaviour
         m_controlledPatientsHeadingWarningIcon.SetActive(anyCriticalPatients || anyPatientsWaitingForDecision);
         if (anyCriticalPatients)
         {
-            m_controlledPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(170);  // warning
+            m_controlledPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(IconManager.ICON_WARNING_RED);  // warning
         }
         else if (anyPatientsWaitingForDecision)
         {
-            m_controlledPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(169); // check
+            m_controlledPatientsHeadingWarningIcon.GetComponent<IconController>().SetIcon(IconManager.ICON_CHECKED); // check
         }
     }
 }
