@@ -56,30 +56,30 @@ public class PortraitSlot
 		m_portraitCamera.transform.SetParent(parent.transform);
 		// The camera shares the slot's x and sits at z -20 in front of the geometry.
 		m_portraitCamera.transform.position = new Vector3(PORTRAIT_POSITON - PORTRAIT_SPACING * (float)sm_portraitCounter, 0f, -20f);
-		Camera component = m_portraitCamera.GetComponent<Camera>();
-		component.transparencySortMode = TransparencySortMode.Orthographic;
-		component.targetTexture = m_portraitRenderTexture;
+		Camera camera = m_portraitCamera.GetComponent<Camera>();
+		camera.transparencySortMode = TransparencySortMode.Orthographic;
+		camera.targetTexture = m_portraitRenderTexture;
 		m_portraitCamera.name = "PortraitCamera" + character.Name;
 		// Any gender ID other than GENDER_MALE uses the female portrait model.
 		m_animModelInstance = new AnimModelInstance(StreamingAssetManager.GetInstance().GetAnimModel(((!(character.GetComponent<Lopital.CharacterPersonalInfoComponent>().m_personalInfo.m_gender.Entry.DatabaseID.ToString() == "GENDER_MALE")) ? "female_portrait_model.xml" : "male_portrait_model.xml")), null);
 		Texture animatedModelTexture = StreamingAssetManager.GetInstance().GetAnimatedModelTexture("AnimatedModels/Textures/" + m_animModelInstance.m_animModel.m_textureFilename);
-		Lopital.AnimModelComponent component2 = character.GetComponent<Lopital.AnimModelComponent>();
+		Lopital.AnimModelComponent animModelComponent = character.GetComponent<Lopital.AnimModelComponent>();
 		m_rendererObject = AnimatedModelRenderer.CreateRendererObject(AnimatedModelType.PORTRAIT, "PortraitGeometry" + character.Name, animatedModelTexture, parent, null);
 		m_rendererObject.m_gameObject.transform.position = m_position;
 		m_rendererObject.m_gameObject.transform.SetParent(parent.transform);
 		m_animModelInstance.resetSliceOffsets();
-		SetOffsets(component2.m_state.m_face.m_hair.Entry, m_animModelInstance);
-		SetOffsets(component2.m_state.m_face.m_beard.Entry, m_animModelInstance);
-		SetOffsets(component2.m_state.m_face.m_wrinkles.Entry, m_animModelInstance);
+		SetOffsets(animModelComponent.m_state.m_face.m_hair.Entry, m_animModelInstance);
+		SetOffsets(animModelComponent.m_state.m_face.m_beard.Entry, m_animModelInstance);
+		SetOffsets(animModelComponent.m_state.m_face.m_wrinkles.Entry, m_animModelInstance);
 		// Only nose and mouth may be null here. Hair, beard, wrinkles, eyes and glasses are
 		// dereferenced unchecked, though their Entry may be null.
-		if (component2.m_state.m_face.m_nose != null)
+		if (animModelComponent.m_state.m_face.m_nose != null)
 		{
-			SetOffsets(component2.m_state.m_face.m_nose.Entry, m_animModelInstance);
+			SetOffsets(animModelComponent.m_state.m_face.m_nose.Entry, m_animModelInstance);
 		}
-		if (component2.m_state.m_face.m_mouth != null)
+		if (animModelComponent.m_state.m_face.m_mouth != null)
 		{
-			SetOffsets(component2.m_state.m_face.m_mouth.Entry, m_animModelInstance);
+			SetOffsets(animModelComponent.m_state.m_face.m_mouth.Entry, m_animModelInstance);
 		}
 		// Pirates get a fixed eyes slice offset of 5, and their eyes and glasses features are not
 		// applied.
@@ -89,8 +89,8 @@ public class PortraitSlot
 		}
 		else
 		{
-			SetOffsets(component2.m_state.m_face.m_eyes.Entry, m_animModelInstance);
-			SetOffsets(component2.m_state.m_face.m_glasses.Entry, m_animModelInstance);
+			SetOffsets(animModelComponent.m_state.m_face.m_eyes.Entry, m_animModelInstance);
+			SetOffsets(animModelComponent.m_state.m_face.m_glasses.Entry, m_animModelInstance);
 		}
 		// The geometry below is built only after all slice offsets are set and the instance is
 		// updated.
