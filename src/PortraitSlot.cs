@@ -49,19 +49,19 @@ public class PortraitSlot
 		m_character = character;
 		// Each slot gets its own x position so that its camera frames only its own geometry. For
 		// example, with a counter of 3 the x is -200 - 3 * 2 = -206.
-		m_position = new Vector3(PORTRAIT_POSITON - (float)sm_portraitCounter * PORTRAIT_SPACING, 0f, 0f);
+		m_position = new Vector3(PORTRAIT_POSITON - sm_portraitCounter * PORTRAIT_SPACING, 0f, 0f);
 		m_portraitRenderTexture = new RenderTexture(m_size.m_x, m_size.m_y, 16, RenderTextureFormat.Default);
 		m_portraitRenderTexture.name = "PortraitRenderTexture" + character.Name;
 		m_portraitCamera = UnityEngine.Object.Instantiate(cameraPrefab);
 		m_portraitCamera.transform.SetParent(parent.transform);
 		// The camera shares the slot's x and sits at z -20 in front of the geometry.
-		m_portraitCamera.transform.position = new Vector3(PORTRAIT_POSITON - PORTRAIT_SPACING * (float)sm_portraitCounter, 0f, -20f);
+		m_portraitCamera.transform.position = new Vector3(PORTRAIT_POSITON - PORTRAIT_SPACING * sm_portraitCounter, 0f, -20f);
 		Camera camera = m_portraitCamera.GetComponent<Camera>();
 		camera.transparencySortMode = TransparencySortMode.Orthographic;
 		camera.targetTexture = m_portraitRenderTexture;
 		m_portraitCamera.name = "PortraitCamera" + character.Name;
 		// Any gender ID other than GENDER_MALE uses the female portrait model.
-		m_animModelInstance = new AnimModelInstance(StreamingAssetManager.GetInstance().GetAnimModel(((!(character.GetComponent<Lopital.CharacterPersonalInfoComponent>().m_personalInfo.m_gender.Entry.DatabaseID.ToString() == "GENDER_MALE")) ? "female_portrait_model.xml" : "male_portrait_model.xml")), null);
+		m_animModelInstance = new AnimModelInstance(StreamingAssetManager.GetInstance().GetAnimModel((character.GetComponent<Lopital.CharacterPersonalInfoComponent>().m_personalInfo.m_gender.Entry.DatabaseID.ToString() != "GENDER_MALE") ? "female_portrait_model.xml" : "male_portrait_model.xml"), null);
 		Texture animatedModelTexture = StreamingAssetManager.GetInstance().GetAnimatedModelTexture("AnimatedModels/Textures/" + m_animModelInstance.m_animModel.m_textureFilename);
 		Lopital.AnimModelComponent animModelComponent = character.GetComponent<Lopital.AnimModelComponent>();
 		m_rendererObject = AnimatedModelRenderer.CreateRendererObject(AnimatedModelType.PORTRAIT, "PortraitGeometry" + character.Name, animatedModelTexture, parent, null);
