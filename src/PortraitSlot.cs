@@ -120,16 +120,14 @@ public class PortraitSlot
 	/// </summary>
 	public Texture GetTexture()
 	{
-		Texture result;
 		if (m_portraitRenderTexture != null)
 		{
-			result = m_portraitRenderTexture;
+			return m_portraitRenderTexture;
 		}
 		else
 		{
-			result = m_portraitTexture;
+			return m_portraitTexture;
 		}
-		return result;
 	}
 
 	/// <summary>
