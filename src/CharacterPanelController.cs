@@ -412,9 +412,9 @@ public class CharacterPanelController : MonoBehaviour, SelectDepartmentListener
                                character.GetComponent<HospitalizationComponent>().IsHospitalized() && newDepartment.HasWorkingHospitalization()) ||
                                (!character.GetComponent<HospitalizationComponent>().IsHospitalized() && newDepartment.HasWorkingClinic());
 
-            var playerArea = Database.Instance.GetEntry<GameDBDepartment>("DPT_RADIOLOGY");
+            var radiologyDepartment = Database.Instance.GetEntry<GameDBDepartment>("DPT_RADIOLOGY");
             // No patient can be moved into the radiology department type.
-            if (newDepartment.m_departmentPersistentData.m_departmentType == playerArea)
+            if (newDepartment.m_departmentPersistentData.m_departmentType == radiologyDepartment)
             {
                 canTransfer = false;
             }
@@ -424,11 +424,11 @@ public class CharacterPanelController : MonoBehaviour, SelectDepartmentListener
                 canTransfer = false;
             }
 
-            var requiredArea = Database.Instance.GetEntry<GameDBDepartment>("DPT_ICU");
+            var icuDepartment = Database.Instance.GetEntry<GameDBDepartment>("DPT_ICU");
 
             // The ICU accepts a patient only once the condition is diagnosed. This check is
             // applied only if everything else already allowed the transfer.
-            if (canTransfer && newDepartment.m_departmentPersistentData.m_departmentType == requiredArea)
+            if (canTransfer && newDepartment.m_departmentPersistentData.m_departmentType == icuDepartment)
             {
                 canTransfer = behavior.m_state.m_medicalCondition.m_diagnosedMedicalCondition != null;
             }
@@ -454,13 +454,13 @@ public class CharacterPanelController : MonoBehaviour, SelectDepartmentListener
         }
         else if (m_character != null && character.GetComponent<EmployeeComponent>() != null)
         {
-            var playerArea = Database.Instance.GetEntry<GameDBDepartment>("DPT_RADIOLOGY");
+            var radiologyDepartment = Database.Instance.GetEntry<GameDBDepartment>("DPT_RADIOLOGY");
 
             bool canTransfer = true;
 
             // Doctors and nurses cannot be moved to radiology. Other employee types can go to any
             // department.
-            if (newDepartment.m_departmentPersistentData.m_departmentType == playerArea &&
+            if (newDepartment.m_departmentPersistentData.m_departmentType == radiologyDepartment &&
                 (character.GetComponent<BehaviorDoctor>() != null || character.GetComponent<BehaviorNurse>() != null))
             {
                 canTransfer = false;
