@@ -657,7 +657,7 @@ public class CharacterPanelController : MonoBehaviour, SelectDepartmentListener
                 else
                 {
                     // Fixed icon for a patient with no department.
-                    m_buttonAssignToDepartment.GetComponent<IconButtonController>().SetIcon( 213 );
+                    m_buttonAssignToDepartment.GetComponent<IconButtonController>().SetIcon( IconManager.ICON_NONE );
                 }
 
                 
@@ -849,7 +849,7 @@ public class CharacterPanelController : MonoBehaviour, SelectDepartmentListener
             if (patient != null && patient.GetWorstKnownHazard() == SymptomHazard.High)
             {
                 // The icon differs depending on whether a code blue is active.
-                m_iconCritical.GetComponent< IconButtonController > ().SetIcon(patient.m_state.m_codeBlue ? 2506 : 170);
+                m_iconCritical.GetComponent< IconButtonController > ().SetIcon(patient.m_state.m_codeBlue ? 2506 : IconManager.ICON_WARNING_RED);
                 m_iconCritical.SetActive( true );
             }
             else

@@ -62,7 +62,7 @@ public class DepartmentTable : MonoBehaviour, TableSelectionListener
 
             // Doctors
             table.GetItem(i, 3).m_gameObject.GetComponentInChildren<Text>().text = department.m_departmentPersistentData.m_doctors.Count.ToString();
-            table.GetItem(i, 3).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(130);
+            table.GetItem(i, 3).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(IconManager.ICON_DOCTOR);
 
             // Cured
             if (DayTime.Instance.GetDay() > 0 && department.GetStatistics(DayTime.Instance.GetDay() - 1) != null)

@@ -468,12 +468,12 @@ public class EmployeesTable : MonoBehaviour, TableSelectionListener {
         {
             
             tableController.GetItem(rowToFillIndex, 6).m_gameObject.GetComponentInChildren<Image>().sprite =
-                IconManager.Instance.GetIcon((employeeComp.m_state.m_workDesk != null) ? 103 : 213);
+                IconManager.Instance.GetIcon((employeeComp.m_state.m_workDesk != null) ? 103 : IconManager.ICON_NONE);
         }           
         else
         {
             tableController.GetItem(rowToFillIndex, 6).m_gameObject.GetComponentInChildren<Image>().sprite =
-                IconManager.Instance.GetIcon((employeeComp.m_state.m_workDesk != null) ? 104 : 213);
+                IconManager.Instance.GetIcon((employeeComp.m_state.m_workDesk != null) ? 104 : IconManager.ICON_NONE);
         }
 
         // Supervisor:
@@ -481,7 +481,7 @@ public class EmployeesTable : MonoBehaviour, TableSelectionListener {
         {
             tableController.GetItem(rowToFillIndex, 7).
                     m_gameObject.GetComponentInChildren<Image>().sprite =
-                        IconManager.Instance.GetIcon(130);
+                        IconManager.Instance.GetIcon(IconManager.ICON_DOCTOR);
             tableController.GetItem(rowToFillIndex, 7).
                     m_gameObject.GetComponentInChildren<Text>().
                     text = employeeComp.m_state.m_supervisor.GetEntity().GetComponent<CharacterPersonalInfoComponent>().m_personalInfo.GetFullName();
