@@ -731,9 +731,9 @@ public class HiringPanelController : MonoBehaviour, SelectDepartmentListener
                 // Needs a workspace to be set and a room at its default use tile. Room is
                 // dereferenced without a null check.
                 Room room = MapScriptInterface.Instance.GetRoomAt(HiringManager.Instance.m_workspace.GetEntity().GetDefaultUseTile(), HiringManager.Instance.m_workspace.GetEntity().GetFloorIndex());
-                bool neurologistWanted = room.m_roomPersistentData.m_roomType.Entry.HasTag("cardio_unit");
-                bool caridologistWanted = room.m_roomPersistentData.m_roomType.Entry.HasTag("sonography_unit");
-                bool usgtechnologistWanted = room.m_roomPersistentData.m_roomType.Entry.HasTag("neurology_unit");
+                bool cardiologistWanted = room.m_roomPersistentData.m_roomType.Entry.HasTag("cardio_unit");
+                bool usgTechnologistWanted = room.m_roomPersistentData.m_roomType.Entry.HasTag("sonography_unit");
+                bool neurologistWanted = room.m_roomPersistentData.m_roomType.Entry.HasTag("neurology_unit");
                 if (currentDepartament.RecommendedCardiologist)
                 {
                     m_technologistCharacters[3].SetActive(true);
