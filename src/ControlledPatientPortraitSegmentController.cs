@@ -43,7 +43,7 @@ public class ControlledPatientPortraitSegmentController : MonoBehaviour
         if (showDiagnoses)
         {
             GameDBPointer<GameDBMedicalCondition> diagnosis = behavior.m_state.m_medicalCondition.m_diagnosedMedicalCondition;
-            m_diagnosis.GetComponent<Text>().text = diagnosis == null ? "?" : StringTable.GetInstance().GetLocalizedText((DatabaseEntry)diagnosis.Entry);
+            m_diagnosis.GetComponent<Text>().text = diagnosis == null ? "?" : StringTable.GetInstance().GetLocalizedText(diagnosis.Entry);
         }
         m_barred.SetActive(barred);
     }

@@ -50,7 +50,7 @@ public class DepartmentTable : MonoBehaviour, TableSelectionListener
             Department department = Hospital.Instance.m_departments[i];
 
             // Department name
-            table.GetItem(i, 0).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText((DatabaseEntry) department.m_departmentPersistentData.m_departmentType.Entry);
+            table.GetItem(i, 0).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText(department.m_departmentPersistentData.m_departmentType.Entry);
 
             // Beds
             table.GetItem(i, 1).m_gameObject.GetComponentInChildren<Text>().text = "0";

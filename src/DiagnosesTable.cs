@@ -67,7 +67,7 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
             GameDBMedicalCondition diagnosis = possibleDiagn.m_diagnosis.Entry;
 
             // Name and icon
-            table.GetItem(rowIndex, 0).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText((DatabaseEntry)possibleDiagn.m_diagnosis.Entry);
+            table.GetItem(rowIndex, 0).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText(possibleDiagn.m_diagnosis.Entry);
             if (diagnosis.CustomIconBigAssetRef != null)
             {
                 table.GetItem(rowIndex, 0).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(diagnosis.CustomIconBigAssetRef.XmlID);
@@ -93,7 +93,7 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
             }
 
             // Department
-            table.GetItem(rowIndex, 2).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText((DatabaseEntry)diagnosis.DepartmentRef.Entry);
+            table.GetItem(rowIndex, 2).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText(diagnosis.DepartmentRef.Entry);
             if (diagnosis.DepartmentRef.Entry.CustomIcon_2_LightBackgroundAssetRef != null)
             {
                 table.GetItem(rowIndex, 2).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(diagnosis.DepartmentRef.Entry.CustomIcon_2_LightBackgroundAssetRef.XmlID);
@@ -109,7 +109,7 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
             table.GetItem(rowIndex,3).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(207);
 
             // Treatment
-            table.GetItem(rowIndex, 4).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText((DatabaseEntry)diagnosis.GetMainSymptom().Treatments[0].Entry);
+            table.GetItem(rowIndex, 4).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText(diagnosis.GetMainSymptom().Treatments[0].Entry);
             if (diagnosis.GetMainSymptom().Treatments[0].Entry.CustomIconBigAssetRef != null)
             {
                 table.GetItem(rowIndex, 4).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(diagnosis.GetMainSymptom().Treatments[0].Entry.CustomIconBigAssetRef.XmlID);
