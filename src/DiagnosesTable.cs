@@ -246,7 +246,7 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
     /// </summary>
     private int GetHazardIcon(GameDBSymptom symptom)
     {
-        int hazardString = 165;
+        int hazardIcon = 165;
 
         switch (symptom.Hazard)
         {
@@ -255,19 +255,19 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
             case SymptomHazard.None:
                 break;
             case SymptomHazard.Low:
-                hazardString = 167;
+                hazardIcon = 167;
                 break;
             case SymptomHazard.Medium:
-                hazardString = 169;
+                hazardIcon = 169;
                 break;
             case SymptomHazard.High:
-                hazardString = 170;
+                hazardIcon = 170;
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
         }
 
-        return hazardString;
+        return hazardIcon;
     }
 
     /// <summary>
