@@ -189,7 +189,7 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
             // Clears slots from the symptom count up to 20 so icons left over from a previous
             // diagnosis vanish. Every symptom fills exactly one slot, so index equals
             // Symptoms.Length here.
-            for (int i = diagnosis.Symptoms.Length; i < 20; i++)
+            for (int i = diagnosis.Symptoms.Length; i < TableItemIconList.ICON_COUNT; i++)
             {
                 symptomsList.SetIcon(i, -1, Color.black);
             }
