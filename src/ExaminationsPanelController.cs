@@ -360,17 +360,17 @@ public class ExaminationsPanelController : MonoBehaviour
     /// The tooltip is pushed only while this item's hover delay reports that it should show.
     /// Availability is always passed as AVAILABLE, so it is meant for available or queued items.
     /// </summary>
-    public void CheckTooltip(GameObject examinationType, GameDBExamination examination, int index, ProcedureReservationStatus reservationStatus, bool skipped)
+    public void CheckTooltip(GameObject segment, GameDBExamination examination, int index, ProcedureReservationStatus reservationStatus, bool skipped)
     {
-        if (examinationType.GetComponent<SegmentController>().GetItemComponent<HoverTooltipDelay>(index).ShouldShowToolTip())
+        if (segment.GetComponent<SegmentController>().GetItemComponent<HoverTooltipDelay>(index).ShouldShowToolTip())
         {
             TooltipManager.Instance.GetTooltipComponent<TooltipExamination>().UpdateData(examination, ProcedureSceneAvailability.AVAILABLE, reservationStatus, skipped);
         }
     }
 
-    public void UnavailableTooltip(GameObject examinationType, GameDBExamination examination, int index, ProcedureSceneAvailability availability)
+    public void UnavailableTooltip(GameObject segment, GameDBExamination examination, int index, ProcedureSceneAvailability availability)
     {
-        if (examinationType.GetComponent<SegmentController>().GetItemComponent<HoverTooltipDelay>(index).ShouldShowToolTip())
+        if (segment.GetComponent<SegmentController>().GetItemComponent<HoverTooltipDelay>(index).ShouldShowToolTip())
         {
             TooltipManager.Instance.GetTooltipComponent<TooltipExamination>().UpdateData(examination, availability, ProcedureReservationStatus.NONE, false);
         }
