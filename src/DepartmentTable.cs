@@ -50,7 +50,7 @@ public class DepartmentTable : MonoBehaviour, TableSelectionListener
             Department department = Hospital.Instance.m_departments[i];
 
             // Department name
-            table.GetItem(i, 0).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText((DatabaseEntry) department.m_departmentPersistentData.m_departmentType.Entry);
+            table.GetItem(i, 0).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText(department.m_departmentPersistentData.m_departmentType.Entry);
 
             // Beds
             table.GetItem(i, 1).m_gameObject.GetComponentInChildren<Text>().text = "0";
@@ -62,7 +62,7 @@ public class DepartmentTable : MonoBehaviour, TableSelectionListener
 
             // Doctors
             table.GetItem(i, 3).m_gameObject.GetComponentInChildren<Text>().text = department.m_departmentPersistentData.m_doctors.Count.ToString();
-            table.GetItem(i, 3).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(130);
+            table.GetItem(i, 3).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(IconManager.ICON_DOCTOR);
 
             // Cured
             if (DayTime.Instance.GetDay() > 0 && department.GetStatistics(DayTime.Instance.GetDay() - 1) != null)

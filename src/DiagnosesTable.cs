@@ -67,7 +67,7 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
             GameDBMedicalCondition diagnosis = possibleDiagn.m_diagnosis.Entry;
 
             // Name and icon
-            table.GetItem(rowIndex, 0).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText((DatabaseEntry)possibleDiagn.m_diagnosis.Entry);
+            table.GetItem(rowIndex, 0).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText(possibleDiagn.m_diagnosis.Entry);
             if (diagnosis.CustomIconBigAssetRef != null)
             {
                 table.GetItem(rowIndex, 0).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(diagnosis.CustomIconBigAssetRef.XmlID);
@@ -93,7 +93,7 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
             }
 
             // Department
-            table.GetItem(rowIndex, 2).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText((DatabaseEntry)diagnosis.DepartmentRef.Entry);
+            table.GetItem(rowIndex, 2).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText(diagnosis.DepartmentRef.Entry);
             if (diagnosis.DepartmentRef.Entry.CustomIcon_2_LightBackgroundAssetRef != null)
             {
                 table.GetItem(rowIndex, 2).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(diagnosis.DepartmentRef.Entry.CustomIcon_2_LightBackgroundAssetRef.XmlID);
@@ -109,7 +109,7 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
             table.GetItem(rowIndex,3).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(207);
 
             // Treatment
-            table.GetItem(rowIndex, 4).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText((DatabaseEntry)diagnosis.GetMainSymptom().Treatments[0].Entry);
+            table.GetItem(rowIndex, 4).m_gameObject.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText(diagnosis.GetMainSymptom().Treatments[0].Entry);
             if (diagnosis.GetMainSymptom().Treatments[0].Entry.CustomIconBigAssetRef != null)
             {
                 table.GetItem(rowIndex, 4).m_gameObject.GetComponentInChildren<Image>().sprite = IconManager.Instance.GetIcon(diagnosis.GetMainSymptom().Treatments[0].Entry.CustomIconBigAssetRef.XmlID);
@@ -189,7 +189,7 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
             // Clears slots from the symptom count up to 20 so icons left over from a previous
             // diagnosis vanish. Every symptom fills exactly one slot, so index equals
             // Symptoms.Length here.
-            for (int i = diagnosis.Symptoms.Length; i < 20; i++)
+            for (int i = diagnosis.Symptoms.Length; i < TableItemIconList.ICON_COUNT; i++)
             {
                 symptomsList.SetIcon(i, -1, Color.black);
             }
@@ -246,7 +246,7 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
     /// </summary>
     private int GetHazardIcon(GameDBSymptom symptom)
     {
-        int hazardString = 165;
+        int hazardIcon = 165;
 
         switch (symptom.Hazard)
         {
@@ -255,19 +255,19 @@ public class DiagnosesTable : MonoBehaviour, TableSelectionListener
             case SymptomHazard.None:
                 break;
             case SymptomHazard.Low:
-                hazardString = 167;
+                hazardIcon = 167;
                 break;
             case SymptomHazard.Medium:
-                hazardString = 169;
+                hazardIcon = 169;
                 break;
             case SymptomHazard.High:
-                hazardString = 170;
+                hazardIcon = 170;
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
         }
 
-        return hazardString;
+        return hazardIcon;
     }
 
     /// <summary>
