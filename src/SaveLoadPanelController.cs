@@ -180,62 +180,62 @@ public class SaveLoadPanelController : MonoBehaviour
 		{
 			return;
 		}
-		string text = Path.Combine(m_directory, filename);
-		bool flag = false;
-		bool flag2 = false;
-		using (ZipFile zipFile = ZipFile.Read(text))
+		string zipPath = Path.Combine(m_directory, filename);
+		bool previewExtracted = false;
+		bool saveInfoExtracted = false;
+		using (ZipFile zipFile = ZipFile.Read(zipPath))
 		{
-			foreach (ZipEntry item in zipFile)
+			foreach (ZipEntry entry in zipFile)
 			{
 				// Entries whose path would resolve outside m_directory are skipped.
-				if (!IsInsideDirectory(m_directory, item.FileName))
+				if (!IsInsideDirectory(m_directory, entry.FileName))
 				{
 					continue;
 				}
-				if (item.FileName.Contains(".png"))
+				if (entry.FileName.Contains(".png"))
 				{
-					item.Extract(m_directory, ExtractExistingFileAction.OverwriteSilently);
-					flag = true;
+					entry.Extract(m_directory, ExtractExistingFileAction.OverwriteSilently);
+					previewExtracted = true;
 				}
-				if (item.FileName.Contains("SaveInfo.xml"))
+				if (entry.FileName.Contains("SaveInfo.xml"))
 				{
-					item.Extract(m_directory, ExtractExistingFileAction.OverwriteSilently);
-					flag2 = true;
+					entry.Extract(m_directory, ExtractExistingFileAction.OverwriteSilently);
+					saveInfoExtracted = true;
 				}
 			}
 			// Only preview.png is shown, and only when at least one .png entry was extracted.
-			string text2 = Path.Combine(m_directory, "preview.png");
-			if (flag && File.Exists(text2))
+			string extractedPath = Path.Combine(m_directory, "preview.png");
+			if (previewExtracted && File.Exists(extractedPath))
 			{
 				// The earlier preview texture is destroyed before it is replaced.
 				if (m_texturePreview != null)
 				{
 					UnityEngine.Object.DestroyImmediate(m_texturePreview);
 				}
-				WWW wWW = new WWW("file://" + text2);
-				while (!wWW.isDone)
+				WWW previewRequest = new WWW("file://" + extractedPath);
+				while (!previewRequest.isDone)
 				{
 				}
 				// The 16x16 size is only a starting point, because LoadImageIntoTexture resizes
 				// the texture to the image.
-				Texture2D texture2D = new Texture2D(16, 16, TextureFormat.ARGB32, true);
-				wWW.LoadImageIntoTexture(texture2D);
-				texture2D.filterMode = FilterMode.Trilinear;
-				texture2D.wrapMode = TextureWrapMode.Clamp;
-				m_texturePreview = texture2D;
+				Texture2D previewTexture = new Texture2D(16, 16, TextureFormat.ARGB32, true);
+				previewRequest.LoadImageIntoTexture(previewTexture);
+				previewTexture.filterMode = FilterMode.Trilinear;
+				previewTexture.wrapMode = TextureWrapMode.Clamp;
+				m_texturePreview = previewTexture;
 				m_rawImagePreview.GetComponent<RawImage>().texture = m_texturePreview;
 				UpdatePreviewSize(m_texturePreview);
 				m_rawImagePreview.SetActive(true);
-				File.Delete(text2);
+				File.Delete(extractedPath);
 			}
 			else
 			{
 				m_rawImagePreview.SetActive(false);
 			}
-			text2 = Path.Combine(m_directory, "SaveInfo.xml");
-			if (flag2 && File.Exists(text2))
+			extractedPath = Path.Combine(m_directory, "SaveInfo.xml");
+			if (saveInfoExtracted && File.Exists(extractedPath))
 			{
-				GameSaveMetadata gameSaveMetadata = LoadMetadata(text2);
+				GameSaveMetadata gameSaveMetadata = LoadMetadata(extractedPath);
 				m_saveInfoPanel.SetActive(true);
 				m_saveInfoTextOldVersion.SetActive(false);
 				m_saveInfoTextTime.GetComponent<Text>().text = StringTable.GetInstance().GetLocalizedText("SAVE_INFO_TIME") + gameSaveMetadata.TimeDay + ", " + Lopital.DayTime.GetDayTimeHMS(gameSaveMetadata.TimeHour).ToStringHHMM();
@@ -247,7 +247,7 @@ public class SaveLoadPanelController : MonoBehaviour
 					m_saveInfoLabelAddons.SetActive(true);
 					m_saveInfoTextAddons.SetActive(true);
 					StringBuilder stringBuilder = new StringBuilder();
-					bool flag3 = true;
+					bool allAddonsInstalled = true;
 					foreach (string installedAddon in gameSaveMetadata.InstalledAddons)
 					{
 						if (Database.Instance.GetEntry<GameDBAddon>(installedAddon) == null)
@@ -257,7 +257,7 @@ public class SaveLoadPanelController : MonoBehaviour
 							stringBuilder.Append(" ");
 							stringBuilder.Append(StringTable.GetInstance().GetLocalizedText("ADDON_NOT_INSTALLED"));
 							stringBuilder.Append("</color>");
-							flag3 = false;
+							allAddonsInstalled = false;
 						}
 						else
 						{
@@ -273,7 +273,7 @@ public class SaveLoadPanelController : MonoBehaviour
 					}
 					else
 					{
-						if (flag3)
+						if (allAddonsInstalled)
 						{
 							m_buttonConfirm.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText("LOAD_MAIN_MENU");
 						}
@@ -281,7 +281,7 @@ public class SaveLoadPanelController : MonoBehaviour
 						{
 							m_buttonConfirm.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText("CHECK_SAVE");
 						}
-						m_testSave = !flag3;
+						m_testSave = !allAddonsInstalled;
 					}
 				}
 				else
@@ -310,7 +310,7 @@ public class SaveLoadPanelController : MonoBehaviour
 					m_saveInfoFreeBuilding.GetComponentInChildren<TitleScreenCheckbox>().m_iconChecked.SetActive(gameSaveMetadata.HospitalConfiguration.m_freeBuilding);
 					m_saveInfoFreeBuilding.GetComponentInChildren<TitleScreenCheckbox>().m_iconUnchecked.SetActive(!gameSaveMetadata.HospitalConfiguration.m_freeBuilding);
 				}
-				File.Delete(text2);
+				File.Delete(extractedPath);
 			}
 			else
 			{
@@ -399,10 +399,10 @@ public class SaveLoadPanelController : MonoBehaviour
 	/// </summary>
 	private void StartLoadTitleScreen()
 	{
-		string text = m_limitedTextField.GetComponent<InputField>().text;
-		if (!string.IsNullOrEmpty(text) && (!m_testSave || CheckSave(text)))
+		string filename = m_limitedTextField.GetComponent<InputField>().text;
+		if (!string.IsNullOrEmpty(filename) && (!m_testSave || CheckSave(filename)))
 		{
-			PlayerProfile.Instance.m_currentSave = text;
+			PlayerProfile.Instance.m_currentSave = filename;
 			PlayerProfile.Instance.m_currentLevel = null;
 			PlayerProfile.Instance.m_currentScenario = null;
 			StreamingAssetManager.GetInstance().m_loadRequested = true;
@@ -440,8 +440,8 @@ public class SaveLoadPanelController : MonoBehaviour
 	/// </summary>
 	public void Update()
 	{
-		string text = m_limitedTextField.GetComponent<InputField>().text;
-		m_buttonDelete.SetActive(!string.IsNullOrEmpty(text));
+		string filename = m_limitedTextField.GetComponent<InputField>().text;
+		m_buttonDelete.SetActive(!string.IsNullOrEmpty(filename));
 		if (InGameMenuController.Instance != null && InGameMenuController.Instance.m_activeDialogType != DialogType.Load)
 		{
 			m_buttonDelete.SetActive(false);
@@ -454,9 +454,9 @@ public class SaveLoadPanelController : MonoBehaviour
 	/// </summary>
 	private void Delete(string filename)
 	{
-		string path = Path.Combine(Application.persistentDataPath, SettingsManager.Instance.m_gameSettings.m_mapsPath);
-		string path2 = Path.Combine(path, filename);
-		File.Delete(path2);
+		string mapsPath = Path.Combine(Application.persistentDataPath, SettingsManager.Instance.m_gameSettings.m_mapsPath);
+		string filePath = Path.Combine(mapsPath, filename);
+		File.Delete(filePath);
 		if (InGameMenuController.Instance != null)
 		{
 			if (InGameMenuController.Instance.m_activeDialogType == DialogType.LoadDevScenario)
@@ -465,12 +465,12 @@ public class SaveLoadPanelController : MonoBehaviour
 			}
 			else
 			{
-				GetComponentInChildren<FileList>().FillFileList(path, false);
+				GetComponentInChildren<FileList>().FillFileList(mapsPath, false);
 			}
 		}
 		else
 		{
-			GetComponentInChildren<FileList>().FillFileList(path, false);
+			GetComponentInChildren<FileList>().FillFileList(mapsPath, false);
 		}
 		// Clearing the name hides the delete button on the next Update.
 		m_limitedTextField.GetComponent<InputField>().text = string.Empty;
