@@ -68,7 +68,7 @@ public class LoadingTipController : MonoBehaviour
 			
 			// The int overload of Random.Range excludes its max, so the index runs 0..Count-1; an
 			// empty tip table makes the indexer throw.
-			m_randomLoadingTip = (GameDBLoadingTip)listOfLoadingTips[UnityEngine.Random.Range(0, listOfLoadingTips.Count)];
+			m_randomLoadingTip = listOfLoadingTips[UnityEngine.Random.Range(0, listOfLoadingTips.Count)];
 			// The tip text is looked up with the entry's DatabaseID as its string key.
 			m_loadingTipText.GetComponent<Text>().text = StringTable.GetInstance().GetLocalizedText(m_randomLoadingTip.DatabaseID.ToString());
 			// The texture is kept in a field so LoadingFinished can unload it; a missing path
