@@ -139,8 +139,7 @@ public class SaveLoadPanelController : MonoBehaviour
 			});
 			m_panelDeleteButtonConfirm.GetComponent<Button>().onClick.AddListener(delegate
 			{
-				string filename = m_limitedTextField.GetComponent<InputField>().text;
-				Delete(filename);
+				Delete(m_limitedTextField.GetComponent<InputField>().text);
 				m_panelDelete.SetActive(false);
 			});
 			m_panelDeleteButtonCancel.GetComponentInChildren<Text>().text = StringTable.GetInstance().GetLocalizedText("CANCEL");
@@ -387,8 +386,7 @@ public class SaveLoadPanelController : MonoBehaviour
 			settings.XmlResolver = null;
 			using (XmlReader reader = XmlReader.Create(stream, settings))
 			{
-				XmlSerializer xmlSerializer = new XmlSerializer(typeof(GameSaveMetadata));
-				return xmlSerializer.Deserialize(reader) as GameSaveMetadata;
+				return new XmlSerializer(typeof(GameSaveMetadata)).Deserialize(reader) as GameSaveMetadata;
 			}
 		}
 	}
@@ -455,8 +453,7 @@ public class SaveLoadPanelController : MonoBehaviour
 	private void Delete(string filename)
 	{
 		string mapsPath = Path.Combine(Application.persistentDataPath, SettingsManager.Instance.m_gameSettings.m_mapsPath);
-		string filePath = Path.Combine(mapsPath, filename);
-		File.Delete(filePath);
+		File.Delete(Path.Combine(mapsPath, filename));
 		if (InGameMenuController.Instance != null)
 		{
 			if (InGameMenuController.Instance.m_activeDialogType == DialogType.LoadDevScenario)
