@@ -389,7 +389,7 @@ public partial class MapEditorUIController : MonoBehaviour
 				}
 				else if (centerObject != null)
 				{
-					string statusBarMessage2 = string.Concat(new object[]
+					string statusBarMessage = string.Concat(new object[]
 					{
 						"CENTER OBJECT ",
 						centerObject.m_state.m_gameDBObject.Entry.DatabaseID,
@@ -398,7 +398,7 @@ public partial class MapEditorUIController : MonoBehaviour
 						" User ",
 						(centerObject.m_state.m_user.GetEntity() != null) ? centerObject.m_state.m_user.GetEntity().Name : string.Empty
 					});
-					this.m_buildingPanel.GetComponent<BuildingPanelController>().SetStatusBarText(statusBarMessage2);
+					this.m_buildingPanel.GetComponent<BuildingPanelController>().SetStatusBarText(statusBarMessage);
 				}
 			}
 		}
