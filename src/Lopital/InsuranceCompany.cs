@@ -788,8 +788,8 @@ namespace Lopital
                 }
                 else if (requirement.ConditionType == InsuranceCompanyConditionType.REACHED_CERTAIN_LEVEL_WITH_CREATED_CHARACTER)
                 {
-                    int maxReachedLevelWithCreatedCharacterAtDepartment = GetMaxReachedLevelWithCreatedCharacter(requirement.ConditionDatabaseID);
-                    if (maxReachedLevelWithCreatedCharacterAtDepartment >= requirement.ConditionValue)
+                    int maxReachedLevelWithCreatedCharacter = GetMaxReachedLevelWithCreatedCharacter(requirement.ConditionDatabaseID);
+                    if (maxReachedLevelWithCreatedCharacter >= requirement.ConditionValue)
                     {
                         passed = true;
                     }
@@ -801,8 +801,8 @@ namespace Lopital
 
                     if (department != null)
                     {
-                        int deadControlledPatients = GetDaysWithNoDeadControlledPatients(department);
-                        if (deadControlledPatients >= requirement.ConditionValue)
+                        int daysWithNoDeadControlledPatients = GetDaysWithNoDeadControlledPatients(department);
+                        if (daysWithNoDeadControlledPatients >= requirement.ConditionValue)
                         {
                             passed = true;
                         }
